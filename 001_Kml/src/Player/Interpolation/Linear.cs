@@ -1,0 +1,33 @@
+using Kml.Utilities;
+
+namespace Kml.Player.Interpolation
+{
+    /// <summary>
+    /// Maps a time to a 0..1 ratio, clamped outside the interval.
+    /// </summary>
+    public class Linear : IInterpolation
+    {
+        private Linear() { }
+
+        public static readonly Linear Instance = new Linear();
+
+        public float Compute(int timeInitial, int timeFinal, int currentTime)
+        {
+            KmlDebug.AssertThrow<System.ArgumentException>(timeInitial <= timeFinal, "timeFinal cannot be smaller or equal to timeInitial");
+
+            if (currentTime < timeInitial)
+            {
+                return 0;
+            }
+
+            if (currentTime > timeFinal)
+            {
+                return 1;
+            }
+
+            // When timeInitial equals timeFinal and the time is on that instant, this divides 0 by
+            // 0 in floating point and returns NaN.
+            return (float) (currentTime - timeInitial) / (timeFinal - timeInitial);
+        }
+    }
+}

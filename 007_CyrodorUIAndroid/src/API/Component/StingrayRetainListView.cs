@@ -1,0 +1,221 @@
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.Database;
+using Android.Graphics;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+using Java.Lang;
+using Object = Java.Lang.Object;
+using Stingray.Utils.API;
+using Cyrodor.UI.Android.API.List;
+using Cyrodor.UI.Core;
+using Cyrodor.UI.Core.Component;
+using System;
+
+namespace Cyrodor.UI.Android.API.Component
+{
+    /// <summary>
+    /// Builds every row up front in a vertical LinearLayout inside the scroll view, instead of
+    /// recycling rows. Each data change rebuilds the whole list.
+    /// </summary>
+    public class StingrayRetainListView : StingrayScalingScrollView, IListView, IStingrayScalingList
+    {
+        private IListAdapter adapter;
+        private RetainDataSetObserver dataObserver;
+        private LinearLayout retainListView;
+
+        public StingrayRetainListView(Context context) : base(context)
+        {
+            CreateRetainListView();
+        }
+
+        public StingrayRetainListView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            CreateRetainListView();
+        }
+
+        public StingrayRetainListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context,
+            attrs, defStyleAttr)
+        {
+            CreateRetainListView();
+        }
+
+        public StingrayRetainListView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(
+            context, attrs, defStyleAttr, defStyleRes)
+        {
+            CreateRetainListView();
+        }
+
+        public IListAdapter Adapter
+        {
+            get { return adapter; }
+            // Each assignment registers a new observer. An earlier adapter and observer are not
+            // unregistered here, and a null value throws.
+            set
+            {
+                adapter = value;
+                dataObserver = new RetainDataSetObserver(this, adapter);
+                adapter.RegisterDataSetObserver(dataObserver);
+            }
+        }
+
+        public void AddItem(View item)
+        {
+            retainListView.AddView(item);
+            // Only the rows are tracked, so RemoveAllItems disposes rows but not separators;
+            // RemoveAllViews only detaches the separators.
+            viewList.Add(item);
+        }
+
+        public void AddSeparator()
+        {
+            var separatorView = new View(Context);
+            separatorView.SetBackgroundColor(Color.Rgb(220, 220, 220));
+            var layoutParams = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent,
+                (int) TypedValue.ApplyDimension(ComplexUnitType.Dip, DividerHeight, Context.Resources.DisplayMetrics));
+            separatorView.LayoutParameters = layoutParams;
+
+            retainListView.AddView(separatorView);
+        }
+
+        public int DividerHeight { get; set; }
+
+        public void RemoveAllItems()
+        {
+            retainListView.RemoveAllViews();
+
+            foreach (var view in viewList)
+            {
+                view.Dispose();
+            }
+
+            viewList.Clear();
+        }
+
+        /// <summary>
+        /// Only works when the adapter is a StingrayListAdapter; any other adapter makes the cast
+        /// throw.
+        /// </summary>
+        public void UpdateData(IReadOnlyStingrayList<ICellModel> value)
+        {
+            ((StingrayListAdapter)adapter).ItemList = value;
+        }
+
+        public void AddScaleUpdateListener(IOnScaleAnimationUpdateListener listener)
+        {
+            // Prevents a listener from being added twice, so a scale update is not applied twice.
+            if (!ScaleUpdateListeners.Contains(listener))
+            {
+                ScaleUpdateListeners.Add(listener);
+            }
+        }
+
+        private void CreateRetainListView()
+        {
+            retainListView = new LinearLayout(Context) {Orientation = Orientation.Vertical};
+            var layoutParams = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+            // Children may draw outside the row container, so content scaled up is not cut off.
+            retainListView.SetClipChildren(false);
+            AddView(retainListView, layoutParams);
+        }
+
+        private readonly List<View> viewList = new List<View>();
+
+
+        /// <summary>
+        /// Assumes an adapter was set, because dataObserver and adapter are dereferenced without
+        /// null checks.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                RemoveAllItems();
+                dataObserver.Dispose();
+                retainListView.Dispose();
+                adapter.Dispose();
+            }
+
+            base.Dispose(disposing);
+        }
+
+        private class RetainDataSetObserver : DataSetObserver
+        {
+            private IListAdapter adapter;
+            private StingrayRetainListView listView;
+
+            public RetainDataSetObserver(StingrayRetainListView
+                context, IListAdapter listAdapter)
+            {
+                listView = context;
+                adapter = listAdapter;
+            }
+
+            public override void OnChanged()
+            {
+                base.OnChanged();
+                ReloadData();
+            }
+
+            public override void OnInvalidated()
+            {
+                base.OnInvalidated();
+                ReloadData();
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                if (disposing)
+                {
+                    adapter?.UnregisterDataSetObserver(this);
+                    adapter = null;
+                    listView = null;
+                }
+
+                base.Dispose(disposing);
+            }
+
+            private void ReloadData()
+            {
+                listView.RemoveAllItems();
+
+                if (adapter.Count == 0)
+                {
+                    return;
+                }
+
+                for (var i = 0; i < adapter.Count; i++)
+                {
+                    //Must be reassigned so proper reference is captured on click delegate below. 
+
+                    var currentIndex = i;
+                    // No convert view is passed, so every row is built fresh.
+                    var view = adapter.GetView(currentIndex, null, listView);
+
+                    if (adapter is StingrayListAdapter customAdapter)
+                    {
+                        view.Click += (sender, args) => { customAdapter.OnClick(view, currentIndex); };
+                    }
+
+                    listView.AddItem(view);
+
+                    // A height of 0 turns dividers off. When dividers are on, one also follows the
+                    // last row.
+                    if (listView.DividerHeight != 0)
+                    {
+                        listView.AddSeparator();
+                    }
+                }
+
+                // Rows that were just built start unscaled, so the current scale is applied again
+                // after each reload.
+                foreach (var onScaleAnimationUpdateListener in listView.ScaleUpdateListeners)
+                {
+                    onScaleAnimationUpdateListener.ApplyScalingFactor(listView.CurrentScale);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Android.Media;
+
+namespace Cyrodor.UI.Android.Implementation.Player {
+    /** <summary>A wrapper of the android AudioManager class.</summary> */
+    internal interface IAudioManagerWrapper {
+        /** <summary>The android AudioManager.</summary> */
+        AudioManager AudioManager { get; set; }
+
+        
+        /** <summary>Abandon audio focus.</summary> */
+        AudioFocusRequest AbandonAudioFocus(AudioManager.IOnAudioFocusChangeListener l);
+
+        /** <summary>Request audio focus.</summary> */
+        AudioFocusRequest RequestAudioFocus(AudioManager.IOnAudioFocusChangeListener l, 
+                    global::Android.Media.Stream streamType, AudioFocus durationHint);
+    }
+}

@@ -1,0 +1,14 @@
+namespace Cyrodor.UI.Core.Component
+{
+	public interface IStingrayUIElement : IStingrayVisibility
+	{
+		#region Properties
+
+		/// <summary>
+		/// Identifier of the element within its view.
+		/// </summary>
+		string ElementId { get; set; }
+
+		#endregion
+	}
+}

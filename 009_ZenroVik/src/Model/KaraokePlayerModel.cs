@@ -1,0 +1,30 @@
+using System;
+using Cyrodor.FileSystem.API;
+using Cyrodor.UI.Core;
+using Cyrodor.UI.Core.Component;
+using Stingray.Utils.API;
+using Stingray.Utils.API.Collections;
+using ZenroVik.Karaoke;
+using ZenroVik.Menu;
+using ZenroVik.Deployment;
+using ZenroVik.Manager;
+
+
+namespace ZenroVik.Model
+{
+	/// <summary>
+	/// View model for the player screen.
+	/// </summary>
+	public class KaraokePlayerModel : KaraokeViewModel
+	{
+		public String SongPackageKey { get; set; }
+
+		/// <summary>
+		/// Leaves the player and returns straight to the main menu.
+		/// </summary>
+		public void Back(){
+			CommandManager.GoBackToMainMenu ();
+		}
+
+	}
+}

@@ -1,0 +1,27 @@
+using Cyrodor.FileSystem.API;
+using Cyrodor.UI.Core;
+using Cyrodor.UI.Core.Component;
+using Stingray.Utils.API;
+using Stingray.Utils.API.Collections;
+using ZenroVik.Karaoke;
+using ZenroVik.Menu;
+using ZenroVik.Deployment;
+using ZenroVik.Manager;
+
+
+namespace ZenroVik.Model
+{
+	/// <summary>
+	/// View model for the splash screen.
+	/// </summary>
+	public class SplashModel : KaraokeViewModel
+	{
+		/// <summary>
+		/// Moves on to the main menu once the splash finishes.
+		/// </summary>
+		public void OnComplete(){
+			CommandManager.NavigateToMainMenu ();
+		}
+
+	}
+}
