@@ -157,7 +157,7 @@ namespace Kml.Player
                         {
                             duration += lineA.Timecode.FadeInStartTime;
                             lineA.Timecode.FadeInStartTime = 0;
-                            if (0 > duration)
+                            if (0 >= duration)
                                 duration = 1;
                         }
                         lineA.Timecode.FadeInDuration = duration;

@@ -98,7 +98,7 @@ namespace Kml.Renderer
         {
             return "{StartTime: " + StartTime +
                 ", Duration: " + Duration +
-                ", LettersCount: " + Letters +
+                ", LettersCount: " + Letters.Count +
                 ", Text: " + Text + "}";
         }
 
