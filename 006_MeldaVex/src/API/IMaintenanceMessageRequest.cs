@@ -1,4 +1,4 @@
-using Cyrodor.Utils.API;
+using Stingray.Utils.API;
 using System;
 
 namespace MeldaVex.API

@@ -1,4 +1,4 @@
-using Cyrodor.Utils.API;
+using Stingray.Utils.API;
 using System;
 
 namespace MeldaVex.API
@@ -25,8 +25,8 @@ namespace MeldaVex.API
         Uri Uri { get; set; }
 
         /// <summary>
-        /// The response promise uses CyrodorVoid, so its second type carries no value.
+        /// The response promise uses StingrayVoid, so its second type carries no value.
         /// </summary>
-        Promise<IWebResponse, CyrodorVoid> GetResponse();
+        Promise<IWebResponse, StingrayVoid> GetResponse();
     }
 }

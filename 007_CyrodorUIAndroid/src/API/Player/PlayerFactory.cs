@@ -4,7 +4,7 @@ using Android.Media;
 
 using Cyrodor.UI.Android.Implementation;
 using Cyrodor.UI.Android.Implementation.Player;
-using Cyrodor.Utils.API;
+using Stingray.Utils.API;
 
 namespace Cyrodor.UI.Android.API.Player
 {

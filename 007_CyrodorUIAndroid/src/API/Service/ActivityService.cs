@@ -1,7 +1,7 @@
 using Android.Support.V4.App;
 
 using Cyrodor.UI.Android.API.Service;
-using Cyrodor.Utils.API;
+using Stingray.Utils.API;
 
 namespace Cyrodor.UI.Android.API.Service
 {

@@ -1,7 +1,7 @@
 using Android.Views;
 
 using Cyrodor.UI.Android.API.Service;
-using Cyrodor.Utils.API;
+using Stingray.Utils.API;
 
 namespace Cyrodor.UI.Android.API.Service
 {

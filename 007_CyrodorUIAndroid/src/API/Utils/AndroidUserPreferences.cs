@@ -73,7 +73,7 @@ namespace Cyrodor.UI.Android.API.Utils
             catch (Java.Lang.ClassCastException ex)
             {
                 value = defaultValue;
-                Cyrodor.Logging.API.Logs.Critical("An exception has been thrown when calling GetBoolean : " + ex, "AndroidUserPreferences.GetBool");
+                Stingray.Logging.API.Logs.Critical("An exception has been thrown when calling GetBoolean : " + ex, "AndroidUserPreferences.GetBool");
             }
 
             return value;
@@ -100,7 +100,7 @@ namespace Cyrodor.UI.Android.API.Utils
             catch (Java.Lang.ClassCastException ex)
             {
                 dateString = null;
-                Cyrodor.Logging.API.Logs.Critical("An exception has been thrown when calling GetString : " + ex, "AndroidUserPreferences.GetDate");
+                Stingray.Logging.API.Logs.Critical("An exception has been thrown when calling GetString : " + ex, "AndroidUserPreferences.GetDate");
             }
 
             if (string.IsNullOrEmpty(dateString))
@@ -130,7 +130,7 @@ namespace Cyrodor.UI.Android.API.Utils
             catch (Java.Lang.ClassCastException ex)
             {
                 value = defaultValue;
-                Cyrodor.Logging.API.Logs.Critical("An exception has been thrown when calling GetInt : " + ex, "AndroidUserPreferences.GetInt");
+                Stingray.Logging.API.Logs.Critical("An exception has been thrown when calling GetInt : " + ex, "AndroidUserPreferences.GetInt");
             }
 
             return value;
@@ -153,7 +153,7 @@ namespace Cyrodor.UI.Android.API.Utils
             catch (Java.Lang.ClassCastException ex)
             {
                 value = defaultValue;
-                Cyrodor.Logging.API.Logs.Critical("An exception has been thrown when calling GetString : " + ex, "AndroidUserPreferences.GetString");
+                Stingray.Logging.API.Logs.Critical("An exception has been thrown when calling GetString : " + ex, "AndroidUserPreferences.GetString");
             }
 
             return value;

@@ -7,7 +7,7 @@ using Android.OS;
 
 using Cyrodor.UI.Core.Utils;
 
-using Cyrodor.Utils.API;
+using Stingray.Utils.API;
 using Cyrodor.UI.Android.Implementation;
 
 namespace Cyrodor.UI.Android.API.Utils
