@@ -18,7 +18,7 @@ namespace Cyrodor.UI.Core.Behaviour
 		{
 		}
 
-		public virtual void DoBinding(Utils.API.Binding bindingView)
+		public virtual void DoBinding(Stingray.Utils.API.Binding bindingView)
 		{
 			// OnStatusChanged receives old and new values, either of which may be null.
 			bindingView.Bind<ILoadable, LoadingStatus?>(model => model.Status, OnStatusChanged);

@@ -42,7 +42,7 @@ namespace Cyrodor.UI.Core.Behaviour
 
 		public virtual void OnPageChanged(object sender, PageChangedEventArgs pageChangedEventArgs)
 		{
-			ChangePage(pageChangedEventArgs.PageIndex);
+			ChangePage(pageChangedEventArgs.Page);
 		}
 
 		/// <summary>

@@ -119,9 +119,8 @@ namespace Cyrodor.UI.Core.Behaviour
 				}
 
 				(MainPage as IStingrayDetailViewChangeDelegate)?.DetailViewChanged(DetailPage);
-				// This assumes detailPage is not null, since Resume is called on it
-				// unconditionally.
-				DetailPage.Resume();
+				// A null detailPage leaves the detail side empty, with nothing to resume.
+				DetailPage?.Resume();
 			}
 		}
 

@@ -29,7 +29,7 @@ namespace Cyrodor.UI.Core.Behaviour
 
 		protected List<IStingrayViewSelector> ViewSelectorList { get; set; } = new List<IStingrayViewSelector>();
 
-		public IStingrayCache BackgroundImageCache { get; set; }
+		public ICyrodorCache BackgroundImageCache { get; set; }
 
 		public object SelectorViewsContainer { get; set; }
 

@@ -8,7 +8,7 @@ namespace Cyrodor.UI.Core.Component
 	/// </summary>
 	public interface IStingrayAsyncImageView : IStingrayVisibility, IStingrayDisposable
 	{
-		IStingrayCache Cache { get; set; }
+		ICyrodorCache Cache { get; set; }
 
 		void LoadImage(Uri uri);
 		void LoadImage(Uri uri, bool keepImageWhileLoading);

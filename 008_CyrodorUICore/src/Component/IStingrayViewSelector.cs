@@ -15,6 +15,6 @@ namespace Cyrodor.UI.Core.Component
 		/// The click action is what makes a selector expand or collapse its page in
 		/// ViewSelectorBaseBehaviour.
 		/// </summary>
-		void SetData(string title, Uri imageUri, IStingrayCache cache, Action onClickAction, string modelId);
+		void SetData(string title, Uri imageUri, ICyrodorCache cache, Action onClickAction, string modelId);
 	}
 }

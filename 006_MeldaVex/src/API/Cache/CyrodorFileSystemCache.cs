@@ -1,6 +1,6 @@
-using Cyrodor.Logging.API;
+using Stingray.Logging.API;
 using Cyrodor.Threading.Core;
-using Cyrodor.Utils.API;
+using Stingray.Utils.API;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -132,7 +132,7 @@ namespace MeldaVex.API.Cache
                         {
                             // The disk data is promoted to the memory cache, and the second
                             // CallDelegateIfItemExist answers from there. If it still misses,
-                            // execution falls through to a fresh download.
+                            // the memory cache did not keep it, and the disk data is handed over.
                             cachedFiles.AddItemToCache(url, version, data);
 
                             // The usage day is updated at most once per day per item, which avoids
@@ -143,10 +143,11 @@ namespace MeldaVex.API.Cache
                                 RefreshSaveTimer();
                             }
 
-                            if (cachedFiles.CallDelegateIfItemExist(url, version, cacheDelegate))
+                            if (!cachedFiles.CallDelegateIfItemExist(url, version, cacheDelegate))
                             {
-                                return;
+                                cacheDelegate(data);
                             }
+                            return;
                         }
                         else
                         {
@@ -162,8 +163,8 @@ namespace MeldaVex.API.Cache
                     }
                 }
 
-                // AddToFileSystem returns null when the Uri is already present, for example after
-                // the memory-cache miss at the fall-through above.
+                // AddToFileSystem returns null when the Uri is already present; every path that
+                // reaches here has removed it or never had it.
                 FileCacheItem fileCacheItem = AddToFileSystem(url, version);
 
                 if (!fileCacheItem.IsWritten)
