@@ -34,10 +34,10 @@ namespace ZenroVik
 			IMainMenuPage menuPage = page as IMainMenuPage;
 			if(menuPage != null)
 			{
-				if(menuPage.State == MenuState.Bottom)
+				if(menuPage.State == MenuState.SongList)
 				{
 					UiThread.Call(()=>{
-						menuPage.State = MenuState.Top;
+						menuPage.State = MenuState.CategoryList;
 					});
 					return true;
 				}

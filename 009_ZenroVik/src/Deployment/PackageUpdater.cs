@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using Cyrodor.FileSystem;
+using FileInfo = Cyrodor.FileSystem.FileInfo;
 using Stingray.Logging.API;
 using Cyrodor.Threading.Core;
 using Stingray.Utils.API;
@@ -188,12 +189,12 @@ namespace ZenroVik.Deployment
             packageManager.Clear();
             packageCategoryManagerCollection.Clear();
 			
-            if (!LoadManager(packageManager, packageStatus))
+            if (!LoadManager(fileSystem, packageManager, packageStatus))
             {
                 CurrentState = PackageUpdaterState.NonBusy;
                 return false;
             }
-            if (!LoadManager(packageCategoryManagerCollection, categoryPackageStatus))
+            if (!LoadManager(fileSystem, packageCategoryManagerCollection, categoryPackageStatus))
             {
                 CurrentState = PackageUpdaterState.NonBusy;
                 return false;
@@ -586,8 +587,7 @@ namespace ZenroVik.Deployment
             }
 
             // Known packages are matched against the server's songs. A local package missing from
-            // the server is marked Deleting. Server ids left over after matching are reported as
-            // removals.
+            // the server is marked Deleting and reported as a removal.
             foreach (Package package in packageManager)
             {
                 string key = package.Key;
@@ -598,17 +598,16 @@ namespace ZenroVik.Deployment
                 else
                 {
                     package.Status = PackageStatus.Deleting;
+                    packagesToRemove.Add(key);
                 }
             }
-            // These are ids that remain from the server list after matching, not local packages.
-            packagesToRemove.AddRange(songsFromServer.Keys);
             // Both collections are saved on every pass, including a check that is not followed by
             // an update.
             packageManager.Save(fileSystem, packageStatus);
 			packageCategoryManagerCollection.Save (fileSystem, categoryPackageStatus);
         }
 
-        private bool LoadManager<T>(ManagerBaseCollection<T> manager, FileInfo file) where T : IKeyable
+        internal static bool LoadManager<T>(IFileSystem fileSystem, ManagerBaseCollection<T> manager, FileInfo file) where T : IKeyable
         {
             if (file.Exists)
             {

@@ -4,8 +4,7 @@ using ZenroVik.UIComponent;
 using Cyrodor.UI.Core;
 using Cyrodor.UI.Core.Component;
 using Stingray.Utils.API;
-using Cyrodor.UI.Core.Behavior;
-using Cyrodor.UI.Core.Behavior.Navigation;
+using Cyrodor.UI.Core.Behaviour;
 
 namespace ZenroVik.Model
 {

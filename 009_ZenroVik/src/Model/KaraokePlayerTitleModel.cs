@@ -1,5 +1,5 @@
 using System;
-using Cyrodor.FileSystem.API;
+using Cyrodor.FileSystem;
 using Cyrodor.UI.Core;
 using Cyrodor.UI.Core.Component;
 using Stingray.Utils.API;

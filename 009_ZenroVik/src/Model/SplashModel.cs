@@ -1,4 +1,4 @@
-using Cyrodor.FileSystem.API;
+using Cyrodor.FileSystem;
 using Cyrodor.UI.Core;
 using Cyrodor.UI.Core.Component;
 using Stingray.Utils.API;

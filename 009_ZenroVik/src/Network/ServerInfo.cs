@@ -1,5 +1,6 @@
 using System;
 using Stingray.Utils.API;
+using ZenroVik.Network.Request;
 
 namespace ZenroVik.Network
 {
@@ -66,7 +67,7 @@ namespace ZenroVik.Network
 			}
 			else
 			{
-				returnPromise.Fulfill(lastServerTime);
+				returnPromise.Fulfill(lastServerTime + (this.timeProvider.Now() - this.deviceTimeAtLastServerTime));
 			}
 			return returnPromise;
 		}

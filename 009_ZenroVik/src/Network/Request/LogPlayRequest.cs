@@ -100,7 +100,7 @@ namespace ZenroVik.Network.Request
 
         internal static string MakeRequestStringForPlayItem(LogPlayItemDs item)
         {
-            string mixType = item.MixType == MixType.ALPHA ? "A" : "C";
+            string mixType = item.MixType == MixType.A ? "A" : "C";
 
             return String.Format(CultureInfo.InvariantCulture, "sid={0},dp={1},mt={2},dt={3},apptype={4};",
                 item.SongId, item.DurationPlayedInSec, mixType, item.DatePlayed.ToString

@@ -1,0 +1,9 @@
+namespace ZenroVik
+{
+	/// <summary>
+	/// The song title page shown before the player.
+	/// </summary>
+	public interface IKaraokePlayerTitlePage
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace ZenroVik
+{
+	/// <summary>
+	/// The splash page.
+	/// </summary>
+	public interface ISplashPage
+	{
+	}
+}
