@@ -185,7 +185,11 @@ namespace Cyrodor.FileSystem.Android.Implementation
 		internal FileInfoAndroid (FileSystemAndroid fileSystem, XmlReader reader)
 		{
 			this.fileSystem = fileSystem;
+			ReadXml (reader);
+		}
 
+		public override void ReadXml (XmlReader reader)
+		{
 			this.Source = (FileInfoSource)Enum.Parse (typeof(FileInfoSource), reader.GetAttribute ("source"));
 			// The path and name are read as saved, with no normalization or character checks.
 			this.Path = reader.GetAttribute ("directory");
@@ -292,7 +296,7 @@ namespace Cyrodor.FileSystem.Android.Implementation
 		/// Write this instance.
 		/// </summary>
 		/// <param name="writer">Writer.</param>
-		public void Write (XmlWriter writer)
+		public override void WriteXml (XmlWriter writer)
 		{
 			writer.WriteStartElement ("FileInfo");
 			writer.WriteAttributeString ("source", this.Source.ToString ());

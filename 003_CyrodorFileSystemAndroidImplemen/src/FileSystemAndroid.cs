@@ -543,7 +543,7 @@ namespace Cyrodor.FileSystem.Android.Implementation
 			CopyData(pathSrc, newFile, FileMode.Create);
 
 			//We need to replace eventually an existing file with the same name
-			var res = dirDst.Files.Find(info => info.Name == pathSrc.Name);
+			var res = dirDst.Files.Find(info => info.Name == newFile.Name);
 			if (res != null)
 			{
 				dirDst.Files.Remove(res);
@@ -783,7 +783,7 @@ namespace Cyrodor.FileSystem.Android.Implementation
 			//Save the files.
 			foreach (FileInfoAndroid fileInfo in item.Files)
 			{
-				fileInfo.Write(writer);
+				fileInfo.WriteXml(writer);
 			}
 
 			//Recursive call to save directories.
