@@ -530,7 +530,7 @@ namespace ZenroVik.Android.Pages
             };
             categorieCarouselView.AnimationStateChanged += delegate (object sender, CarouselAnimationStateChangeEventArgs args)
             {
-                AlphaAnimation(args.State == CarouselAnimationState.Started, false);
+                AlphaAnimation(args.State == CarouselAnimationState.Animating, false);
             };
 
             songCarouselView.Initialize();

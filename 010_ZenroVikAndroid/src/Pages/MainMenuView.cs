@@ -53,7 +53,7 @@ namespace ZenroVik.Android.Pages
 			base.OnConfigurationChanged(newConfig);
 			// Any orientation other than landscape suppresses layout, including the base layout of
 			// children, until a landscape configuration arrives.
-			ignoreLayout = newConfig.Orientation != Orientation.Landscape;
+			ignoreLayout = newConfig.Orientation != global::Android.Content.Res.Orientation.Landscape;
 		}
 
 		private bool ignoreLayout;

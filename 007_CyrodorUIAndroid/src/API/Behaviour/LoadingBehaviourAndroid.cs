@@ -37,13 +37,13 @@ namespace Cyrodor.UI.Android.API.Behaviour
 
         static LoadingBehaviourAndroid()
         {
-            var semiBlack = Color.Black;
+            var semiBlack = global::Android.Graphics.Color.Black;
             // An alpha of 153 out of 255 gives black at 60% opacity.
             semiBlack.A = 153;
             BACKGROUND_COLORS = new Color[3];
-            OverwriteDefaultBackgroundColor(LoadingBackgroundColor.transparent, Color.Transparent);
-            OverwriteDefaultBackgroundColor(LoadingBackgroundColor.white, Color.White);
-            OverwriteDefaultBackgroundColor(LoadingBackgroundColor.semiblack, semiBlack);
+            OverwriteDefaultBackgroundColor(LoadingBackgroundColor.Transparent, global::Android.Graphics.Color.Transparent);
+            OverwriteDefaultBackgroundColor(LoadingBackgroundColor.WhiteOpaque, global::Android.Graphics.Color.White);
+            OverwriteDefaultBackgroundColor(LoadingBackgroundColor.BlackWithAlpha, semiBlack);
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace Cyrodor.UI.Android.API.Behaviour
 
         protected override void OnStatusChanged(LoadingStatus? old, LoadingStatus? value)
         {
-            var visible = !value.HasValue || value.Value == LoadingStatus.not;
+            var visible = !value.HasValue || value.Value == LoadingStatus.Loading;
             loader.Visibility = visible ? ViewStates.Visible : ViewStates.Gone;
         }
 

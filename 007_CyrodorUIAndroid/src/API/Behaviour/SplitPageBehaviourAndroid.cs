@@ -60,7 +60,7 @@ namespace Cyrodor.UI.Android.API.Behaviour
             }
         }
 
-        protected override void AddPageToContainer(object pageContainer, ICyrodorPage page)
+        protected override void AddPageToContainer(object pageContainer, IStingrayPage page)
         {
             ((ViewGroup)pageContainer).AddView((ViewGroup)page.NativeObject);
         }
@@ -129,7 +129,7 @@ namespace Cyrodor.UI.Android.API.Behaviour
         {
             // Default is a fixed main view of 300.
             MainViewSize = 300;
-            SizeOptions = SplitViewSizeOptions.fixed_;
+            SizeOptions = SplitViewSizeOptions.FixWidth;
         }
     }
 }

@@ -40,27 +40,27 @@ namespace Cyrodor.UI.Android.API.Behaviour
 
         private readonly List<Tween> tweenAnimationList;
 
-        private readonly ICyrodorTweenSystem tweenSystem;
+        private readonly IStingrayTweenSystem tweenSystem;
 
         private int selectorViewHeight;
 
         public ViewSelectorBehaviourAndroid(
             IMultipleSelectable model,
-            Func<ICyrodorViewSelector> selectorViewCreationFunction,
-            Func<ISelectable, CyrodorPage> subViewCreationFunction):
+            Func<IStingrayViewSelector> selectorViewCreationFunction,
+            Func<ISelectable, StingrayPage> subViewCreationFunction):
             base(model, selectorViewCreationFunction, subViewCreationFunction)
         {
             // Registers accessors so the shared tween system can drive the position and alpha of
-            // CyrodorViewSelector and the alpha of CyrodorPage.
-            tweenSystem = CyrodorTweenSystem.GetTweenSystemInstance();
+            // CyrodorViewSelector and the alpha of StingrayPage.
+            tweenSystem = StingrayTweenSystem.GetTweenSystemInstance();
             var selectorViewAccessor = new SelectorViewAccessor();
             tweenSystem.RegisterAccessor(typeof(CyrodorViewSelector), selectorViewAccessor);
             var selectedViewAccessor = new SelectedViewAccessor();
-            tweenSystem.RegisterAccessor(typeof(CyrodorPage), selectedViewAccessor);
+            tweenSystem.RegisterAccessor(typeof(StingrayPage), selectedViewAccessor);
             tweenAnimationList = new List<Tween>();
         }
 
-        protected override void AddSelectorViewToContainer(ICyrodorViewSelector selectorView, int index)
+        protected override void AddSelectorViewToContainer(IStingrayViewSelector selectorView, int index)
         {
             // Each selector gets an equal, rounded share of the container height. For example,
             // 1000 px over 3 views gives 333 each.
@@ -269,17 +269,17 @@ namespace Cyrodor.UI.Android.API.Behaviour
         /// <summary>
         /// Drives only the alpha of the page's native view; the tween type is ignored.
         /// </summary>
-        private class SelectedViewAccessor : TweenAccessor<CyrodorPage>
+        private class SelectedViewAccessor : TweenAccessor<StingrayPage>
         {
             public const int ALPHA_TWEEN_TYPE = 1;
 
-            public override int GetValues(CyrodorPage target, int tweenType, float[] returnValues)
+            public override int GetValues(StingrayPage target, int tweenType, float[] returnValues)
             {
                 returnValues[0] = ((View)target.NativeObject).Alpha;
                 return 1;
             }
 
-            public override void SetValues(CyrodorPage target, int tweenType, float[] newValues)
+            public override void SetValues(StingrayPage target, int tweenType, float[] newValues)
             {
                 ((View)target.NativeObject).Alpha = newValues[0];
             }

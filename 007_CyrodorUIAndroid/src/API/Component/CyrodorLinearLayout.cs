@@ -8,7 +8,7 @@ using Cyrodor.UI.Core.Component;
 
 namespace Cyrodor.UI.Android.API.Component
 {
-	public class CyrodorLinearLayout : LinearLayout, ICyrodorVisibility
+	public class CyrodorLinearLayout : LinearLayout, IStingrayVisibility
 	{
 		/// <summary>
 		/// State is read from and applied to this view only through AndroidVisibility.

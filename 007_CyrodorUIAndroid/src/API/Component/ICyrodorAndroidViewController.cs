@@ -7,7 +7,7 @@ namespace Cyrodor.UI.Android.API.Component
     /// <summary>
     /// View controller backed by an Android view.
     /// </summary>
-    public interface ICyrodorAndroidViewController : ICyrodorViewController
+    public interface ICyrodorAndroidViewController : IStingrayViewController
     {
         /// <summary>
         /// The Android view displayed by the controller.

@@ -7,7 +7,7 @@ namespace Cyrodor.UI.Android.API.Component
     /// <summary>
     /// IListView interface.
     /// </summary>
-    public interface IListView : ICyrodorList
+    public interface IListView : IStingrayList
     {
         /// <summary>
         /// Adapter to bound with this list.

@@ -32,7 +32,7 @@ namespace Cyrodor.UI.Android.API.Component
 
         public IEnableUserInteraction UserInteraction { get; set; }
 
-        protected IList<IStingrayAndroidViewController> ViewControllers { get { return viewControllers; } }
+        protected IList<ICyrodorAndroidViewController> ViewControllers { get { return viewControllers; } }
 
         protected FragmentActivity Activity { get; set; }
 
@@ -44,10 +44,10 @@ namespace Cyrodor.UI.Android.API.Component
         /// Maps each running destroy animation to the controller it removes, so the shared end
         /// handler can tell which controller to destroy.
         /// </summary>
-        private readonly Dictionary<Animation, IStingrayAndroidViewController> controllerToDestroyLookup =
-            new Dictionary<Animation, IStingrayAndroidViewController>();
-        private readonly List<IStingrayAndroidViewController> viewControllers =
-            new List<IStingrayAndroidViewController>();
+        private readonly Dictionary<Animation, ICyrodorAndroidViewController> controllerToDestroyLookup =
+            new Dictionary<Animation, ICyrodorAndroidViewController>();
+        private readonly List<ICyrodorAndroidViewController> viewControllers =
+            new List<ICyrodorAndroidViewController>();
         
         protected StingrayNavigationRootController()
         {
@@ -64,7 +64,7 @@ namespace Cyrodor.UI.Android.API.Component
         /// </summary>
         public void Insert(IStingrayViewController viewController,int insertIndexFromTopOfStack)
         {
-            var androidController = (IStingrayAndroidViewController) viewController;
+            var androidController = (ICyrodorAndroidViewController) viewController;
             viewControllers.Insert(viewControllers.Count - insertIndexFromTopOfStack,androidController);
             ViewContainer.AddView(androidController.DisplayObject);
         }
@@ -177,7 +177,7 @@ namespace Cyrodor.UI.Android.API.Component
 
             HideTopController(animated);
 
-            var androidController = (IStingrayAndroidViewController) viewController;
+            var androidController = (ICyrodorAndroidViewController) viewController;
             viewControllers.Add(androidController);
             ShowView(androidController);
 
@@ -287,7 +287,7 @@ namespace Cyrodor.UI.Android.API.Component
 
         public void SetRoot(IStingrayViewController viewController,AnimationDirection direction)
         {
-            var androidController = (IStingrayAndroidViewController) viewController;
+            var androidController = (ICyrodorAndroidViewController) viewController;
 
             if (direction != AnimationDirection.None)
             {
@@ -331,7 +331,7 @@ namespace Cyrodor.UI.Android.API.Component
             DestroyOnEnd                        = 1 << 2
         }
         
-        protected virtual Animation StartAnimation(IStingrayAndroidViewController controller,
+        protected virtual Animation StartAnimation(ICyrodorAndroidViewController controller,
             AnimationDirection direction,AnimationOptions options)
 		{
             // The animation resource comes from the subclass, based on the direction and on
@@ -370,7 +370,7 @@ namespace Cyrodor.UI.Android.API.Component
 
         protected abstract int GetAnimation(AnimationDirection direction,bool inAnim);
 
-        private IStingrayAndroidViewController TopAndroidController
+        private ICyrodorAndroidViewController TopAndroidController
         {
             get { return viewControllers.Last(); }
         }
@@ -402,7 +402,7 @@ namespace Cyrodor.UI.Android.API.Component
         {
             // Each handler unsubscribes itself because the animation object is not reused.
             animationEndEventArgs.Animation.AnimationEnd -= OnAnimationEndDestroy;
-            IStingrayAndroidViewController controller;
+            ICyrodorAndroidViewController controller;
 
             if (controllerToDestroyLookup.TryGetValue(animationEndEventArgs.Animation, out controller))
             {
@@ -418,7 +418,7 @@ namespace Cyrodor.UI.Android.API.Component
             UserInteraction.EnableUserInteraction = true;
         }
 
-	    private IStingrayAndroidViewController RemoveTop()
+	    private ICyrodorAndroidViewController RemoveTop()
 	    {
 	        var controller = TopAndroidController;
 	        viewControllers.RemoveAt(viewControllers.Count - 1);
@@ -440,7 +440,7 @@ namespace Cyrodor.UI.Android.API.Component
 			}
 		}
 
-        private void ShowView(IStingrayAndroidViewController ctrl)
+        private void ShowView(ICyrodorAndroidViewController ctrl)
 		{
 		    var view = ctrl.DisplayObject;
 

@@ -37,7 +37,7 @@ namespace Cyrodor.UI.Android.API.Component
 
         public Visibility VisibilityState
         {
-            get => timePicker.IsShowing ? Visibility.Visible : Visibility.Hidden;
+            get => timePicker.IsShowing ? Visibility.Visible : Visibility.Gone;
             set
             {
                 if (value != Visibility.Visible)

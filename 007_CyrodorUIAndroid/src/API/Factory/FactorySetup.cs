@@ -36,8 +36,8 @@ namespace Cyrodor.UI.Android.API.Factory
                 {
                     ObjectFactory.AddItem<IAudioPlayer>(() => new AudioPlayerImpl(applicationContext, threads));
                 }
-                ObjectFactory.AddItem<StingrayFileSystemCache>(() => new StingrayAndroidImageFileCache(applicationContext));
-                ObjectFactory.AddItem<StingrayCache>(() => new AndroidImageCache());
+                ObjectFactory.AddItem<CyrodorFileSystemCache>(() => new StingrayAndroidImageFileCache(applicationContext));
+                ObjectFactory.AddItem<CyrodorCache>(() => new AndroidImageCache());
             }
         }
 

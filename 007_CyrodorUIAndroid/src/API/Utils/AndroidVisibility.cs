@@ -16,18 +16,18 @@ namespace Cyrodor.UI.Android.API.Utils
         /// <param name="view">View.</param>
         public static void ApplyVisibilityToView(Visibility visibility, View view)
         {
-            // Maps the core Visibility onto Android states: Collapsed becomes Invisible (keeps its
-            // layout space) and Hidden becomes Gone (frees it). Any other value leaves the view
+            // Maps the core Visibility onto Android states: Invisible stays Invisible (keeps its
+            // layout space) and Gone stays Gone (frees it). Any other value leaves the view
             // unchanged.
             switch (visibility)
             {
                 case Visibility.Visible:
                     view.Visibility = ViewStates.Visible;
                     break;
-                case Visibility.Collapsed:
+                case Visibility.Invisible:
                     view.Visibility = ViewStates.Invisible;
                     break;
-                case Visibility.Hidden:
+                case Visibility.Gone:
                     view.Visibility = ViewStates.Gone;
                     break;
             }
@@ -49,15 +49,15 @@ namespace Cyrodor.UI.Android.API.Utils
                     visibility = Visibility.Visible;
                     break;
                 case ViewStates.Invisible:
-                    visibility = Visibility.Collapsed;
+                    visibility = Visibility.Invisible;
                     break;
                 case ViewStates.Gone:
-                    visibility = Visibility.Hidden;
+                    visibility = Visibility.Gone;
                     break;
-                // Unknown states fall back to Hidden, so the result is always one of the three
+                // Unknown states fall back to Gone, so the result is always one of the three
                 // values. This mapping is the inverse of ApplyVisibilityToView.
                 default:
-                    visibility = Visibility.Hidden;
+                    visibility = Visibility.Gone;
                     break;
             }
 

@@ -99,7 +99,7 @@ namespace Cyrodor.UI.Android.Implementation.Player {
 
             taskHelper.ExceptionValidationFunction = Cyrodor.UI.Android.API.Utils.TaskValidation.CheckIfTaskFaulted;
             createMediaPlayerDelegate = DefaultCreateMediaPlayerDelegate;
-            status = AudioPlayerStatus.Paused;
+            status = AudioPlayerStatus.Stopped;
             currentTime = TimeSpan.Zero;
             internalStatus = InternalStatus.Stopped;
         }
@@ -146,10 +146,10 @@ namespace Cyrodor.UI.Android.Implementation.Player {
 
         /** <inheritdoc cref="IAudioPlayer.Stop" />*/
         public void Stop() {
-            // Status changes to Paused right away on the calling thread; the player itself is
+            // Status changes to Stopped right away on the calling thread; the player itself is
             // stopped later on the queue.
-            if (Status != AudioPlayerStatus.Paused) {
-                Status = AudioPlayerStatus.Paused;
+            if (Status != AudioPlayerStatus.Stopped) {
+                Status = AudioPlayerStatus.Stopped;
                 taskHelper.QueueAction(InternalStop);
             }
         }
@@ -349,7 +349,7 @@ namespace Cyrodor.UI.Android.Implementation.Player {
                     break;
                 case MediaPlayerState.Preparing:
                     if (isCurrent) {
-                        Status = AudioPlayerStatus.Buffering;
+                        Status = AudioPlayerStatus.Loading;
                     }
                     break;
                 case MediaPlayerState.Started:
@@ -365,7 +365,7 @@ namespace Cyrodor.UI.Android.Implementation.Player {
         }
 
         private void OnElapsed() {
-            if (AudioPlayerStatus.Playing == Status || Status == AudioPlayerStatus.Buffering) {
+            if (AudioPlayerStatus.Playing == Status || Status == AudioPlayerStatus.Loading) {
                 StingrayMediaPlayer mediaPlayer = GetMediaPlayer(0);
                 // CurrentPosition cannot be read while Preparing or in Error, so the time reports
                 // zero then.
@@ -432,12 +432,12 @@ namespace Cyrodor.UI.Android.Implementation.Player {
                     case MediaPlayerState.Started:
                     case MediaPlayerState.Paused:
                     case MediaPlayerState.PlaybackCompleted:
-                        // Shows Buffering until the Started state event changes it to Playing.
-                        Status = AudioPlayerStatus.Buffering;
+                        // Shows Loading until the Started state event changes it to Playing.
+                        Status = AudioPlayerStatus.Loading;
                         StartMediaPlayer(mediaPlayer);
                         break;
                     case MediaPlayerState.Preparing:
-                        Status = AudioPlayerStatus.Buffering;
+                        Status = AudioPlayerStatus.Loading;
                         break;
                     case MediaPlayerState.Initialized:
                     case MediaPlayerState.Stopped:
@@ -450,10 +450,10 @@ namespace Cyrodor.UI.Android.Implementation.Player {
             else {
                 switch (internalStatus) {
                     case InternalStatus.Playing:
-                        Status = AudioPlayerStatus.Buffering;
+                        Status = AudioPlayerStatus.Loading;
                         break;
                     case InternalStatus.Stopped:
-                        Status = AudioPlayerStatus.Paused;
+                        Status = AudioPlayerStatus.Stopped;
                         break;
                 }
             }
@@ -472,7 +472,7 @@ namespace Cyrodor.UI.Android.Implementation.Player {
         }
 
         private void UpdateTimer() {
-            if (AudioPlayerStatus.Playing == Status || Status == AudioPlayerStatus.Buffering) {
+            if (AudioPlayerStatus.Playing == Status || Status == AudioPlayerStatus.Loading) {
                 if (!timerIsRunning) {
                     WorkerThreadQueue.PostDelayed(OnTimerElapsed, UPDATE_INTERVAL_MILLIS);
                     timerIsRunning = true;

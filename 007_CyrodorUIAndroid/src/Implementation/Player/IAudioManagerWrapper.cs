@@ -1,7 +1,7 @@
 using Android.Media;
 
 namespace Cyrodor.UI.Android.Implementation.Player {
-    /** <summary>A wrapper of the android AudioManager class.</summary> */
+    /** <summary>A wrapper of the android AudioManager class: its focus requests behind an interface.</summary> */
     internal interface IAudioManagerWrapper {
         /** <summary>The android AudioManager.</summary> */
         AudioManager AudioManager { get; set; }

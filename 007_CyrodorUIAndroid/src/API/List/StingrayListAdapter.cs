@@ -1,0 +1,79 @@
+using System;
+using Android.Views;
+using Android.Widget;
+using Cyrodor.UI.Android.API.Component;
+using Cyrodor.UI.Core;
+using Stingray.Utils.API;
+
+namespace Cyrodor.UI.Android.API.List
+{
+    /// <summary>
+    /// Adapter over a list of cell models. Setting ItemList tells the registered observers, so a
+    /// list view bound to it rebuilds its rows.
+    /// </summary>
+    public class StingrayListAdapter : BaseAdapter
+    {
+        private IReadOnlyStingrayList<ICellModel> itemList;
+
+        /// <summary>
+        /// Builds the row of a cell model. When null, a row shows the model's PropertyName and
+        /// PropertyValue side by side.
+        /// </summary>
+        public Func<ICellModel, View> CreateCellView { get; set; }
+
+        /// <summary>
+        /// A null list shows no rows.
+        /// </summary>
+        public IReadOnlyStingrayList<ICellModel> ItemList
+        {
+            get { return itemList; }
+            set
+            {
+                itemList = value;
+                NotifyDataSetChanged();
+            }
+        }
+
+        public override int Count
+        {
+            get { return itemList?.Count ?? 0; }
+        }
+
+        /// <summary>
+        /// A new row is built for each call; the convert view is not reused. A row is enabled
+        /// like its model.
+        /// </summary>
+        public override View GetView(int position, View convertView, ViewGroup parent)
+        {
+            var cellModel = itemList[position];
+            var view = CreateCellView != null ? CreateCellView(cellModel) : CreateDefaultCellView(parent, cellModel);
+            view.Enabled = cellModel.IsEnabled;
+            return view;
+        }
+
+        /// <summary>
+        /// Runs the primary action of the clicked row's model with the row view as sender. A
+        /// disabled row, or one without an action, does nothing.
+        /// </summary>
+        public void OnClick(View view, int position)
+        {
+            var cellModel = itemList[position];
+
+            if (cellModel.IsEnabled && cellModel.IsActionSet())
+            {
+                cellModel.PrimaryAction(view);
+            }
+        }
+
+        private static View CreateDefaultCellView(ViewGroup parent, ICellModel cellModel)
+        {
+            var context = parent.Context;
+            var row = new LinearLayout(context) { Orientation = Orientation.Horizontal };
+            row.AddView(new StingrayTextView(context) { Text = cellModel.PropertyName },
+                new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.WrapContent, 1f));
+            row.AddView(new StingrayTextView(context) { Text = cellModel.PropertyValue },
+                new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent));
+            return row;
+        }
+    }
+}
