@@ -100,6 +100,21 @@ namespace AndroidHost
                 throw new ArgumentException("No visible view with id " + idName);
             }
 
+            Touch(window, x, y);
+        }
+
+        /// <summary>
+        /// A touch down and up at a point of the screen, in pixels, on the topmost window.
+        /// </summary>
+        public void TapAt(float x, float y)
+        {
+            Window window = null;
+            Looper.RunOnMainAndWait(() => window = Windows().Last());
+            Touch(window, x, y);
+        }
+
+        private void Touch(Window window, float x, float y)
+        {
             var downTime = SystemClock.UptimeMillis();
             Looper.RunOnMainAndWait(() => window.DispatchTouchEvent(MotionEvent.Obtain(downTime, downTime, MotionEventActions.Down, x, y, 0)));
             Looper.RunOnMainAndWait(() => window.DispatchTouchEvent(MotionEvent.Obtain(downTime, SystemClock.UptimeMillis(), MotionEventActions.Up, x, y, 0)));

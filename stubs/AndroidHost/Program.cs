@@ -76,7 +76,15 @@ namespace AndroidHost
             switch (command)
             {
                 case "tap":
-                    host.Tap(argument ?? throw new ArgumentException("tap needs an id name"));
+                    var point = (argument ?? throw new ArgumentException("tap needs an id name or x y")).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    if (point.Length == 2)
+                    {
+                        host.TapAt(float.Parse(point[0], CultureInfo.InvariantCulture), float.Parse(point[1], CultureInfo.InvariantCulture));
+                    }
+                    else
+                    {
+                        host.Tap(argument);
+                    }
                     break;
                 case "back":
                     host.Back();
@@ -94,7 +102,7 @@ namespace AndroidHost
                     Console.Write(host.Screen());
                     break;
                 default:
-                    throw new ArgumentException("unknown command " + command + " (tap <id>, back, background, foreground, wait <ms>, screen, quit)");
+                    throw new ArgumentException("unknown command " + command + " (tap <id> or tap <x> <y>, back, background, foreground, wait <ms>, screen, quit)");
             }
         }
     }
