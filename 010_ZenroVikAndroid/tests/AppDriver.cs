@@ -69,6 +69,18 @@ namespace ZenroVik.Android.Tests
         }
 
         /// <summary>
+        /// Sends the commands at once, so the host runs each right after the one before, and
+        /// returns what each printed before its "> ok".
+        /// </summary>
+        public IList<string>[] SendTogether(params string[] commands)
+        {
+            foreach (var command in commands)
+                process.StandardInput.WriteLine(command);
+            process.StandardInput.Flush();
+            return commands.Select(command => ReadUntilOk()).ToArray();
+        }
+
+        /// <summary>
         /// The screen, asked for again every 100 ms until a line matches or the timeout passes.
         /// </summary>
         public IList<string> ScreenUntil(Func<string, bool> match, TimeSpan timeout)
