@@ -120,11 +120,21 @@ namespace ZenroVik.Android.Tests
                 host.Tap("SongCarouselView");
                 Assert.Contains("Analytics: LogEvent BuyUpgradeSuccess" + Environment.NewLine + "Analytics: SetUserProperty appType=Full", output.ToString().Substring(before));
                 Assert.True(application.SimplePackageManager.IsAppUnlocked);
-                host.Wait(300);
+                // A formerly locked song, the duet of Counting Songs, then opens and plays.
+                host.Back();
+                host.Wait(1000);
+                host.TapAt(1150, 380);
+                host.Wait(800);
                 before = output.ToString().Length;
+                host.Tap("CategorieCarouselView");
+                host.Wait(1000);
                 host.Tap("SongCarouselView");
                 Until(host, () => host.Screen().Contains("desc=\"KaraokePlayerTitle\""));
-                Assert.Contains("#title \"TEN IN A BED\"", host.Screen());
+                Assert.Contains("#title \"THREE BLIND MICE\"", host.Screen());
+                Until(host, () => host.Screen().Contains("\"THREE BLIND MICE, THREE BLIND MICE,\""));
+                host.Wait(1500);
+                host.Tap("imageButtonControlPlayerBack");
+                Assert.Contains("Analytics: LogEvent Play {songId=762, appType=Full, durationPlay=", output.ToString().Substring(before));
                 Assert.DoesNotContain("GetProduct", output.ToString().Substring(before));
                 host.Background();
             }

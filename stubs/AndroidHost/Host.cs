@@ -169,8 +169,8 @@ namespace AndroidHost
         /// <summary>
         /// The uptime, then the visible view tree of each window on screen, bottom window first:
         /// one line per view, indented by depth, with its type, #id name, "text", image=drawable
-        /// name, desc=content description, alpha and scale when not 1, its position and size on
-        /// the screen, and its scroll when not 0.
+        /// name, progress=value/max of a progress or seek bar, desc=content description, alpha
+        /// and scale when not 1, its position and size on the screen, and its scroll when not 0.
         /// </summary>
         public string Screen()
         {
@@ -314,6 +314,10 @@ namespace AndroidHost
             if (view is ImageView imageView && imageView.Drawable != null)
             {
                 line.Append(" image=").Append(imageView.Drawable.SourceName);
+            }
+            if (view is ProgressBar progressBar)
+            {
+                line.Append(" progress=").Append(progressBar.Progress).Append('/').Append(progressBar.Max);
             }
             if (!string.IsNullOrEmpty(view.ContentDescription))
             {
