@@ -264,14 +264,16 @@ namespace Android.Media
         }
 
         /// <summary>
-        /// An error not handled by the Error handlers is followed by Completion, as on Android.
+        /// An error with no Error handler, or one a handler marks not handled (Handled starts
+        /// true, as in Xamarin's event), is followed by Completion, as on Android.
         /// </summary>
         private void RaiseError(int extra)
         {
             state = State.Error;
+            var handlers = Error;
             var args = new ErrorEventArgs(MediaError.Unknown, extra);
-            Error?.Invoke(this, args);
-            if (!args.Handled)
+            handlers?.Invoke(this, args);
+            if (handlers == null || !args.Handled)
                 Completion?.Invoke(this, EventArgs.Empty);
         }
 
@@ -327,7 +329,7 @@ namespace Android.Media
 
             public int Extra { get; }
 
-            public bool Handled { get; set; }
+            public bool Handled { get; set; } = true;
         }
 
         public class BufferingUpdateEventArgs : EventArgs

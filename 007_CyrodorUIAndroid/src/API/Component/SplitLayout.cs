@@ -3,6 +3,7 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using Cyrodor.UI.Android.API.Utils;
+using Cyrodor.UI.Core.Behaviour;
 using Cyrodor.UI.Core.Component;
 
 namespace Cyrodor.UI.Android.API.Component
@@ -20,7 +21,7 @@ namespace Cyrodor.UI.Android.API.Component
         private const int FIXED_MAIN_WIDTH_DP = 300;
 
         private int currentWidth;
-        private double mainRatio = Core.Behaviour.SplitPageBaseBehaviour.SPLIT_RATIO;
+        private double mainRatio = SplitPageBaseBehaviour.SPLIT_RATIO;
         private SplitViewSizeOptions sizeOptions;
 
         public SplitLayout(Context context) : base(context)

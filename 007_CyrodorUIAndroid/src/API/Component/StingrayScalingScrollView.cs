@@ -222,9 +222,9 @@ namespace Cyrodor.UI.Android.API.Component
             ViewGroup.LayoutParams layoutParams =
                 new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             contentView.LayoutParameters = layoutParams;
-            // This goes through the single-argument override, so the check above must stay first
-            // or the frame would try to add itself to a null field.
-            AddView(contentView);
+            // The frame goes in through the base AddView: the single-argument override forwards to
+            // the frame, which would then hold itself instead of the scroll view holding it.
+            base.AddView(contentView);
         }
     }
 
