@@ -73,6 +73,13 @@ namespace ZenroVik.Android.Tests
                 Assert.Equal(new[] { "Ten In A Bed", "Three Blind Mice", "Five Little Monkeys", "Alphabet Song" }, Songs(songs));
                 Assert.Equal(new[] { "category_15 1", "category_17 1", "category_19 0", "category_18 1", "category_16 0" }, Cards(songs));
                 Assert.Equal("Three Blind Mice", Centred(songs));
+
+                // An upward swipe over the cards keeps the songs; a downward one (a fling) goes back up.
+                app.Send("swipe 640 240 640 40");
+                app.Send("wait 300");
+                Assert.Contains(app.Send("screen"), line => line.Contains("#ScrollView") && line.Contains(SongList));
+                app.Send("swipe 640 40 640 240");
+                UntilCategoryList(app);
             }
         }
 

@@ -100,7 +100,7 @@ namespace AndroidHost
                 throw new ArgumentException("No visible view with id " + idName);
             }
 
-            Touch(window, x, y);
+            Touch(window, x, y, x, y, 0);
         }
 
         /// <summary>
@@ -110,14 +110,35 @@ namespace AndroidHost
         {
             Window window = null;
             Looper.RunOnMainAndWait(() => window = Windows().Last());
-            Touch(window, x, y);
+            Touch(window, x, y, x, y, 0);
         }
 
-        private void Touch(Window window, float x, float y)
+        /// <summary>
+        /// A touch down at one point of the screen, moved along the line to the other over the
+        /// milliseconds and up there, on the topmost window.
+        /// </summary>
+        public void Swipe(float x1, float y1, float x2, float y2, int milliseconds)
+        {
+            Window window = null;
+            Looper.RunOnMainAndWait(() => window = Windows().Last());
+            Touch(window, x1, y1, x2, y2, milliseconds);
+        }
+
+        /// <summary>
+        /// A down, a move every 20 ms of the duration along the line and an up at its end, each
+        /// stamped with its time from the down, so a gesture detector sees the speed.
+        /// </summary>
+        private void Touch(Window window, float x, float y, float toX, float toY, int milliseconds)
         {
             var downTime = SystemClock.UptimeMillis();
             Looper.RunOnMainAndWait(() => window.DispatchTouchEvent(MotionEvent.Obtain(downTime, downTime, MotionEventActions.Down, x, y, 0)));
-            Looper.RunOnMainAndWait(() => window.DispatchTouchEvent(MotionEvent.Obtain(downTime, SystemClock.UptimeMillis(), MotionEventActions.Up, x, y, 0)));
+            for (var time = 20; time < milliseconds; time += 20)
+            {
+                System.Threading.Thread.Sleep(20);
+                var move = MotionEvent.Obtain(downTime, downTime + time, MotionEventActions.Move, x + (toX - x) * time / milliseconds, y + (toY - y) * time / milliseconds, 0);
+                Looper.RunOnMainAndWait(() => window.DispatchTouchEvent(move));
+            }
+            Looper.RunOnMainAndWait(() => window.DispatchTouchEvent(MotionEvent.Obtain(downTime, downTime + milliseconds, MotionEventActions.Up, toX, toY, 0)));
             WaitForIdle();
         }
 

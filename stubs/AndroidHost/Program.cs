@@ -3,6 +3,7 @@
 // so a driving process knows when to go on. The app's log (logcat) goes to the console.
 //
 //   tap <id name>   a touch at the centre of the first visible view with that Resource.Id
+//   swipe <x1> <y1> <x2> <y2> [ms]   a touch moved along the line over ms (100 by default)
 //   back            the Back key
 //   background      the app leaves the screen (OnPause, OnStop)
 //   foreground      the app comes back (OnRestart, OnStart, OnResume)
@@ -86,6 +87,10 @@ namespace AndroidHost
                         host.Tap(argument);
                     }
                     break;
+                case "swipe":
+                    var ends = Array.ConvertAll((argument ?? throw new ArgumentException("swipe needs x1 y1 x2 y2 [ms]")).Split(' ', StringSplitOptions.RemoveEmptyEntries), n => float.Parse(n, CultureInfo.InvariantCulture));
+                    host.Swipe(ends[0], ends[1], ends[2], ends[3], ends.Length > 4 ? (int)ends[4] : 100);
+                    break;
                 case "back":
                     host.Back();
                     break;
@@ -102,7 +107,7 @@ namespace AndroidHost
                     Console.Write(host.Screen());
                     break;
                 default:
-                    throw new ArgumentException("unknown command " + command + " (tap <id> or tap <x> <y>, back, background, foreground, wait <ms>, screen, quit)");
+                    throw new ArgumentException("unknown command " + command + " (tap <id> or tap <x> <y>, swipe <x1> <y1> <x2> <y2> [ms], back, background, foreground, wait <ms>, screen, quit)");
             }
         }
     }
