@@ -104,6 +104,14 @@ namespace ZenroVik.Android.Tests
             return long.Parse(line.Substring(start, line.IndexOf(" ms)", start, StringComparison.Ordinal) - start), System.Globalization.CultureInfo.InvariantCulture);
         }
 
+        /// <summary>
+        /// The host's uptime when it printed this screen.
+        /// </summary>
+        public static long ScreenUptime(IList<string> screen)
+        {
+            return Uptime(screen.First(line => line.StartsWith("Screen (uptime ", StringComparison.Ordinal)));
+        }
+
         private IList<string> ReadUntilOk()
         {
             var output = new List<string>();

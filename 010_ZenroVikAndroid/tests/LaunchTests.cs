@@ -35,12 +35,16 @@ namespace ZenroVik.Android.Tests
                 var displayed = AppDriver.Uptime(app.Log.Single(line => line.Contains("Displayed ")));
                 // The activity shows its splash page ("SplashScreen"), then the setup shows the
                 // splash model's page ("Splash"), whose 1.5 s start after the activity is resumed.
+                // (A machine too loaded to print the screen within those 1.5 s may see the menu.)
                 var splash = app.Send("screen");
-                Assert.Contains(splash, line => line.Contains("desc=\"Splash"));
-                Assert.DoesNotContain(splash, line => line.Contains("#MainMenuView"));
+                if (AppDriver.ScreenUptime(splash) < displayed + 1400)
+                {
+                    Assert.Contains(splash, line => line.Contains("desc=\"Splash"));
+                    Assert.DoesNotContain(splash, line => line.Contains("#MainMenuView"));
+                }
 
                 var menu = app.ScreenUntil(line => line.Contains("#MainMenuView"), TimeSpan.FromSeconds(15));
-                Assert.InRange(AppDriver.Uptime(menu[0]) - displayed, 1500, 10000);
+                Assert.InRange(AppDriver.ScreenUptime(menu) - displayed, 1500, 10000);
                 Assert.DoesNotContain(menu, line => line.Contains("desc=\"Splash"));
                 Assert.Equal(
                     new[] { "category_15", "category_17", "category_19", "category_18", "category_16" },

@@ -55,7 +55,7 @@ namespace ZenroVik.Android.Tests
                 var player = app.ScreenUntil(line => line.Contains("desc=\"KaraokePlayer\""), Timeout);
                 Assert.DoesNotContain(player, line => line.Contains("#ks_frame"));
                 Assert.Contains(player, line => line.Contains("#textViewTitleTtaPlayer \"Twinkle, Twinkle Little Star\""));
-                Assert.InRange(Uptime(player) - Uptime(title), 6500, 20000);
+                Assert.InRange(AppDriver.ScreenUptime(player) - AppDriver.ScreenUptime(title), 6500, 20000);
             }
         }
 
@@ -180,11 +180,6 @@ namespace ZenroVik.Android.Tests
         private static IList<string> UntilPlaying(AppDriver app, int progress)
         {
             return app.ScreenUntil(line => line.Contains("#seekBarControlPlayer progress=") && !line.Contains("progress=0/") && ProgressOf(line) >= progress, Timeout);
-        }
-
-        private static long Uptime(IList<string> screen)
-        {
-            return AppDriver.Uptime(screen.First(line => line.StartsWith("Screen (uptime ", StringComparison.Ordinal)));
         }
 
         private static string TapOnSeekBar(float ratio)
