@@ -5,6 +5,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 
+// The app's runs are timed by the clock: one at a time, so that they do not slow each other down.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ZenroVik.Android.Tests
 {
     /// <summary>
