@@ -12,8 +12,7 @@ namespace ZenroVik.Android.Views
     /// </summary>
     public class BackgroundParallaxView : FrameLayout
     {
-        private int maxScroll;
-        private List<int> fromTo;
+        private ParallaxRange parallax;
 
         public BackgroundParallaxView(Context context) : base(context)
         {
@@ -34,21 +33,18 @@ namespace ZenroVik.Android.Views
         /// </summary>
         public void SetParallax(int maxScroll, List<int> fromTo)
         {
-            this.maxScroll = maxScroll;
-            this.fromTo = fromTo;
+            parallax = new ParallaxRange(maxScroll, fromTo);
         }
 
         public void MoveParallaxToPosition(int scrollY)
         {
             // Before SetParallax the content stays at the top.
-            if (fromTo == null)
+            if (parallax == null)
             {
                 return;
             }
 
-            // A menu that cannot scroll (maxScroll 0) keeps the start offset.
-            float ratio = maxScroll > 0 ? (float)scrollY / maxScroll : 0f;
-            ScrollTo(0, (int)(fromTo[0] + (fromTo[1] - fromTo[0]) * ratio));
+            ScrollTo(0, (int)parallax.ValueAt(scrollY));
         }
     }
 }

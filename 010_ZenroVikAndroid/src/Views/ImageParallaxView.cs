@@ -12,8 +12,7 @@ namespace ZenroVik.Android.Views
     /// </summary>
     public class ImageParallaxView : ImageView
     {
-        private int maxScroll;
-        private List<int> fromTo;
+        private ParallaxRange parallax;
 
         public ImageParallaxView(Context context) : base(context)
         {
@@ -32,21 +31,18 @@ namespace ZenroVik.Android.Views
         /// </summary>
         public void SetParallax(int maxScroll, List<int> fromTo)
         {
-            this.maxScroll = maxScroll;
-            this.fromTo = fromTo;
+            parallax = new ParallaxRange(maxScroll, fromTo);
         }
 
         public void MoveParallaxToPosition(int scrollY)
         {
             // Before SetParallax the view stays where the layout put it.
-            if (fromTo == null)
+            if (parallax == null)
             {
                 return;
             }
 
-            // A menu that cannot scroll (maxScroll 0) keeps the start position.
-            float ratio = maxScroll > 0 ? (float)scrollY / maxScroll : 0f;
-            SetY(fromTo[0] + (fromTo[1] - fromTo[0]) * ratio);
+            SetY(parallax.ValueAt(scrollY));
         }
     }
 }
