@@ -28,11 +28,13 @@ namespace ZenroVik.Tests
                 var factory = new RequestFactory { BaseServerUrl = service.BaseUrl, Sku = "kidsKaraoke" };
 
                 Uri first = Settle.Value(factory.MakeEncryptedBundleUri());
-                // The server time is asked once, then moves with the device clock.
-                clock.Advance(TimeSpan.FromMinutes(10));
-                Uri second = Settle.Value(factory.MakeEncryptedBundleUri());
-
                 long firstExpiration = Expiration(first);
+                // The server time is asked once, then moves with the device clock. Until the answer's
+                // request has ended, a caller still gets that answer's promise.
+                clock.Advance(TimeSpan.FromMinutes(10));
+                Uri second = first;
+                Settle.Until(() => Expiration(second = Settle.Value(factory.MakeEncryptedBundleUri())) != firstExpiration);
+
                 long serverNow = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
                 Assert.InRange(firstExpiration - serverNow, TimeSpan.FromMinutes(29).TotalMilliseconds, TimeSpan.FromMinutes(30).TotalMilliseconds);
                 Assert.Equal(firstExpiration + (long)TimeSpan.FromMinutes(10).TotalMilliseconds, Expiration(second));
