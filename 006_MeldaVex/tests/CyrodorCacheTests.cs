@@ -78,7 +78,7 @@ namespace MeldaVex.Tests
             return cache;
         }
 
-        private static Task<object> Request(ICyrodorCache cache, Uri url, int version)
+        internal static Task<object> Request(ICyrodorCache cache, Uri url, int version)
         {
             var answered = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
             cache.RequestItem(url, version, data => answered.TrySetResult(data));

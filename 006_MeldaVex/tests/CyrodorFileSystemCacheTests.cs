@@ -28,8 +28,8 @@ namespace MeldaVex.Tests
             // A memory cache of size 0 keeps nothing, so every later request is a disk hit that
             // the memory cache cannot answer.
             var cache = NewCache();
-            Assert.Equal("song", ((CyrodorCacheTests.Item)await Request(cache, url)).Text);
-            Assert.Equal("song", ((CyrodorCacheTests.Item)await Request(cache, url)).Text);
+            Assert.Equal("song", ((CyrodorCacheTests.Item)await CyrodorCacheTests.Request(cache, url, 1)).Text);
+            Assert.Equal("song", ((CyrodorCacheTests.Item)await CyrodorCacheTests.Request(cache, url, 1)).Text);
             Assert.Equal(1, server.Hits["/data/song"]);
 
             // The index is saved once the debounce delay is over, and read back by a new cache.
@@ -37,7 +37,7 @@ namespace MeldaVex.Tests
             Assert.True(cache.Saved.Wait(TimeSpan.FromSeconds(5)));
 
             var restarted = NewCache();
-            Assert.Equal("song", ((CyrodorCacheTests.Item)await Request(restarted, url)).Text);
+            Assert.Equal("song", ((CyrodorCacheTests.Item)await CyrodorCacheTests.Request(restarted, url, 1)).Text);
             Assert.Equal(1, server.Hits["/data/song"]);
         }
 
@@ -46,13 +46,6 @@ namespace MeldaVex.Tests
             var cache = new TestFileCache(directory) { DataConverter = bytes => new CyrodorCacheTests.Item(Encoding.UTF8.GetString(bytes)) };
             cache.Initialize(0, threads);
             return cache;
-        }
-
-        private static Task<object> Request(ICyrodorCache cache, Uri url)
-        {
-            var answered = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
-            cache.RequestItem(url, 1, data => answered.TrySetResult(data));
-            return answered.Task.WaitAsync(TimeSpan.FromSeconds(10));
         }
 
         /// <summary>

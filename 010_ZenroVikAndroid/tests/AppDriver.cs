@@ -5,11 +5,30 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 
-// The app's runs are timed by the clock: one at a time, so that they do not slow each other down.
+// The app's runs are timed by the clock, and the unlock test runs the app in this process, whose
+// main looper and statics it owns: one at a time, so that they do not slow or disturb each other.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ZenroVik.Android.Tests
 {
+    /// <summary>
+    /// Tests that give the app a data folder of its own, made empty and deleted after the test.
+    /// </summary>
+    public abstract class AppDataTests : IDisposable
+    {
+        protected readonly string data = Path.Combine(Path.GetTempPath(), "zenrovik-app-" + Guid.NewGuid().ToString("N"));
+
+        protected AppDataTests()
+        {
+            Directory.CreateDirectory(data);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(data, true);
+        }
+    }
+
     /// <summary>
     /// The app started by the built host (dotnet AndroidHost.dll --data dir) in a process of its
     /// own: commands go to its standard input, and its output is read up to the "> ok" that ends
@@ -18,6 +37,7 @@ namespace ZenroVik.Android.Tests
     internal sealed class AppDriver : IDisposable
     {
         private static readonly TimeSpan CommandTimeout = TimeSpan.FromSeconds(30);
+        private static readonly TimeSpan ScreenTimeout = TimeSpan.FromSeconds(15);
 
         private readonly Process process;
         private readonly BlockingCollection<string> lines = new BlockingCollection<string>();
@@ -84,16 +104,18 @@ namespace ZenroVik.Android.Tests
         }
 
         /// <summary>
-        /// The screen, asked for again every 100 ms until a line matches or the timeout passes.
+        /// The screen, asked for again every 100 ms until a line matches; the test fails when none
+        /// has within 15 s.
         /// </summary>
-        public IList<string> ScreenUntil(Func<string, bool> match, TimeSpan timeout)
+        public IList<string> ScreenUntil(Func<string, bool> match)
         {
             var watch = Stopwatch.StartNew();
             while (true)
             {
                 var screen = Send("screen");
-                if (screen.Any(match) || watch.Elapsed > timeout)
+                if (screen.Any(match))
                     return screen;
+                Xunit.Assert.True(watch.Elapsed < ScreenTimeout, "No line of the screen matched:" + Environment.NewLine + string.Join(Environment.NewLine, screen));
                 Send("wait 100");
             }
         }
@@ -113,6 +135,22 @@ namespace ZenroVik.Android.Tests
         public static long ScreenUptime(IList<string> screen)
         {
             return Uptime(screen.First(line => line.StartsWith("Screen (uptime ", StringComparison.Ordinal)));
+        }
+
+        /// <summary>
+        /// The alpha of the view on a screen line: 1 when the line shows none.
+        /// </summary>
+        public static float Alpha(string line)
+        {
+            return line.Contains(" alpha=") ? float.Parse(line.Split(" alpha=")[1].Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture) : 1f;
+        }
+
+        /// <summary>
+        /// The image of an image view's screen line ("image=category_15").
+        /// </summary>
+        public static string Image(string line)
+        {
+            return line.Split("image=")[1].Split(' ')[0];
         }
 
         private IList<string> ReadUntilOk()

@@ -11,20 +11,8 @@ namespace ZenroVik.Android.Tests
     /// category status files, the saved version), the splash screen shows for 1.5 s, then the
     /// main menu with the category cards in weight order; a later start keeps the files.
     /// </summary>
-    public class LaunchTests : IDisposable
+    public class LaunchTests : AppDataTests
     {
-        private readonly string data = Path.Combine(Path.GetTempPath(), "zenrovik-app-" + Guid.NewGuid().ToString("N"));
-
-        public LaunchTests()
-        {
-            Directory.CreateDirectory(data);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(data, true);
-        }
-
         [Fact]
         public void FirstStartSetsUpTheDataThenTheSplashGivesWayToTheCategoriesAndASecondStartKeepsTheFiles()
         {
@@ -43,12 +31,12 @@ namespace ZenroVik.Android.Tests
                     Assert.DoesNotContain(splash, line => line.Contains("#MainMenuView"));
                 }
 
-                var menu = app.ScreenUntil(line => line.Contains("#MainMenuView"), TimeSpan.FromSeconds(15));
+                var menu = app.ScreenUntil(line => line.Contains("#MainMenuView"));
                 Assert.InRange(AppDriver.ScreenUptime(menu) - displayed, 1500, 10000);
                 Assert.DoesNotContain(menu, line => line.Contains("desc=\"Splash"));
                 Assert.Equal(
                     new[] { "category_15", "category_17", "category_19", "category_18", "category_16" },
-                    menu.Where(line => line.Contains("image=category_")).Select(line => line.Split("image=")[1].Split(' ')[0]));
+                    menu.Where(line => line.Contains("image=category_")).Select(AppDriver.Image));
             }
 
             Assert.All(statusFiles, name => Assert.True(File.Exists(Path.Combine(files, name)), name));
@@ -58,7 +46,7 @@ namespace ZenroVik.Android.Tests
             var written = statusFiles.ToDictionary(name => name, name => File.GetLastWriteTimeUtc(Path.Combine(files, name)));
             using (var app = AppDriver.Start(data))
             {
-                app.ScreenUntil(line => line.Contains("#MainMenuView"), TimeSpan.FromSeconds(15));
+                app.ScreenUntil(line => line.Contains("#MainMenuView"));
             }
             Assert.All(statusFiles, name => Assert.Equal(written[name], File.GetLastWriteTimeUtc(Path.Combine(files, name))));
         }
@@ -71,14 +59,14 @@ namespace ZenroVik.Android.Tests
             File.WriteAllText(Path.Combine(files, "FileSystem.xml"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><FileInfoCollection fileCount=\"0\"></FileInfoCollection>");
             using (var app = AppDriver.Start(data))
             {
-                app.ScreenUntil(line => line.Contains("#MainMenuView"), TimeSpan.FromSeconds(15));
+                app.ScreenUntil(line => line.Contains("#MainMenuView"));
             }
             Assert.Contains("name=\"cMix765\"", File.ReadAllText(Path.Combine(files, "FileSystem.xml")));
 
             File.WriteAllText(Path.Combine(files, "PackageStatus.xml"), "not a status file");
             using (var app = AppDriver.Start(data))
             {
-                var menu = app.ScreenUntil(line => line.Contains("#MainMenuView"), TimeSpan.FromSeconds(15));
+                var menu = app.ScreenUntil(line => line.Contains("#MainMenuView"));
                 Assert.Equal(5, menu.Count(line => line.Contains("image=category_")));
                 Assert.Contains(app.Log, line => line.Contains("Could not properly load the XML file : PackageStatus.xml"));
             }

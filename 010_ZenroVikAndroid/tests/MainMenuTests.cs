@@ -12,31 +12,17 @@ namespace ZenroVik.Android.Tests
     /// the info dialog with the legal documents' links; the Back key elsewhere pops the page or
     /// sends the app to the background.
     /// </summary>
-    public class MainMenuTests : IDisposable
+    public class MainMenuTests : AppDataTests
     {
-        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(15);
-
         // The menu's scroll range on the 1280x720 screen: the container's height less the screen's.
         private const string SongList = "scroll=0,454";
-
-        private readonly string data = Path.Combine(Path.GetTempPath(), "zenrovik-app-" + Guid.NewGuid().ToString("N"));
-
-        public MainMenuTests()
-        {
-            Directory.CreateDirectory(data);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(data, true);
-        }
 
         [Fact]
         public void ACategoryTapScrollsDownToItsSongsAndTheBackButtonOrATapOverTheCardsScrollsUp()
         {
             using (var app = AppDriver.Start(data))
             {
-                var menu = app.ScreenUntil(line => line.Contains("#MainMenuView"), Timeout);
+                var menu = app.ScreenUntil(line => line.Contains("#MainMenuView"));
                 Assert.Equal(0f, Alpha(menu, "#BackButton"));
 
                 // The middle card, Action Songs: its songs, its neighbours faded, the back button shown.
@@ -50,7 +36,7 @@ namespace ZenroVik.Android.Tests
                 // The next song, then the back button and a tap on the card at once after it,
                 // which counts for nothing.
                 app.Send("tap 1090 490");
-                app.ScreenUntil(line => line.Contains("desc=\"Eentsy Weentsy Spider\" @413.5,"), Timeout);
+                app.ScreenUntil(line => line.Contains("desc=\"Eentsy Weentsy Spider\" @413.5,"));
                 app.SendTogether("tap BackButton", "tap 640 130");
                 var categories = UntilCategoryList(app);
                 Assert.All(Cards(categories), card => Assert.EndsWith(" 1", card));
@@ -67,7 +53,7 @@ namespace ZenroVik.Android.Tests
                 // Another category (a tap beside the middle card brings the next one there): its
                 // songs, centred on the middle one.
                 app.Send("tap 1100 380");
-                app.ScreenUntil(line => line.Contains("image=category_18 @300,40 "), Timeout);
+                app.ScreenUntil(line => line.Contains("image=category_18 @300,40 "));
                 app.Send("tap CategorieCarouselView");
                 songs = UntilSongList(app);
                 Assert.Equal(new[] { "Ten In A Bed", "Three Blind Mice", "Five Little Monkeys", "Alphabet Song" }, Songs(songs));
@@ -88,7 +74,7 @@ namespace ZenroVik.Android.Tests
         {
             using (var app = AppDriver.Start(data))
             {
-                app.ScreenUntil(line => line.Contains("#MainMenuView"), Timeout);
+                app.ScreenUntil(line => line.Contains("#MainMenuView"));
 
                 app.Send("tap InfoButton");
                 var screen = app.Send("screen");
@@ -113,19 +99,19 @@ namespace ZenroVik.Android.Tests
         {
             using (var app = AppDriver.Start(data))
             {
-                app.ScreenUntil(line => line.Contains("#MainMenuView"), Timeout);
+                app.ScreenUntil(line => line.Contains("#MainMenuView"));
 
                 // Lullabies, two cards to the right, and its unlocked song beside the middle one.
                 app.Send("tap 1100 380");
-                app.ScreenUntil(line => line.Contains("image=category_18 @300,40 "), Timeout);
+                app.ScreenUntil(line => line.Contains("image=category_18 @300,40 "));
                 app.Send("tap 1100 380");
-                app.ScreenUntil(line => line.Contains("image=category_16 @300,40 "), Timeout);
+                app.ScreenUntil(line => line.Contains("image=category_16 @300,40 "));
                 app.Send("tap CategorieCarouselView");
                 UntilSongList(app);
                 app.Send("tap 1090 490");
-                app.ScreenUntil(line => line.Contains("desc=\"Twinkle, Twinkle Little Star\" @413.5,"), Timeout);
+                app.ScreenUntil(line => line.Contains("desc=\"Twinkle, Twinkle Little Star\" @413.5,"));
                 app.Send("tap SongCarouselView");
-                app.ScreenUntil(line => line.Contains("desc=\"KaraokePlayerTitle\""), Timeout);
+                app.ScreenUntil(line => line.Contains("desc=\"KaraokePlayerTitle\""));
 
                 app.Send("back");
                 var menu = app.Send("screen");
@@ -143,18 +129,14 @@ namespace ZenroVik.Android.Tests
             }
         }
 
-        private static IList<string> UntilSongList(AppDriver app)
+        internal static IList<string> UntilSongList(AppDriver app)
         {
-            var screen = app.ScreenUntil(line => line.Contains("#ScrollView") && line.Contains(SongList), Timeout);
-            Assert.Contains(screen, line => line.Contains("#ScrollView") && line.Contains(SongList));
-            return screen;
+            return app.ScreenUntil(line => line.Contains("#ScrollView") && line.Contains(SongList));
         }
 
         private static IList<string> UntilCategoryList(AppDriver app)
         {
-            var screen = app.ScreenUntil(line => line.Contains("#ScrollView") && !line.Contains("scroll="), Timeout);
-            Assert.Contains(screen, line => line.Contains("#ScrollView") && !line.Contains("scroll="));
-            return screen;
+            return app.ScreenUntil(line => line.Contains("#ScrollView") && !line.Contains("scroll="));
         }
 
         /// <summary>
@@ -162,13 +144,7 @@ namespace ZenroVik.Android.Tests
         /// </summary>
         private static float Alpha(IList<string> screen, string id)
         {
-            return Alpha(screen.First(line => line.Contains(id + " ")));
-        }
-
-        private static float Alpha(string line)
-        {
-            var alpha = line.Split(' ').FirstOrDefault(part => part.StartsWith("alpha=", StringComparison.Ordinal));
-            return alpha == null ? 1f : float.Parse(alpha.Substring(6), System.Globalization.CultureInfo.InvariantCulture);
+            return AppDriver.Alpha(screen.First(line => line.Contains(id + " ")));
         }
 
         /// <summary>
@@ -178,7 +154,7 @@ namespace ZenroVik.Android.Tests
         {
             return screen.Select((line, i) => (line, i))
                 .Where(card => card.line.Contains("CategoriesItemView"))
-                .Select(card => screen[card.i + 1].Split("image=")[1].Split(' ')[0] + " " + Alpha(card.line).ToString(System.Globalization.CultureInfo.InvariantCulture))
+                .Select(card => AppDriver.Image(screen[card.i + 1]) + " " + AppDriver.Alpha(card.line).ToString(System.Globalization.CultureInfo.InvariantCulture))
                 .ToArray();
         }
 

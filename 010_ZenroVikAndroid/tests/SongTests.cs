@@ -13,24 +13,10 @@ namespace ZenroVik.Android.Tests
     /// opens the player; the player plays the voice mix and draws the KML lyrics in time, with its
     /// seek bar, timers, play/pause, restart and back; each play is reported to analytics.
     /// </summary>
-    public class SongTests : IDisposable
+    public class SongTests : AppDataTests
     {
-        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(15);
-
         // The seek bar on the 1280x720 screen: from x 82, 1116 px wide, at height 604.
         private const float SeekBarLeft = 82, SeekBarWidth = 1116, SeekBarY = 604;
-
-        private readonly string data = Path.Combine(Path.GetTempPath(), "zenrovik-app-" + Guid.NewGuid().ToString("N"));
-
-        public SongTests()
-        {
-            Directory.CreateDirectory(data);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(data, true);
-        }
 
         [Fact]
         public void AnUnlockedSongOpensItsTitlePageWhoseFadesPauseInTheBackgroundThenThePlayer()
@@ -40,19 +26,19 @@ namespace ZenroVik.Android.Tests
                 OpenTwinkleTwinkle(app);
                 // Once the title page is laid out its fades have started: the app then spends 3 s
                 // in the background.
-                var title = app.ScreenUntil(line => line.Contains("#ks_frame") && !line.Contains(" 0x0"), Timeout);
+                var title = app.ScreenUntil(line => line.Contains("#ks_frame") && !line.Contains(" 0x0"));
                 app.Send("background");
                 app.Send("wait 3000");
                 app.Send("foreground");
 
-                var shown = app.ScreenUntil(line => line.Contains("#ks_frame") && Alpha(line) == 1f, Timeout);
+                var shown = app.ScreenUntil(line => line.Contains("#ks_frame") && AppDriver.Alpha(line) == 1f);
                 Assert.Contains(shown, line => line.Contains("desc=\"KaraokePlayerTitle\""));
                 Assert.All(
                     new[] { "#title \"TWINKLE, TWINKLE LITTLE STAR\"", "#artist \"TRADITIONAL\"", "#year \"-\"", "#duration \"1:28\"", "#key \"D\"" },
                     text => Assert.Contains(shown, line => line.Contains(text)));
 
                 // Fade-in, 2.9 s in full and fade-out take 5 s; the 3 s in the background held them.
-                var player = app.ScreenUntil(line => line.Contains("desc=\"KaraokePlayer\""), Timeout);
+                var player = app.ScreenUntil(line => line.Contains("desc=\"KaraokePlayer\""));
                 Assert.DoesNotContain(player, line => line.Contains("#ks_frame"));
                 Assert.Contains(player, line => line.Contains("#textViewTitleTtaPlayer \"Twinkle, Twinkle Little Star\""));
                 Assert.InRange(AppDriver.ScreenUptime(player) - AppDriver.ScreenUptime(title), 6500, 20000);
@@ -97,12 +83,12 @@ namespace ZenroVik.Android.Tests
                 Assert.InRange(Progress(app.Send("screen")), 44800, 47500);
 
                 // 4 s without a touch hide the controls; a tap on the lyrics brings them back.
-                var hidden = app.ScreenUntil(line => line.Contains("#linearLayoutControls alpha=0 "), Timeout);
+                var hidden = app.ScreenUntil(line => line.Contains("#linearLayoutControls alpha=0 "));
                 Assert.Contains(hidden, line => line.Contains("#imageButtonControlPlayerBack") && line.Contains("alpha=0 "));
                 Assert.Equal("karaoke_btn_pause", Image(hidden, "#imageButtonControlPlayerPause"));
                 app.Send("tap 640 300");
-                app.ScreenUntil(line => line.Contains("#linearLayoutControls @"), Timeout);
-                app.ScreenUntil(line => line.Contains("#imageButtonControlPlayerRestart") && line.Contains("@592,652 "), Timeout);
+                app.ScreenUntil(line => line.Contains("#linearLayoutControls @"));
+                app.ScreenUntil(line => line.Contains("#imageButtonControlPlayerRestart") && line.Contains("@592,652 "));
 
                 // Restart goes back to 0; near the end the credits show, at the end play stops and
                 // play then starts the song again.
@@ -111,7 +97,7 @@ namespace ZenroVik.Android.Tests
                 Assert.Equal("0:00", Text(restart, "#textViewCurrentTimePlay"));
                 var credits = app.SendTogether(TapOnSeekBar(86f / 88), "screen")[1];
                 Assert.Contains(credits, line => line.Contains("KaraokeCreditsTextView \"Twinkle, Twinkle Little Star"));
-                var end = app.ScreenUntil(line => line.Contains("image=karaoke_btn_play"), Timeout);
+                var end = app.ScreenUntil(line => line.Contains("image=karaoke_btn_play"));
                 Assert.Equal(88000, Progress(end));
                 var again = app.SendTogether("tap imageButtonControlPlayerPause", "screen")[1];
                 Assert.InRange(Progress(again), 0, 999);
@@ -119,7 +105,7 @@ namespace ZenroVik.Android.Tests
 
                 // Back closes the player: the menu again.
                 app.Send("tap imageButtonControlPlayerBack");
-                var menu = app.ScreenUntil(line => line.Contains("#MainMenuView"), Timeout);
+                var menu = app.ScreenUntil(line => line.Contains("#MainMenuView"));
                 Assert.DoesNotContain(menu, line => line.Contains("desc=\"KaraokePlayer"));
             }
         }
@@ -151,7 +137,7 @@ namespace ZenroVik.Android.Tests
                 app.Send("tap imageButtonControlPlayerPause");
                 app.Send("wait 1500");
                 AssertPlay(app.Send("tap imageButtonControlPlayerBack"), 2);
-                app.ScreenUntil(line => line.Contains("#MainMenuView"), Timeout);
+                app.ScreenUntil(line => line.Contains("#MainMenuView"));
                 Assert.Equal(3, app.Log.Count(line => line.Contains("LogEvent Play ")));
             }
         }
@@ -162,15 +148,15 @@ namespace ZenroVik.Android.Tests
         /// </summary>
         private static void OpenTwinkleTwinkle(AppDriver app)
         {
-            app.ScreenUntil(line => line.Contains("#MainMenuView"), Timeout);
+            app.ScreenUntil(line => line.Contains("#MainMenuView"));
             app.Send("tap 100 380");
-            app.Send("wait 800");
+            app.ScreenUntil(line => line.Contains("image=category_17 @300,40 "));
             app.Send("tap 100 380");
-            app.Send("wait 800");
+            app.ScreenUntil(line => line.Contains("image=category_15 @300,40 "));
             app.Send("tap CategorieCarouselView");
-            app.Send("wait 1000");
+            MainMenuTests.UntilSongList(app);
             app.Send("tap 1000 490");
-            app.Send("wait 800");
+            app.ScreenUntil(line => line.Contains("desc=\"Twinkle, Twinkle Little Star\" @413.5,"));
             app.Send("tap SongCarouselView");
         }
 
@@ -179,7 +165,7 @@ namespace ZenroVik.Android.Tests
         /// </summary>
         private static IList<string> UntilPlaying(AppDriver app, int progress)
         {
-            return app.ScreenUntil(line => line.Contains("#seekBarControlPlayer progress=") && !line.Contains("progress=0/") && ProgressOf(line) >= progress, Timeout);
+            return app.ScreenUntil(line => line.Contains("#seekBarControlPlayer progress=") && !line.Contains("progress=0/") && ProgressOf(line) >= progress);
         }
 
         private static string TapOnSeekBar(float ratio)
@@ -209,11 +195,6 @@ namespace ZenroVik.Android.Tests
             return int.Parse(line.Split("progress=")[1].Split('/')[0], CultureInfo.InvariantCulture);
         }
 
-        private static float Alpha(string line)
-        {
-            return line.Contains(" alpha=") ? float.Parse(line.Split(" alpha=")[1].Split(' ')[0], CultureInfo.InvariantCulture) : 1f;
-        }
-
         private static string Text(IList<string> screen, string id)
         {
             return screen.Single(line => line.Contains(id + " ")).Split('"')[1];
@@ -221,7 +202,7 @@ namespace ZenroVik.Android.Tests
 
         private static string Image(IList<string> screen, string id)
         {
-            return screen.Single(line => line.Contains(id + " ")).Split("image=")[1].Split(' ')[0];
+            return AppDriver.Image(screen.Single(line => line.Contains(id + " ")));
         }
 
         /// <summary>

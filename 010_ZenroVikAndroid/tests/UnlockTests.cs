@@ -11,49 +11,26 @@ using Looper = global::Android.OS.Looper;
 namespace ZenroVik.Android.Tests
 {
     /// <summary>
-    /// The app started in this process, where a test can reach the billing stand-in's TestStore:
-    /// the main looper and the app's statics are per process, so nothing else that runs the app
-    /// in-process may run beside it.
-    /// </summary>
-    [CollectionDefinition(Name, DisableParallelization = true)]
-    public class AppInProcessCollection
-    {
-        public const string Name = "App in process";
-    }
-
-    /// <summary>
     /// The unlock: startup checks the purchases, a tap on a locked song starts the purchase
     /// (MainActivity.BuyUpgrade); the billing stand-in answers unpaid, so the app stays Demo, and
-    /// only a test's own call on PaymentManager.TestStore unlocks it.
+    /// only a test's own call on PaymentManager.TestStore unlocks it. The app runs in this
+    /// process, where the test can reach the billing stand-in's TestStore.
     /// </summary>
-    [Collection(AppInProcessCollection.Name)]
-    public class UnlockTests : IDisposable
+    public class UnlockTests : AppDataTests
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(15);
-
-        private readonly string data = Path.Combine(Path.GetTempPath(), "zenrovik-app-" + Guid.NewGuid().ToString("N"));
-
-        public UnlockTests()
-        {
-            Directory.CreateDirectory(data);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(data, true);
-        }
 
         [Fact]
         public void UnpaidTheAppStaysDemoAndATapOnALockedSongBuysNothing()
         {
             using (var app = AppDriver.Start(data))
             {
-                app.ScreenUntil(line => line.Contains("#MainMenuView"), Timeout);
+                app.ScreenUntil(line => line.Contains("#MainMenuView"));
                 Assert.Contains(app.Log, line => line == "D/Billing: GetPurchases: 0 purchase(s)");
                 Assert.Contains(app.Log, line => line == "Analytics: SetUserProperty appType=Demo");
 
                 app.Send("tap CategorieCarouselView");
-                app.Send("wait 1000");
+                MainMenuTests.UntilSongList(app);
                 var tap = app.Send("tap SongCarouselView");
                 Assert.Equal(
                     new[] { "Analytics: LogEvent GetProduct", "D/Billing: GetProducts (inapp): " + PaymentManagerAndroid.UPGRADE_PURCHASE, "Analytics: LogEvent BuyUpgrade" },
@@ -92,7 +69,7 @@ namespace ZenroVik.Android.Tests
 
                 // The store unreachable at a purchase: the message, and the payment manager restarts.
                 host.Tap("CategorieCarouselView");
-                host.Wait(1000);
+                Until(host, () => host.Screen().Contains("scroll=0,454"));
                 var before = output.ToString().Length;
                 host.Tap("SongCarouselView");
                 var dialog = host.Screen();
@@ -122,12 +99,12 @@ namespace ZenroVik.Android.Tests
                 Assert.True(application.SimplePackageManager.IsAppUnlocked);
                 // A formerly locked song, the duet of Counting Songs, then opens and plays.
                 host.Back();
-                host.Wait(1000);
+                Until(host, () => !host.Screen().Contains("scroll="));
                 host.TapAt(1150, 380);
-                host.Wait(800);
+                Until(host, () => host.Screen().Contains("image=category_18 @300,40 "));
                 before = output.ToString().Length;
                 host.Tap("CategorieCarouselView");
-                host.Wait(1000);
+                Until(host, () => host.Screen().Contains("scroll=0,454"));
                 host.Tap("SongCarouselView");
                 Until(host, () => host.Screen().Contains("desc=\"KaraokePlayerTitle\""));
                 Assert.Contains("#title \"THREE BLIND MICE\"", host.Screen());
