@@ -127,15 +127,6 @@ namespace SongsServer
                 return Xml(new XElement("rs", "OK"));
             });
 
-            // The plays kept so far, one a line: sku, device, platform, then the play as posted.
-            app.MapGet("/bundle/song.play.log/", () =>
-            {
-                lock (plays)
-                {
-                    return Results.Text(string.Concat(plays.Select(play => play + "\n")));
-                }
-            });
-
             app.Map("/bundle/validate.promo/{code}/{sku}", (HttpRequest request) =>
                 IsSigned(request)
                     ? Xml(new XElement("rs", new XElement("err",
@@ -198,7 +189,7 @@ namespace SongsServer
         }
 
         /// <summary>
-        /// The plays logged so far, as GET /bundle/song.play.log/ lists them.
+        /// The plays logged so far, one each: sku, device, platform, then the play as posted.
         /// </summary>
         public IReadOnlyList<string> Plays
         {

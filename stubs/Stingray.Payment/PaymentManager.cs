@@ -178,7 +178,6 @@ namespace Stingray.Payment.Android.API
             public static IList<string> Purchases
             {
                 get { lock (gate) { return purchases.ToList(); } }
-                set { lock (gate) { purchases.Clear(); purchases.AddRange(value ?? new string[0]); } }
             }
 
             /// <summary>

@@ -17,8 +17,6 @@ namespace TweenEngine
     {
         public static class Bounce
         {
-            public static readonly TweenEquation IN = t => 1 - OUT(1 - t);
-
             public static readonly TweenEquation OUT = t =>
             {
                 if (t < 1 / 2.75f)
@@ -42,15 +40,11 @@ namespace TweenEngine
 
         public static class Cubic
         {
-            public static readonly TweenEquation IN = t => t * t * t;
-
             public static readonly TweenEquation OUT = t => (t - 1) * (t - 1) * (t - 1) + 1;
         }
 
         public static class Quad
         {
-            public static readonly TweenEquation IN = t => t * t;
-
             public static readonly TweenEquation OUT = t => -t * (t - 2);
 
             /// <summary>
@@ -62,8 +56,6 @@ namespace TweenEngine
         public static class Sine
         {
             public static readonly TweenEquation IN = t => 1 - (float)Math.Cos(t * Math.PI / 2);
-
-            public static readonly TweenEquation OUT = t => (float)Math.Sin(t * Math.PI / 2);
         }
     }
 }

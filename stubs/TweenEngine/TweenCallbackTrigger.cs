@@ -4,14 +4,11 @@
 namespace TweenEngine
 {
     /// <summary>
-    /// Moments of a tween's life a callback can hear about; like the library by default, tweens
+    /// The moment of a tween's life a callback hears about: like the library by default, tweens
     /// here report only COMPLETE.
     /// </summary>
     public enum TweenCallbackTrigger
     {
-        BEGIN,
-        START,
-        END,
         COMPLETE
     }
 

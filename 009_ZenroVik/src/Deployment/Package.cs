@@ -9,18 +9,13 @@ namespace ZenroVik.Deployment
     public class Package : IKeyable
     {
         /// <summary>
-        /// Threads of the app the package was loaded in; nothing in the package uses them yet.
-        /// </summary>
-        private readonly IThreads threads;
-
-        /// <summary>
-        /// Constructor
+        /// Constructor. The threads of the app the package is loaded in are taken, but nothing in
+        /// the package uses them.
         /// </summary>
         public Package(IThreads threads, string key, int weight, string packageTitle, int year, string songKey,
             int durationSeconds, string artistName, FileInfo audioMix, FileInfo voiceMix, FileInfo background,
             FileInfo icon, FileInfo kml, FileInfo lyrics)
         {
-            this.threads = threads;
             Key = key;
             Weight = weight;
             PackageTitle = packageTitle;

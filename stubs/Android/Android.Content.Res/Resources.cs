@@ -88,20 +88,6 @@ namespace Android.Content.Res
             return ResourceTable.GetEntryName(resid) ?? throw new NotFoundException("Unable to find resource ID #0x" + resid.ToString("x"));
         }
 
-        /// <summary>
-        /// The id of a resource by name ("name" with defType, or "type/name"); 0 when unknown.
-        /// </summary>
-        public int GetIdentifier(string name, string defType, string defPackage)
-        {
-            var slash = name.IndexOf('/');
-            if (slash >= 0)
-            {
-                defType = name.Substring(name.IndexOf(':') + 1, slash - name.IndexOf(':') - 1);
-                name = name.Substring(slash + 1);
-            }
-            return ResourceTable.FindId(ResourceTable.KindOf(defType), name);
-        }
-
         public sealed class Theme : Java.Lang.Object
         {
             internal Theme()

@@ -29,8 +29,6 @@ namespace Android.Graphics
         /// </summary>
         public string SourceName { get; }
 
-        public bool IsRecycled { get; private set; }
-
         internal int[] Pixels
         {
             get { return pixels ?? (pixels = new int[Width * Height]); }
@@ -80,9 +78,11 @@ namespace Android.Graphics
                 Array.Copy(Pixels, (y + row) * Width + x, pixels, offset + row * stride, width);
         }
 
+        /// <summary>
+        /// The pixels are left to the garbage collector.
+        /// </summary>
         public void Recycle()
         {
-            IsRecycled = true;
         }
 
         /// <summary>

@@ -29,7 +29,6 @@ namespace Android.OS
         private sealed class Message
         {
             public long When;
-            public long Sequence;
             public Handler Handler;
             public object Token;
             public Action Action;
@@ -43,7 +42,6 @@ namespace Android.OS
 
         private readonly object gate = new object();
         private readonly List<Message> queue = new List<Message>();
-        private long sequence;
         private bool running;
         private bool quitting;
 
@@ -209,7 +207,6 @@ namespace Android.OS
                 var message = new Message
                 {
                     When = SystemClock.UptimeMillis() + Math.Max(0, delayMillis),
-                    Sequence = sequence++,
                     Handler = handler,
                     Token = token,
                     Action = action

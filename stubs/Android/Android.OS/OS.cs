@@ -75,10 +75,5 @@ namespace Android.OS
         {
             return values.Keys;
         }
-
-        public override string ToString()
-        {
-            return "Bundle[{" + string.Join(", ", values.Select(kv => kv.Key + "=" + System.Convert.ToString(kv.Value, CultureInfo.InvariantCulture))) + "}]";
-        }
     }
 }

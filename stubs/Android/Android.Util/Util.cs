@@ -13,11 +13,6 @@ namespace Android.Util
     {
         private static readonly object consoleLock = new object();
 
-        public static int Verbose(string tag, string msg)
-        {
-            return Write('V', tag, msg);
-        }
-
         public static int Debug(string tag, string msg)
         {
             return Write('D', tag, msg);
@@ -26,11 +21,6 @@ namespace Android.Util
         public static int Info(string tag, string msg)
         {
             return Write('I', tag, msg);
-        }
-
-        public static int Warn(string tag, string msg)
-        {
-            return Write('W', tag, msg);
         }
 
         public static int Error(string tag, string msg)
@@ -72,11 +62,7 @@ namespace Android.Util
 
         public float ScaledDensity { get; set; } = 2.0f;
 
-        public int DensityDpi { get; set; } = 320;
-
         public float Xdpi { get; set; } = 320f;
-
-        public float Ydpi { get; set; } = 320f;
     }
 
     public static class TypedValue

@@ -37,11 +37,11 @@ namespace Android.Views
             get { return children.Count; }
         }
 
-        public bool ClipChildren { get; private set; } = true;
-
+        /// <summary>
+        /// Nothing is drawn here, so there is nothing to clip.
+        /// </summary>
         public void SetClipChildren(bool clipChildren)
         {
-            ClipChildren = clipChildren;
         }
 
         public View GetChildAt(int index)

@@ -667,11 +667,5 @@ namespace Android.Widget
             foreach (var observer in observers.ToArray())
                 observer.OnChanged();
         }
-
-        public void NotifyDataSetInvalidated()
-        {
-            foreach (var observer in observers.ToArray())
-                observer.OnInvalidated();
-        }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using Android.Views;
 using Android.Widget;
 using Cyrodor.UI.Android.API.Component;
@@ -14,12 +13,6 @@ namespace Cyrodor.UI.Android.API.List
     public class StingrayListAdapter : BaseAdapter
     {
         private IReadOnlyStingrayList<ICellModel> itemList;
-
-        /// <summary>
-        /// Builds the row of a cell model. When null, a row shows the model's PropertyName and
-        /// PropertyValue side by side.
-        /// </summary>
-        public Func<ICellModel, View> CreateCellView { get; set; }
 
         /// <summary>
         /// A null list shows no rows.
@@ -40,13 +33,13 @@ namespace Cyrodor.UI.Android.API.List
         }
 
         /// <summary>
-        /// A new row is built for each call; the convert view is not reused. A row is enabled
-        /// like its model.
+        /// A new row is built for each call, showing the model's PropertyName and PropertyValue
+        /// side by side; the convert view is not reused. A row is enabled like its model.
         /// </summary>
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             var cellModel = itemList[position];
-            var view = CreateCellView != null ? CreateCellView(cellModel) : CreateDefaultCellView(parent, cellModel);
+            var view = CreateCellView(parent, cellModel);
             view.Enabled = cellModel.IsEnabled;
             return view;
         }
@@ -65,7 +58,7 @@ namespace Cyrodor.UI.Android.API.List
             }
         }
 
-        private static View CreateDefaultCellView(ViewGroup parent, ICellModel cellModel)
+        private static View CreateCellView(ViewGroup parent, ICellModel cellModel)
         {
             var context = parent.Context;
             var row = new LinearLayout(context) { Orientation = Orientation.Horizontal };
