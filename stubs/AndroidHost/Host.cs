@@ -143,17 +143,18 @@ namespace AndroidHost
         }
 
         /// <summary>
-        /// The Back key, given to the topmost window: a dialog shown over the activity, else the
-        /// activity.
+        /// The Back key, pressed and released on the topmost window: a dialog shown over the
+        /// activity, else the activity's, or the activity itself while it is not shown.
         /// </summary>
         public void Back()
         {
             Looper.RunOnMainAndWait(() =>
             {
-                var dialog = Windows().Select(DialogOf).LastOrDefault(d => d != null);
-                if (dialog != null)
+                var window = Windows().LastOrDefault();
+                if (window != null)
                 {
-                    dialog.OnBackPressed();
+                    window.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Back));
+                    window.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.Back));
                 }
                 else
                 {
@@ -250,17 +251,6 @@ namespace AndroidHost
                 return new Window[0];
             }
             return new[] { Activity.Window }.Concat(showing.Where(window => window != Activity.Window)).ToList();
-        }
-
-        /// <summary>
-        /// The dialog a window belongs to, null for the activity's: the stand-in's window keeps
-        /// only its owner's touch handler, whose target is the owner.
-        /// </summary>
-        private static Dialog DialogOf(Window window)
-        {
-            var handler = typeof(Window).GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
-                .FirstOrDefault(f => f.FieldType == typeof(Func<MotionEvent, bool>))?.GetValue(window) as Delegate;
-            return handler?.Target as Dialog;
         }
 
         private static void WaitForIdle()

@@ -358,10 +358,7 @@ namespace Android.Animation
 
         private int CurrentInt()
         {
-            var segments = values.Length - 1;
-            var position = Math.Max(0f, Math.Min(1f, AnimatedFraction)) * segments;
-            var index = Math.Min((int)position, segments - 1);
-            return (int)(values[index] + (position - index) * (values[index + 1] - values[index]));
+            return (int)CurrentFloat();
         }
 
         public class AnimatorUpdateEventArgs : EventArgs

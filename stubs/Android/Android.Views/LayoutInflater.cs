@@ -89,12 +89,7 @@ namespace Android.Views
                     case "tag":
                         break;
                     default:
-                        var attrs = Attributes(element);
-                        var view = CreateView(element, attrs);
-                        var group = (ViewGroup)parent;
-                        var layoutParams = group.GenerateLayoutParams(attrs);
-                        InflateChildren(element, view);
-                        group.AddView(view, layoutParams);
+                        Inflate(element, (ViewGroup)parent, true);
                         break;
                 }
             }

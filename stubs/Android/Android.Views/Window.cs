@@ -210,17 +210,12 @@ namespace Android.Views
             }
         }
 
+        /// <summary>
+        /// The vertical bits (centre 16, bottom 80) are the horizontal ones (1, 5) shifted by 4.
+        /// </summary>
         public static int Vertical(GravityFlags gravity, int start, int end, int size, int marginStart, int marginEnd)
         {
-            switch ((int)gravity & 112)
-            {
-                case 16:
-                    return start + (end - start - size) / 2 + marginStart - marginEnd;
-                case 80:
-                    return end - size - marginEnd;
-                default:
-                    return start + marginStart;
-            }
+            return Horizontal((GravityFlags)((int)gravity >> 4), start, end, size, marginStart, marginEnd);
         }
     }
 
