@@ -39,6 +39,12 @@ namespace ZenroVik.Android.Tests
         private static readonly TimeSpan CommandTimeout = TimeSpan.FromSeconds(30);
         private static readonly TimeSpan ScreenTimeout = TimeSpan.FromSeconds(15);
 
+        /// <summary>
+        /// The main menu once laid out: its first layout places its views and hides the back
+        /// button, and a screen taken between its inflation and that layout still shows it unset.
+        /// </summary>
+        public const string MenuLaidOut = "#MainMenuView @0,0 1280x720";
+
         private readonly Process process;
         private readonly BlockingCollection<string> lines = new BlockingCollection<string>();
         private readonly List<string> log = new List<string>();

@@ -31,7 +31,7 @@ namespace ZenroVik.Android.Tests
                     Assert.DoesNotContain(splash, line => line.Contains("#MainMenuView"));
                 }
 
-                var menu = app.ScreenUntil(line => line.Contains("#MainMenuView"));
+                var menu = app.ScreenUntil(line => line.Contains(AppDriver.MenuLaidOut));
                 Assert.InRange(AppDriver.ScreenUptime(menu) - displayed, 1500, 10000);
                 Assert.DoesNotContain(menu, line => line.Contains("desc=\"Splash"));
                 Assert.Equal(
@@ -46,7 +46,7 @@ namespace ZenroVik.Android.Tests
             var written = statusFiles.ToDictionary(name => name, name => File.GetLastWriteTimeUtc(Path.Combine(files, name)));
             using (var app = AppDriver.Start(data))
             {
-                app.ScreenUntil(line => line.Contains("#MainMenuView"));
+                app.ScreenUntil(line => line.Contains(AppDriver.MenuLaidOut));
             }
             Assert.All(statusFiles, name => Assert.Equal(written[name], File.GetLastWriteTimeUtc(Path.Combine(files, name))));
         }
@@ -59,14 +59,14 @@ namespace ZenroVik.Android.Tests
             File.WriteAllText(Path.Combine(files, "FileSystem.xml"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><FileInfoCollection fileCount=\"0\"></FileInfoCollection>");
             using (var app = AppDriver.Start(data))
             {
-                app.ScreenUntil(line => line.Contains("#MainMenuView"));
+                app.ScreenUntil(line => line.Contains(AppDriver.MenuLaidOut));
             }
             Assert.Contains("name=\"cMix765\"", File.ReadAllText(Path.Combine(files, "FileSystem.xml")));
 
             File.WriteAllText(Path.Combine(files, "PackageStatus.xml"), "not a status file");
             using (var app = AppDriver.Start(data))
             {
-                var menu = app.ScreenUntil(line => line.Contains("#MainMenuView"));
+                var menu = app.ScreenUntil(line => line.Contains(AppDriver.MenuLaidOut));
                 Assert.Equal(5, menu.Count(line => line.Contains("image=category_")));
                 Assert.Contains(app.Log, line => line.Contains("Could not properly load the XML file : PackageStatus.xml"));
             }

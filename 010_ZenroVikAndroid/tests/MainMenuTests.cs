@@ -22,7 +22,7 @@ namespace ZenroVik.Android.Tests
         {
             using (var app = AppDriver.Start(data))
             {
-                var menu = app.ScreenUntil(line => line.Contains("#MainMenuView"));
+                var menu = app.ScreenUntil(line => line.Contains(AppDriver.MenuLaidOut));
                 Assert.Equal(0f, Alpha(menu, "#BackButton"));
 
                 // The middle card, Action Songs: its songs, its neighbours faded, the back button shown.
@@ -74,7 +74,7 @@ namespace ZenroVik.Android.Tests
         {
             using (var app = AppDriver.Start(data))
             {
-                app.ScreenUntil(line => line.Contains("#MainMenuView"));
+                app.ScreenUntil(line => line.Contains(AppDriver.MenuLaidOut));
 
                 app.Send("tap InfoButton");
                 var screen = app.Send("screen");
@@ -99,7 +99,7 @@ namespace ZenroVik.Android.Tests
         {
             using (var app = AppDriver.Start(data))
             {
-                app.ScreenUntil(line => line.Contains("#MainMenuView"));
+                app.ScreenUntil(line => line.Contains(AppDriver.MenuLaidOut));
 
                 // Lullabies, two cards to the right, and its unlocked song beside the middle one.
                 app.Send("tap 1100 380");

@@ -148,7 +148,7 @@ namespace ZenroVik.Android.Tests
         /// </summary>
         private static void OpenTwinkleTwinkle(AppDriver app)
         {
-            app.ScreenUntil(line => line.Contains("#MainMenuView"));
+            app.ScreenUntil(line => line.Contains(AppDriver.MenuLaidOut));
             app.Send("tap 100 380");
             app.ScreenUntil(line => line.Contains("image=category_17 @300,40 "));
             app.Send("tap 100 380");

@@ -25,7 +25,7 @@ namespace ZenroVik.Android.Tests
         {
             using (var app = AppDriver.Start(data))
             {
-                app.ScreenUntil(line => line.Contains("#MainMenuView"));
+                app.ScreenUntil(line => line.Contains(AppDriver.MenuLaidOut));
                 Assert.Contains(app.Log, line => line == "D/Billing: GetPurchases: 0 purchase(s)");
                 Assert.Contains(app.Log, line => line == "Analytics: SetUserProperty appType=Demo");
 
@@ -65,7 +65,7 @@ namespace ZenroVik.Android.Tests
                 Until(host, () => output.ToString().Contains("appType="));
                 Assert.Contains("Critical [payment] OnCheckPurchaseError:PurchaseServiceUnavailable", output.ToString());
                 Assert.Contains("Analytics: SetUserProperty appType=Demo", output.ToString());
-                Until(host, () => host.Screen().Contains("#MainMenuView"));
+                Until(host, () => host.Screen().Contains(AppDriver.MenuLaidOut));
 
                 // The store unreachable at a purchase: the message, and the payment manager restarts.
                 host.Tap("CategorieCarouselView");
