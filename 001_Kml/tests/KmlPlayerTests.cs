@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Kml.Player;
+using Kml.Player.Interpolation;
 using Kml.Renderer;
 using Kml.Serialization;
 using Xunit;
@@ -15,6 +16,8 @@ namespace Kml.Tests
         {
             var player = new KmlPlayer(KmlSerializer.Deserialize(ReadData("Song.kml")), new KmlPlayerConfig());
             Assert.Equal(20000, player.Song.DurationMs);
+
+            Assert.False(RenderAt(player, 0).TitlePageIsVisible.Value);
 
             // The two lines of the first page fade in 100 ms apart, from 1600 and 1700 ms.
             var singer = RenderAt(player, 1800).Signers.Single();
@@ -117,6 +120,24 @@ namespace Kml.Tests
             var line = RenderAt(player, 500).Signers.Single().Lines[0];
             Assert.Equal("GO", line.Text);
             Assert.Equal(1f, line.Opacity.Value);
+        }
+
+        [Fact]
+        public void ReadsCreditsWrittenAsCdata()
+        {
+            var song = KmlSerializer.Deserialize(
+                "<karaoke id=\"cdata\" d=\"5\"><pg id=\"lyrics_1\" t=\"1\" d=\"1\"><ln c=\"m\"><lyr t=\"1\" d=\"1\" s=\"go\" c=\"m\"/></ln></pg>" +
+                "<pg id=\"credits_page\" t=\"3\" d=\"1\"><line><![CDATA[Words & Music]]></line></pg></karaoke>");
+
+            Assert.Equal("Words & Music", song.Credits.Lines.Single());
+        }
+
+        [Fact]
+        public void InterpolatesAnEmptyIntervalToItsEnd()
+        {
+            // Two syllables starting on the same instant give the ball an interval of no length.
+            Assert.Equal(1f, Linear.Instance.Compute(3000, 3000, 3000));
+            Assert.Equal(1f, EaseInOutCubic.Instance.Compute(3000, 3000, 3000));
         }
 
         static Frame RenderAt(KmlPlayer player, int timeMs)

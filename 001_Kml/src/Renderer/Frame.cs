@@ -41,9 +41,7 @@ namespace Kml.Renderer
         ///</summary>
         public bool IsDirty
         {
-            // CreditsOpacity and TitlePageIsVisible are not part of this check, so a change to
-            // either alone leaves the frame clean.
-            get { return singers.IsDirty || CurrentTime.IsDirty || DuetOpacity.IsDirty; }
+            get { return singers.IsDirty || CurrentTime.IsDirty || DuetOpacity.IsDirty || CreditsOpacity.IsDirty || TitlePageIsVisible.IsDirty; }
         }
 
         #endregion
@@ -90,6 +88,7 @@ namespace Kml.Renderer
             CurrentTime = new DirtyProperty<int>(-1);
             CreditsOpacity = new DirtyProperty<float>(0f);
             DuetOpacity = new DirtyProperty<float>(0.0f);
+            TitlePageIsVisible = new DirtyProperty<bool>(false);
 
             // Reset runs last so that filling the lists and setting initial values does not leave
             // a new frame reporting itself as dirty.
@@ -105,11 +104,11 @@ namespace Kml.Renderer
         ///</summary>
         public void Reset()
         {
-            // CreditsOpacity and TitlePageIsVisible are not reset here, so any change to them
-            // stays pending across resets.
             singers.Reset();
             CurrentTime.Reset();
             DuetOpacity.Reset();
+            CreditsOpacity.Reset();
+            TitlePageIsVisible.Reset();
         }
 
         public override string ToString()

@@ -62,6 +62,7 @@ namespace Kml.Utilities
                         break;
                     }
                     case XmlNodeType.Text:
+                    case XmlNodeType.CDATA:
                     {
                         // Only the last text node is kept, so text split by child elements or
                         // comments keeps just its final run.

@@ -13,20 +13,18 @@ namespace Kml.Player.Interpolation
 
         public float Compute(int timeInitial, int timeFinal, int currentTime)
         {
-            KmlDebug.AssertThrow<System.ArgumentException>(timeInitial <= timeFinal, "timeFinal cannot be smaller or equal to timeInitial");
+            KmlDebug.AssertThrow<System.ArgumentException>(timeInitial <= timeFinal, "timeFinal cannot be smaller than timeInitial");
 
             if (currentTime < timeInitial)
             {
                 return 0;
             }
 
-            if (currentTime > timeFinal)
+            if (currentTime >= timeFinal)
             {
                 return 1;
             }
 
-            // When timeInitial equals timeFinal and the time is on that instant, this divides 0 by
-            // 0 in floating point and returns NaN.
             return (float) (currentTime - timeInitial) / (timeFinal - timeInitial);
         }
     }
