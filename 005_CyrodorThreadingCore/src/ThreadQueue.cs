@@ -40,23 +40,37 @@ namespace Cyrodor.Threading.Core
                 autoEvent.WaitOne();
             }
 
-            // Reached only after Release; actions still queued are dropped, not run.
+            // Reached only after Release; actions still queued are dropped, not run. The event is
+            // disposed under the lock that QueueAction and Release set it under.
             queue.Release();
-            autoEvent.Dispose();
+            lock (autoEvent)
+            {
+                autoEvent.Dispose();
+            }
         }
 
         public void QueueAction(Action action)
         {
             queue.QueueAction(action);
-            // Set after enqueueing so the woken loop sees the new action.
-            autoEvent.Set();
+            // Set after enqueueing so the woken loop sees the new action; after Release there is
+            // no loop left to wake.
+            lock (autoEvent)
+            {
+                if (!quitThread) autoEvent.Set();
+            }
         }
 
         public void Release()
         {
-            quitThread = true;
             // Wakes a waiting loop so it notices quitThread and exits.
-            autoEvent.Set();
+            lock (autoEvent)
+            {
+                if (!quitThread)
+                {
+                    quitThread = true;
+                    autoEvent.Set();
+                }
+            }
         }
 
         private readonly SynchronizationContext context;

@@ -49,6 +49,9 @@ namespace Cyrodor.Threading.Core.Tests
             worker.Quit();
 
             Assert.True(worker.Impl.Thread.Join(2000));
+            // Once the loop has ended, posting and releasing again do nothing.
+            worker.Post(() => ran.Add("late"));
+            worker.Quit();
             Assert.Equal(new[] { "kept" }, ran);
         }
     }
