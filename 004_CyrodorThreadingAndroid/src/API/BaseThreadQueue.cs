@@ -87,6 +87,7 @@ namespace Cyrodor.Threading.Android.API
                         manualReset.Set();
                     });
                 manualReset.WaitOne();
+                manualReset.Dispose();
             }
             Queue = new RunnableQueue(this.ThreadHandler);
         }

@@ -188,7 +188,7 @@ namespace Cyrodor.Threading.Android.Implementation
 
         void Run()
         {
-            callback(this);
+            callback?.Invoke(this);
         }
     }
 }
