@@ -81,7 +81,13 @@ namespace Cyrodor.FileSystem.Android.Implementation
 		/// <summary>
 		/// The time format of UTC Time Provider.
 		/// </summary>
-		public readonly string UTC_FORMAT_TIME_PROVIDER = "yyyy-MM-ddTHH:mm:ss.zzz";
+		public readonly string UTC_FORMAT_TIME_PROVIDER = "yyyy-MM-ddTHH:mm:ss.fff";
+
+		/// <summary>
+		/// The formats saved dates are read with: the current one, then the one with a time-zone offset
+		/// that older data holds.
+		/// </summary>
+		private readonly string[] SAVED_TIME_FORMATS = { "yyyy-MM-ddTHH:mm:ss.fff", "yyyy-MM-ddTHH:mm:ss.zzz" };
 
 
 		/// <summary>
@@ -194,13 +200,15 @@ namespace Cyrodor.FileSystem.Android.Implementation
 			// The path and name are read as saved, with no normalization or character checks.
 			this.Path = reader.GetAttribute ("directory");
 			this.Name = reader.GetAttribute ("name");
+			UpdateFileSystemPath ();
 
 			// Older saved data may lack creationDate, so the current UTC time is used in that
 			// case; lastModified and size must be present.
-			this.CreationDate = reader.GetAttribute ("creationDate") != null ? DateTime.ParseExact (reader.GetAttribute ("creationDate"), this.UTC_FORMAT_TIME_PROVIDER, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal) : this.sysTimeProvider.UtcNow ();
+			this.CreationDate = reader.GetAttribute ("creationDate") != null ? DateTime.ParseExact (reader.GetAttribute ("creationDate"), this.SAVED_TIME_FORMATS, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal) : this.sysTimeProvider.UtcNow ();
 			// Dates are read with the same format used by Write and treated as UTC, so reading
-			// saved data back gives the same instants.
-			this.LastModified = DateTime.ParseExact (reader.GetAttribute ("lastModified"), this.UTC_FORMAT_TIME_PROVIDER, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
+			// saved data back gives the same instants. Data saved before the milliseconds were
+			// kept holds a time-zone offset in their place, and is read with that offset.
+			this.LastModified = DateTime.ParseExact (reader.GetAttribute ("lastModified"), this.SAVED_TIME_FORMATS, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
 			SetSize (Convert.ToInt64 (reader.GetAttribute ("size")));
 		}
 
@@ -222,8 +230,8 @@ namespace Cyrodor.FileSystem.Android.Implementation
 		/// <param name="f">The new filename.</param>
 		public override void ChangeName (string f)
 		{
-			// The new name is stored as given and does not pass the invalid-character checks.
-			this.Name = f;
+			// The new name passes the same invalid-character checks as a constructed file's name.
+			this.Name = NormalizeFile (f);
 			UpdateFileSystemPath ();
 		}
 
@@ -302,8 +310,8 @@ namespace Cyrodor.FileSystem.Android.Implementation
 			writer.WriteAttributeString ("source", this.Source.ToString ());
 			writer.WriteAttributeString ("directory", this.Path);
 			writer.WriteAttributeString ("name", this.Name);
-			writer.WriteAttributeString ("creationDate", this.CreationDate.ToString (this.UTC_FORMAT_TIME_PROVIDER));
-			writer.WriteAttributeString ("lastModified", this.LastModified.ToString (this.UTC_FORMAT_TIME_PROVIDER));
+			writer.WriteAttributeString ("creationDate", this.CreationDate.ToString (this.UTC_FORMAT_TIME_PROVIDER, CultureInfo.InvariantCulture));
+			writer.WriteAttributeString ("lastModified", this.LastModified.ToString (this.UTC_FORMAT_TIME_PROVIDER, CultureInfo.InvariantCulture));
 			writer.WriteAttributeString ("size", this.Size.ToString (CultureInfo.InvariantCulture)); 
 			writer.WriteEndElement ();
 		}

@@ -312,9 +312,10 @@ namespace Cyrodor.FileSystem.Android.Implementation
 				throw new ArgumentException("WriteFile - Invalid FileInfoSource. Cannot write over a file contained in the .apk");
 			}
 
-			// Size is set before writing so the stored entry and the serialized index match the
-			// written length. A new file is added to the tree only when it is not already listed.
-			fileInfoAndroid.SetSize(data.Length);
+			// Size is set before writing, through the setter that also updates the entry the tree
+			// holds, so the stored entry and the serialized index match the written length. A new
+			// file is added to the tree only when it is not already listed.
+			fileInfoAndroid.Size = data.Length;
 			using (var stream = GetStreamFromFile(fileInfoAndroid))
 			{
 				stream.Write(data, 0, data.Length);
@@ -646,6 +647,9 @@ namespace Cyrodor.FileSystem.Android.Implementation
 			{
 				Logs.Critical("File System XML not sane, wrong item count. Expected : " + numberOfFiles + ", but got : " + numberOfFilesRead + ". Trying to load from the backup...", "FileSystemAndroid");
 				numberOfFilesRead = -1;
+				// The backup is read into an empty tree, not onto what the main index left.
+				root.Files.Clear();
+				root.SubDirectories.Clear();
 
 				// Try to load from backup.
 				using (var stream = GetStreamFromFile(fileSystemFileInfoBackup, FileMode.OpenOrCreate))

@@ -52,6 +52,16 @@ namespace Cyrodor.FileSystem.Android.Implementation.Tests
             Assert.Equal("<status/>", reloaded.ReadFileAsString(file));
             Assert.True(File.Exists(Path.Combine(FilesDir, "songs_PackageStatus.xml")));
             Assert.Contains("fileCount=\"1\"", File.ReadAllText(Path.Combine(FilesDir, "FileSystem.xml")));
+
+            // A longer text written through a new descriptor of the same file is read back whole,
+            // and the date set on it keeps its milliseconds.
+            var modified = new DateTime(2026, 12, 14, 10, 20, 30, 456, DateTimeKind.Utc);
+            reloaded.WriteFile(reloaded.GetLocalFile("/songs", "PackageStatus.xml"), "<status version=\"2\"/>");
+            reloaded.GetFile("/songs", "PackageStatus.xml").SetLastModified(modified);
+            var again = LoadFileSystem();
+            file = again.GetLocalFile("/songs", "PackageStatus.xml");
+            Assert.Equal("<status version=\"2\"/>", again.ReadFileAsString(file));
+            Assert.Equal(modified, file.LastModified);
         }
 
         [Fact]
@@ -65,6 +75,8 @@ namespace Cyrodor.FileSystem.Android.Implementation.Tests
             fileSystem.CopyTo(original, copy);
             var renamed = fileSystem.GetLocalFile("/", "b.txt");
             fileSystem.MoveTo(original, renamed);
+
+            Assert.Throws<ArgumentException>(() => renamed.ChangeName("backup_a.txt"));
 
             var reloaded = LoadFileSystem();
             Assert.False(reloaded.GetLocalFile("/", "a.txt").Exists);
@@ -100,7 +112,9 @@ namespace Cyrodor.FileSystem.Android.Implementation.Tests
             var fileSystem = LoadFileSystem();
             fileSystem.WriteFile(fileSystem.GetLocalFile("/", "first.txt"), "1");
             fileSystem.WriteFile(fileSystem.GetLocalFile("/", "second.txt"), "2");
-            File.WriteAllText(Path.Combine(FilesDir, "FileSystem.xml"), "<FileInfoCollection fileCount=\"7\">");
+            // The index breaks off after its first entry, so loading it throws partway.
+            var index = File.ReadAllText(Path.Combine(FilesDir, "FileSystem.xml"));
+            File.WriteAllText(Path.Combine(FilesDir, "FileSystem.xml"), index.Substring(0, index.IndexOf("/>") + 2));
 
             var reloaded = LoadFileSystem();
 
