@@ -27,8 +27,14 @@ namespace MeldaVex.Tests
 
             // A memory cache of size 0 keeps nothing, so every later request is a disk hit that
             // the memory cache cannot answer.
+            // A second request made while the first one downloads waits for it, and one file is
+            // written.
             var cache = NewCache();
-            Assert.Equal("song", ((CyrodorCacheTests.Item)await CyrodorCacheTests.Request(cache, url, 1)).Text);
+            Task<object> first = CyrodorCacheTests.Request(cache, url, 1);
+            Task<object> second = CyrodorCacheTests.Request(cache, url, 1);
+            Assert.Equal("song", ((CyrodorCacheTests.Item)await first).Text);
+            Assert.Same(await first, await second);
+            Assert.Single(Directory.GetFiles(directory, "CacheFile*"));
             Assert.Equal("song", ((CyrodorCacheTests.Item)await CyrodorCacheTests.Request(cache, url, 1)).Text);
             Assert.Equal(1, server.Hits["/data/song"]);
 

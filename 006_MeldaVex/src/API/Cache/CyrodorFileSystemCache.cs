@@ -81,8 +81,8 @@ namespace MeldaVex.API.Cache
 
         public void Initialize(string fileSystemName, int maxCachedSize, IThreads threads)
         {
-            // The day is fixed once here, so a long-running process keeps stamping and expiring
-            // items against its start day.
+            // The day is taken here for the expiry check on load, and again on each request, so
+            // items are stamped with the day they were used.
             currentDay = GetDaysSinceBaseline(DateTime.Now);
 
             cachedFiles.Initialize(maxCachedSize, threads);
@@ -118,6 +118,7 @@ namespace MeldaVex.API.Cache
 
             lock (this)
             {
+                currentDay = GetDaysSinceBaseline(DateTime.Now);
                 FileCacheItem cacheItem = GetMainCacheItem(url, version);
 
                 if (cacheItem != null)
@@ -184,7 +185,7 @@ namespace MeldaVex.API.Cache
                                     fileCacheItem.LastDayUsed = currentDay;
                                     RefreshSaveTimer();
                                 }
-                                else
+                                else if (FileSystem.ContainsKey(url) && FileSystem[url] == fileCacheItem)
                                 {
                                     FileSystem.Remove(url);
                                 }
@@ -378,9 +379,9 @@ namespace MeldaVex.API.Cache
                 FileCacheItem mainCacheItem = FileSystem[url];
 
                 // A stored entry satisfies a request only if its version is at least the requested
-                // one and its file still exists. Otherwise both the entry and the file are
-                // removed.
-                if (mainCacheItem.Version >= version && DataExist(mainCacheItem.FileIndex))
+                // one and its file still exists, or is still being downloaded. Otherwise both the
+                // entry and the file are removed.
+                if (mainCacheItem.Version >= version && (!mainCacheItem.IsWritten || DataExist(mainCacheItem.FileIndex)))
                 {
                     return mainCacheItem;
                 }
