@@ -81,7 +81,7 @@ namespace Cyrodor.UI.Core.Tests
             // A new pageable rebuilds every page.
             pageables.Add(new TestModel("c"));
             Assert.Contains("destroy", first.Log);
-            Assert.Contains("destroy", second.Log);
+            Assert.Equal(new[] { "pause", "destroy" }, second.Log.Skip(second.Log.Count - 2));
             Assert.Equal("resume", pager.Page(0).Log.Last());
 
             var vertical = new TestVerticalPager(model, new TestPagerHeader(), log);
@@ -137,6 +137,14 @@ namespace Cyrodor.UI.Core.Tests
             views[0].Click();
             Assert.Equal("pause", pages[1].Log.Last());
             Assert.Equal(new[] { "expand 1", "remove selected", "animate in" }, log);
+
+            // A page still expanded when the app comes back is collapsed by the next tap.
+            views[1].Click();
+            selector.Pause();
+            selector.Resume();
+            log.Clear();
+            views[0].Click();
+            Assert.Equal(new[] { "remove selected", "animate in" }, log);
 
             selector.Destroy();
             Assert.All(pages, page => Assert.Equal("destroy", page.Log.Last()));

@@ -143,6 +143,15 @@ namespace Cyrodor.UI.Core.Behaviour
 
 		protected virtual void ClearPages()
 		{
+			// The shown page is paused and removed before it is destroyed, and no page is shown
+			// until the next ChangePage.
+			if (currentPage != null)
+			{
+				currentPage.Pause();
+				RemovePage(currentPage);
+				currentPage = null;
+			}
+
 			foreach (var item in Pages)
 			{
 				item.Destroy();

@@ -72,8 +72,8 @@ namespace Cyrodor.UI.Core.Behaviour
 		{
 			SelectedPage?.Resume();
 
-			// After resume the state is treated as collapsed.
-			expanded = false;
+			// A page still selected stays expanded across a pause and resume.
+			expanded = SelectedPage != null;
 		}
 
 		public void UpdateHeader(IStingrayHeader header)
