@@ -35,6 +35,21 @@ namespace Cyrodor.UI.Android.Tests
             Host.WaitUntil(() => player.Status == AudioPlayerStatus.Stopped);
             Assert.Equal(new[] { "first:end", "last:end" }, ended);
             Assert.Equal(TimeSpan.Zero, player.CurrentTime);
+
+            // A clear runs after the source set before it, even while that one is still busy.
+            var gate = new ManualResetEventSlim();
+            var cleared = new AudioPlayerImpl(Application.Context, Host.Threads)
+            {
+                CreateMediaPlayerDelegate = () => { gate.Wait(); return PlayerFactory.CreateMediaPlayerWrapper(new MediaPlayer()); }
+            };
+            cleared.SetSourceUri(0, Wav("cleared", 300), "cleared", 0);
+            cleared.ClearAllSources();
+            Thread.Sleep(100);
+            gate.Set();
+            cleared.Play();
+            Host.WaitUntil(() => cleared.Status == AudioPlayerStatus.Loading);
+            Thread.Sleep(200);
+            Assert.Equal(AudioPlayerStatus.Loading, cleared.Status);
         }
 
         [Fact]

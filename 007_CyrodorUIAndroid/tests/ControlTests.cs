@@ -62,6 +62,9 @@ namespace Cyrodor.UI.Android.Tests
                 Assert.Equal("Shuffle", ((TextView)Host.Child(rows, 6, 0)).Text);
                 model.ItemList = new StingrayList<ICellModel>();
                 Assert.Equal(0, rows.ChildCount);
+
+                // A list that never got an adapter is disposed all the same.
+                new StingrayRetainListView(Host.Activity).Dispose();
             });
         }
 
@@ -88,10 +91,11 @@ namespace Cyrodor.UI.Android.Tests
                 // Back reaches the keyboard unless a dismiss action takes it.
                 var back = new KeyEvent(KeyEventActions.Down, Keycode.Back);
                 Assert.False(edit.OnKeyPreIme(Keycode.Back, back));
-                var dismissed = false;
-                edit.OnKeyboardDismiss = () => dismissed = true;
+                var dismissed = 0;
+                edit.OnKeyboardDismiss = () => dismissed++;
                 Assert.True(edit.OnKeyPreIme(Keycode.Back, back));
-                Assert.True(dismissed);
+                Assert.True(edit.OnKeyPreIme(Keycode.Back, new KeyEvent(KeyEventActions.Up, Keycode.Back)));
+                Assert.Equal(1, dismissed);
 
                 // The element id is kept only when test ids are enabled.
                 var text = new StingrayTextView(Host.Activity) { TextValue = "Title", ElementId = "title" };
@@ -203,6 +207,27 @@ namespace Cyrodor.UI.Android.Tests
             Host.WaitUntil(() => scroll.CurrentScale == 0.5f && scroll.ScrollY == 0 && content.ScaleY == 0.5f && ((View)content.Parent).Height == 1000);
             Assert.True(listener.Scales.Count > 1);
             Assert.Equal(0.5f, listener.Scales.Last());
+
+            // From half scale to 0.4, a tenth of the 2000 px goes: the scroll moves up 200 px from
+            // the end of the 1000 px now laid out in the 720 px high view.
+            Host.OnMain(() =>
+            {
+                scroll.ScrollTo(0, 1000);
+                Assert.Equal(280, scroll.ScrollY);
+                scroll.ScaleTo(0.4f, 100);
+            });
+            Host.WaitUntil(() => scroll.CurrentScale == 0.4f);
+            Host.Settle();
+            Assert.Equal(80, Host.OnMain(() => scroll.ScrollY));
+
+            // A new scale while one runs takes over from it, and the end of the first one leaves
+            // the new one running.
+            Host.OnMain(() =>
+            {
+                scroll.ScaleTo(0.5f, 100);
+                scroll.ScaleTo(0.75f, 200);
+            });
+            Host.WaitUntil(() => scroll.CurrentScale == 0.75f && content.ScaleY == 0.75f);
         }
 
         [Fact]

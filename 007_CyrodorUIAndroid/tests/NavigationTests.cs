@@ -74,6 +74,19 @@ namespace Cyrodor.UI.Android.Tests
                 Assert.Equal(1, Host.Container.ChildCount);
                 Assert.Same(next.DisplayObject, Host.Container.GetChildAt(0));
                 Assert.Equal("next", next.DisplayObject.ContentDescription);
+
+                // A unique push, or one allowing a single instance, of the root's own type
+                // replaces the root.
+                var unique = Controller(new Page("unique"));
+                navigation.PushUnique(typeof(Page), unique, false, false);
+                Expect("unique:create", "next:pause", "next:destroy", "unique:resume");
+                Assert.Same(unique, navigation.TopController);
+                var limited = Controller(new Page("limited"));
+                navigation.PushLimitInstances(typeof(Page), limited, 1, false);
+                Expect("limited:create", "unique:pause", "unique:destroy", "limited:resume");
+                Assert.Same(limited, navigation.TopController);
+                Assert.True(navigation.EnableUserInteraction);
+                Assert.Equal(1, Host.Container.ChildCount);
             });
         }
 

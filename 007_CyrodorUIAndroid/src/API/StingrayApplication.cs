@@ -111,7 +111,10 @@ namespace Cyrodor.UI.Android.API
         {
             if (key != null)
             {
-                viewModels.Add(key, viewModel);
+                lock (viewModels)
+                {
+                    viewModels.Add(key, viewModel);
+                }
             }
         }
     }

@@ -68,13 +68,13 @@ namespace Cyrodor.UI.Android.API.Component
 
         /// <summary>
         /// Back is intercepted before the keyboard handles it only when a dismiss callback is set;
-        /// returning true consumes it.
+        /// returning true consumes it. The callback runs once a press, on its key-down.
         /// </summary>
         public override bool OnKeyPreIme(Keycode keyCode, KeyEvent e)
         {
             if(keyCode == Keycode.Back && OnKeyboardDismiss != null)
             {
-                OnKeyboardDismiss();
+                if (e.Action == KeyEventActions.Down) OnKeyboardDismiss();
                 return true;
             }
             return base.OnKeyPreIme(keyCode, e);

@@ -175,7 +175,12 @@ namespace Cyrodor.UI.Android.API.Component
         {
             UserInteraction.EnableUserInteraction = false;
 
-            HideTopController(animated);
+            // PushUnique and PushLimitInstances may have taken the root itself off, leaving
+            // nothing to hide.
+            if (viewControllers.Count > 0)
+            {
+                HideTopController(animated);
+            }
 
             var androidController = (ICyrodorAndroidViewController) viewController;
             viewControllers.Add(androidController);

@@ -51,10 +51,12 @@ namespace Cyrodor.UI.Android.API.Component
         public IListAdapter Adapter
         {
             get { return adapter; }
-            // Each assignment registers a new observer. An earlier adapter and observer are not
-            // unregistered here, and a null value throws.
+            // Each assignment registers a new observer, once the earlier one is unregistered from
+            // the earlier adapter and released. A null value throws.
             set
             {
+                adapter?.UnregisterDataSetObserver(dataObserver);
+                dataObserver?.Dispose();
                 adapter = value;
                 dataObserver = new RetainDataSetObserver(this, adapter);
                 adapter.RegisterDataSetObserver(dataObserver);
@@ -125,17 +127,16 @@ namespace Cyrodor.UI.Android.API.Component
 
 
         /// <summary>
-        /// Assumes an adapter was set, because dataObserver and adapter are dereferenced without
-        /// null checks.
+        /// The observer and the adapter are released only when an adapter was set.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
                 RemoveAllItems();
-                dataObserver.Dispose();
+                dataObserver?.Dispose();
                 retainListView.Dispose();
-                adapter.Dispose();
+                adapter?.Dispose();
             }
 
             base.Dispose(disposing);

@@ -152,12 +152,14 @@ namespace Cyrodor.UI.Android.API.Component
 
         /// <summary>
         /// ViewToScale must already be set through the AddView overload with layout params. The
-        /// scroll moves up by the height lost, never below zero: height 1000 scaled to 0.8 scrolls
-        /// up by 200.
+        /// scroll moves up by the height lost from CurrentScale, never below zero: height 1000
+        /// scaled from 1 to 0.8 scrolls up by 200. A scale still running is cancelled first, so
+        /// its end cleans up its own animators.
         /// </summary>
         public void ScaleTo(float scaleFactor, int duration)
         {
-            var oneUnitValue = ViewToScale.Height * (1 - scaleFactor);
+            animationSynchroniser?.Cancel();
+            var oneUnitValue = ViewToScale.Height * (CurrentScale - scaleFactor);
             scrollAnimator = new ScrollAnimator(this);
             verticalScrollAnimation = ValueAnimator.OfInt(ScrollY, Math.Max(0, (int)(ScrollY - oneUnitValue)));
 
@@ -194,7 +196,7 @@ namespace Cyrodor.UI.Android.API.Component
         protected override void OnConfigurationChanged(Configuration newConfig)
         {
             base.OnConfigurationChanged(newConfig);
-            if (newConfig.ScreenHeightDp > contentView.Height)
+            if (newConfig.ScreenHeightDp * Resources.DisplayMetrics.Density > contentView.Height)
             {
                 SmoothScrollTo(0, 0);
             }

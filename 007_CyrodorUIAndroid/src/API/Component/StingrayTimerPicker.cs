@@ -61,6 +61,8 @@ namespace Cyrodor.UI.Android.API.Component
 
         public void Dispose()
         {
+            timePicker.Dismiss();
+            timePicker.Dispose();
         }
 
         public void SetTime(TimeSpan timeSpan)

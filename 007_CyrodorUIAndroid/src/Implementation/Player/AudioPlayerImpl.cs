@@ -121,7 +121,7 @@ namespace Cyrodor.UI.Android.Implementation.Player {
 
         /** <inheritdoc cref="IAudioPlayer.ClearAllSources" />*/
         public void ClearAllSources() {
-            WorkerThreadQueue.Call(InternalClearAllSources);
+            taskHelper.QueueAction(InternalClearAllSources);
         }
 
         /** <inheritdoc cref="IAudioPlayer.Play" />*/
