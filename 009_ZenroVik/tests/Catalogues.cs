@@ -6,7 +6,8 @@ namespace ZenroVik.Tests
     internal static class Catalogues
     {
         /// <summary>
-        /// 765 (changed on 2024-03-01) and 1581 (new); 999 is no longer listed.
+        /// 765 (changed on 2024-03-01) and 1581 (new), which Lullabies lists too; 999 is no longer
+        /// listed.
         /// </summary>
         public const string Nursery =
             "<catalogue country=\"CA\" version=\"2\">" +
@@ -15,6 +16,13 @@ namespace ZenroVik.Tests
             "      <artist id=\"1\" name=\"Traditional\" role=\"0\" />" +
             "      <lyrics>Twinkle, twinkle, little star</lyrics>" +
             "    </song>" +
+            "    <song id=\"1581\" title=\"Hush Little Baby\" year=\"1998\" duration=\"59\" key=\"F\" weight=\"0\" unlock=\"1\" updated=\"2024-03-01T09:00:00\">" +
+            "      <artist id=\"1\" name=\"Traditional\" role=\"0\" />" +
+            "      <artist id=\"2\" name=\"The Choir\" role=\"1\" />" +
+            "      <lyrics>Hush, little baby, don't say a word</lyrics>" +
+            "    </song>" +
+            "  </category>" +
+            "  <category id=\"16\" name=\"Lullabies\" weight=\"1\">" +
             "    <song id=\"1581\" title=\"Hush Little Baby\" year=\"1998\" duration=\"59\" key=\"F\" weight=\"0\" unlock=\"1\" updated=\"2024-03-01T09:00:00\">" +
             "      <artist id=\"1\" name=\"Traditional\" role=\"0\" />" +
             "      <artist id=\"2\" name=\"The Choir\" role=\"1\" />" +

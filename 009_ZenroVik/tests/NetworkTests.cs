@@ -50,6 +50,11 @@ namespace ZenroVik.Tests
                     Assert.Equal(expected, request.Substring(signatureStart + "&signature=".Length));
                 }
             }
+
+            // A URI signed on its own has its signature escaped the same way, so its padding
+            // reaches the server as %3D.
+            Uri signedUri = UrlUtil.AddSignature(new Uri("http://localhost/bundle/server.info/"));
+            Assert.EndsWith("%3D", signedUri.OriginalString);
         }
 
         [Fact]

@@ -83,8 +83,11 @@ namespace ZenroVik.Tests
                 var reloaded = new SimplePackageManager(fileSystem, packageStatus, categoryStatus, new StingrayThreads());
                 Assert.True(reloaded.Load());
                 Assert.Equal(new[] { "1581", "765" }, reloaded.PackageManager.Select(package => package.Key).OrderBy(key => key));
-                Category<Package> category = Assert.Single(reloaded.PackageCategoryManagerCollection.GetCategories());
-                Assert.Equal(new[] { "1581", "765" }, reloaded.PackageManager.GetPackagesFromCategory(category).Select(package => package.Key));
+                // The song listed in two categories is downloaded once and shown in both.
+                var categories = reloaded.PackageCategoryManagerCollection.GetCategories().ToList();
+                Assert.Equal(2, categories.Count);
+                Assert.Equal(new[] { "1581", "765" }, reloaded.PackageManager.GetPackagesFromCategory(categories[0]).Select(package => package.Key));
+                Assert.Equal(new[] { "1581" }, reloaded.PackageManager.GetPackagesFromCategory(categories[1]).Select(package => package.Key));
             }
         }
     }

@@ -573,8 +573,11 @@ namespace ZenroVik.Deployment
                     PackageItem packageItem = new PackageItem { Id = song.Id };
                     Package package = GetOrCreatePackage(song, packageItem);
                     category.Items.Add(package);
-                    // A song listed in two categories makes Dictionary.Add throw, which aborts the
-                    // pass.
+                    // A song listed in more than one category is matched and queued once.
+                    if (songsFromServer.ContainsKey(song.Id))
+                    {
+                        continue;
+                    }
                     songsFromServer.Add(song.Id, song);
 
                     AddPackageFilesToDownloadQueueIfNeeded(song, package, packageItem);

@@ -27,7 +27,7 @@ namespace ZenroVik.Network
             using (var hmacsha1 = new HMACSHA1(Secretkey))
             {
                 byte[] urlBytes = System.Text.Encoding.UTF8.GetBytes(urlStr);
-                requestSignature = Convert.ToBase64String(hmacsha1.ComputeHash(urlBytes));
+                requestSignature = Uri.EscapeDataString(Convert.ToBase64String(hmacsha1.ComputeHash(urlBytes)));
             }
 
             string nexusSymbol = urlStr.Contains("?") ? "&" : "?";

@@ -42,10 +42,11 @@ namespace ZenroVik.Network.Request
 			var promise = this.SendWebRequest(Encoding.UTF8.GetBytes(MakeRequestPostString(playItems)));
 			promise.OnThen += async (IWebResponse response) =>
 			{
-				Stream responseStream = await response.ReadAsStreamAsync();
+				Stream responseStream = null;
 				bool success = false;
 				try
 				{
+					responseStream = await response.ReadAsStreamAsync();
 					var baseResponse = (BaseResponseDs)new 
 						System.Xml.Serialization.XmlSerializer (typeof(BaseResponseDs)).
 						Deserialize (new System.IO.StreamReader(responseStream));
@@ -64,6 +65,14 @@ namespace ZenroVik.Network.Request
 				catch (InvalidOperationException)
 				{
 					success = false;
+				}
+				catch (IOException)
+				{
+					success = false;
+				}
+				finally
+				{
+					responseStream?.Dispose();
 				}
 
 				if (success)

@@ -28,10 +28,10 @@ namespace ZenroVik.Network.Request
 			urlRequestParam = string.Format (CultureInfo.InvariantCulture, VALIDATE_PROMO_URL, code, sku);
             Promise<IWebResponse, StingrayVoid> requestPromise = SendWebRequest (new byte[0]);
 			requestPromise.OnThen += async (IWebResponse response) => {
-                var responseStream = await response.ReadAsStreamAsync ();
                 ValidationError error = ValidationError.UnknownExeption;
                 bool result = false;
                 try {
+                    var responseStream = await response.ReadAsStreamAsync ();
 					// A malformed body throws InvalidOperationException, handled below as
 					// UnknownExeption.
 					BaseResponseDs resultValue = (BaseResponseDs)new XmlSerializer (typeof(BaseResponseDs)).Deserialize (new StreamReader(responseStream));
@@ -57,6 +57,9 @@ namespace ZenroVik.Network.Request
                     }
                 } catch (System.InvalidOperationException) {
                     error = ValidationError.UnknownExeption;
+                } catch (IOException) {
+                    // The answer could not be read to its end.
+                    error = ValidationError.UnableToConctactServer;
                 }
 
 
