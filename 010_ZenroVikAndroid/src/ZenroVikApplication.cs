@@ -39,7 +39,7 @@ namespace ZenroVik.Android
     {
         private const string KEY_VERSION = "version";
         private const string PLATFORM_CODE = "android";
-        private const string SERVER_URL = "http://stage-www.songs-service.example/donke-web";
+        private const string SERVER_URL = "https://stage-www.songs-service.example/donke-web";
         private const string SKU_CODE = "kidsKaraoke";
 
         private const string TYPE_FACE_PATH = "Fonts/Roboto-Black.ttf";
@@ -93,19 +93,19 @@ namespace ZenroVik.Android
 
             using (File fileSystemFile = new File(global::Android.App.Application.Context.FilesDir.AbsolutePath, "FileSystem.xml"))
             {
-                // A saved version of 0 is the GetInt default, meaning no version has been stored.
-                // In that case an existing FileSystem.xml is discarded and rewritten from the
-                // embedded copy. Once any version is stored, the file is kept whatever the current
-                // version code is.
-                if (fileSystemFile.Exists() && savedVersion == 0)
+                // A saved version other than the current version code, including the GetInt
+                // default of 0 when no version has been stored, means an existing FileSystem.xml
+                // was written by another version. It is then discarded and rewritten from the
+                // embedded copy.
+                if (fileSystemFile.Exists() && savedVersion != version)
                 {
                     fileSystemFile.Delete();
                 }
 
                 if (fileSystemFile.Exists() == false)
                 {
-                    // The version is stored only when the file is (re)written. A later launch
-                    // therefore sees a nonzero value and keeps the file.
+                    // The version is stored only when the file is (re)written. A later launch of the
+                    // same version therefore keeps the file.
                     SetVersion(mainActivity, version);
                     fileSystemFile.CreateNewFile();
                     using (var outPutStream = new FileOutputStream(fileSystemFile))
@@ -202,7 +202,7 @@ namespace ZenroVik.Android
 
             #endregion
             // This needs the loaded SimplePackageManager. A category key without an entry in
-            // categoryBindings throws KeyNotFoundException.
+            // categoryBindings is left out.
             LoadCategoriesResources();
 
             // The navigation controller and command manager are wired together before
@@ -275,6 +275,7 @@ namespace ZenroVik.Android
             
             var categories =
             from category in SimplePackageManager.PackageCategoryManagerCollection.GetCategories()
+            where categoryBindings.ContainsKey(category.Key)
             select new UICategory()
             {
                 Key = category.Key,

@@ -52,7 +52,7 @@ namespace ZenroVik.Android.Tests
         }
 
         [Fact]
-        public void AStartWithoutASavedVersionReplacesTheFileIndexAndAnUnreadableStatusFileIsReset()
+        public void AStartWithoutTheCurrentVersionSavedReplacesTheFileIndexAnUnreadableStatusFileIsResetAndAnUnknownCategoryIsLeftOut()
         {
             var files = Path.Combine(data, "files");
             Directory.CreateDirectory(files);
@@ -71,6 +71,35 @@ namespace ZenroVik.Android.Tests
                 Assert.Contains(app.Log, line => line.Contains("Could not properly load the XML file : PackageStatus.xml"));
             }
             Assert.Contains("key=\"765\"", File.ReadAllText(Path.Combine(files, "PackageStatus.xml")));
+
+            // An index saved by another version is replaced as well.
+            var prefs = Path.Combine(data, "shared_prefs", "MainActivity.xml");
+            var preferences = XDocument.Load(prefs);
+            preferences.Root.Elements("int").Single(e => (string)e.Attribute("name") == "version").SetAttributeValue("value", "7");
+            preferences.Save(prefs);
+            File.WriteAllText(Path.Combine(files, "FileSystem.xml"), "<?xml version=\"1.0\" encoding=\"utf-8\"?><FileInfoCollection fileCount=\"0\"></FileInfoCollection>");
+            using (var app = AppDriver.Start(data))
+            {
+                app.ScreenUntil(line => line.Contains(AppDriver.MenuLaidOut));
+            }
+            Assert.Contains("name=\"cMix765\"", File.ReadAllText(Path.Combine(files, "FileSystem.xml")));
+            Assert.Contains("value=\"1\"", File.ReadAllText(prefs));
+
+            // A category the app has no card for is left out of the menu. (The index keeps each
+            // file's size, which the new text must have there too.)
+            var categoryStatus = Path.Combine(files, "PackageCategoryStatus.xml");
+            File.WriteAllText(categoryStatus, File.ReadAllText(categoryStatus).Replace("<Items>",
+                "<Items><Item key=\"20\" name=\"Sea Songs\" weight=\"5\"><PackageKeys><PackageKey>765</PackageKey></PackageKeys></Item>"));
+            var index = XDocument.Load(Path.Combine(files, "FileSystem.xml"));
+            index.Root.Elements("FileInfo").Single(e => (string)e.Attribute("name") == "PackageCategoryStatus.xml")
+                .SetAttributeValue("size", new FileInfo(categoryStatus).Length);
+            index.Save(Path.Combine(files, "FileSystem.xml"));
+            using (var app = AppDriver.Start(data))
+            {
+                var menu = app.ScreenUntil(line => line.Contains(AppDriver.MenuLaidOut));
+                Assert.Equal(5, menu.Count(line => line.Contains("image=category_")));
+            }
+            Assert.Contains("key=\"20\"", File.ReadAllText(categoryStatus));
         }
     }
 }

@@ -80,7 +80,7 @@ namespace ZenroVik.Android.Tests
                 var screen = app.Send("screen");
                 var dialog = screen.SkipWhile(line => line != "Window").ToList();
                 Assert.Equal(6, dialog.Count(line => line.TrimStart().StartsWith("TextView ", StringComparison.Ordinal)));
-                const string legal = "desc=\"http://stage-www.songs-service.example/donke-web/bundle/get.legal/kidsKaraoke/en/";
+                const string legal = "desc=\"https://stage-www.songs-service.example/donke-web/bundle/get.legal/kidsKaraoke/en/";
                 // Each link shows its title (an empty text shows none) and holds its address.
                 var titles = new[] { ZenroVik.Resources.Strings.TermsAndConditions, ZenroVik.Resources.Strings.PrivacyPolicy, ZenroVik.Resources.Strings.Copyright };
                 Assert.Equal(

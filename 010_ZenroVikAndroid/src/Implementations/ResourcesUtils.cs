@@ -21,7 +21,7 @@ namespace ZenroVik.Android.Implementations
     {
         /// <summary>
         /// Built-in KML is read from Assets by Name alone, with no directory, while stored KML goes
-        /// through the file system. The reader and asset stream are not disposed here.
+        /// through the file system. The reader disposes the asset stream once read.
         /// </summary>
         public static string GetKml(Context context, FileInfoAndroid kml, IFileSystem fileSystem)
         {
@@ -30,7 +30,10 @@ namespace ZenroVik.Android.Implementations
                 return fileSystem.ReadFileAsString(kml);
             }
 
-            return new StreamReader(context.Assets.Open(kml.Name)).ReadToEnd();
+            using (var reader = new StreamReader(context.Assets.Open(kml.Name)))
+            {
+                return reader.ReadToEnd();
+            }
         }
 
         public static MediaPlayer GetMediaPlayer(Context activityContext, FileInfoAndroid mediaFileInfo, FileSystemAndroid fileSystem)
@@ -129,9 +132,13 @@ namespace ZenroVik.Android.Implementations
                         using (var iconInputStream = fileSystem.ReadFileAsStream(fileinfo))
                         {
                             // BitmapFactory.DecodeStream returns null for undecodable data instead
-                            // of throwing, so a corrupt icon may show nothing rather than the
-                            // default cover.
-                            BitmapDrawable bitmapDrawable = new BitmapDrawable(BitmapFactory.DecodeStream(iconInputStream));
+                            // of throwing, so that case is sent to the default cover below.
+                            Bitmap bitmap = BitmapFactory.DecodeStream(iconInputStream);
+                            if (bitmap == null)
+                            {
+                                throw new InvalidDataException("The icon " + fileinfo.Name + " could not be decoded.");
+                            }
+                            BitmapDrawable bitmapDrawable = new BitmapDrawable(bitmap);
                             viewToAttach.SetImageDrawable(bitmapDrawable);
                         }
                     }

@@ -111,15 +111,16 @@ namespace ZenroVik.Android.Pages
 						}
 						break;
 					case MotionEventActions.Up:
-						if (!isControlsHidden)
+						if (!isControlsHidden && IsPlaying)
 						{
 							// Releasing the touch starts the countdown that hides the controls
-							// after 4000 ms without touch. The timer was stopped on Down.
+							// after 4000 ms without touch, while playing only. The timer was
+							// stopped on Down.
 							StartTouchTimer();
 						}
 						break;
 					case MotionEventActions.Cancel:
-						if (!isControlsHidden)
+						if (!isControlsHidden && IsPlaying)
 						{
 							StartTouchTimer();
 						}
