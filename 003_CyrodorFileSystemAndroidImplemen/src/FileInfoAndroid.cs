@@ -84,10 +84,10 @@ namespace Cyrodor.FileSystem.Android.Implementation
 		public readonly string UTC_FORMAT_TIME_PROVIDER = "yyyy-MM-ddTHH:mm:ss.fff";
 
 		/// <summary>
-		/// The formats saved dates are read with: the current one, then the one with a time-zone offset
-		/// that older data holds.
+		/// The time format of data saved before the milliseconds were kept: a time-zone offset stands
+		/// in their place.
 		/// </summary>
-		private readonly string[] SAVED_TIME_FORMATS = { "yyyy-MM-ddTHH:mm:ss.fff", "yyyy-MM-ddTHH:mm:ss.zzz" };
+		private const string OLDER_FORMAT_TIME_PROVIDER = "yyyy-MM-ddTHH:mm:ss.zzz";
 
 
 		/// <summary>
@@ -202,13 +202,14 @@ namespace Cyrodor.FileSystem.Android.Implementation
 			this.Name = reader.GetAttribute ("name");
 			UpdateFileSystemPath ();
 
+			string[] savedTimeFormats = { this.UTC_FORMAT_TIME_PROVIDER, OLDER_FORMAT_TIME_PROVIDER };
 			// Older saved data may lack creationDate, so the current UTC time is used in that
 			// case; lastModified and size must be present.
-			this.CreationDate = reader.GetAttribute ("creationDate") != null ? DateTime.ParseExact (reader.GetAttribute ("creationDate"), this.SAVED_TIME_FORMATS, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal) : this.sysTimeProvider.UtcNow ();
+			this.CreationDate = reader.GetAttribute ("creationDate") != null ? DateTime.ParseExact (reader.GetAttribute ("creationDate"), savedTimeFormats, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal) : this.sysTimeProvider.UtcNow ();
 			// Dates are read with the same format used by Write and treated as UTC, so reading
-			// saved data back gives the same instants. Data saved before the milliseconds were
-			// kept holds a time-zone offset in their place, and is read with that offset.
-			this.LastModified = DateTime.ParseExact (reader.GetAttribute ("lastModified"), this.SAVED_TIME_FORMATS, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
+			// saved data back gives the same instants; data in the older format is read with
+			// its offset.
+			this.LastModified = DateTime.ParseExact (reader.GetAttribute ("lastModified"), savedTimeFormats, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
 			SetSize (Convert.ToInt64 (reader.GetAttribute ("size")));
 		}
 
