@@ -1,4 +1,4 @@
-// Stand-in for the songs web service that ZenroVik (009) talks to. It serves, on 127.0.0.1 only:
+// Stand-in for the songs web service that ZenroVik core talks to. It serves, on 127.0.0.1 only:
 // /bundle/server.info/, /bundle/get.bundle/{sku}, the song files the bundle lists,
 // /bundle/song.play.log/{sku}/{device}/{platform}, /bundle/validate.promo/{code}/{sku} (always
 // refused) and /bundle/get.legal/{sku}/{lang}/{type}. Any path part before /bundle/ (the app's
