@@ -80,14 +80,14 @@ namespace Cyrodor.Threading.Android.API
                 ThreadId = Thread.CurrentThread.ManagedThreadId;
             else
             {
-                var manualReset = new ManualResetEvent(false);
+                var threadIdSet = new ManualResetEvent(false);
                 ThreadHandler.Post(() =>
                     {
                         ThreadId = Thread.CurrentThread.ManagedThreadId;
-                        manualReset.Set();
+                        threadIdSet.Set();
                     });
-                manualReset.WaitOne();
-                manualReset.Dispose();
+                threadIdSet.WaitOne();
+                threadIdSet.Dispose();
             }
             Queue = new RunnableQueue(this.ThreadHandler);
         }
@@ -123,7 +123,7 @@ namespace Cyrodor.Threading.Android.API
 
     class LooperThread : global::Android.OS.HandlerThread
     {
-        private readonly ManualResetEvent waitevent;
+        private readonly ManualResetEvent threadIdentifierSet;
         private Int32 threadIdentifier;
 
         public SynchronizationContext Context { get; set;}
@@ -134,7 +134,7 @@ namespace Cyrodor.Threading.Android.API
             {
                 // Waits for Run to set the id, so a reader never gets the default zero before the
                 // thread starts.
-                this.waitevent.WaitOne();
+                this.threadIdentifierSet.WaitOne();
                 return this.threadIdentifier;
             }
 
@@ -146,7 +146,7 @@ namespace Cyrodor.Threading.Android.API
 
         public LooperThread(String name): base(name)
         {
-            this.waitevent = new ManualResetEvent(false);
+            this.threadIdentifierSet = new ManualResetEvent(false);
         }
 
         public override void Run()
@@ -156,7 +156,7 @@ namespace Cyrodor.Threading.Android.API
                 SynchronizationContext.SetSynchronizationContext(this.Context);
             }
             this.ThreadIdentifier = Thread.CurrentThread.ManagedThreadId;
-            this.waitevent.Set();
+            this.threadIdentifierSet.Set();
             base.Run();
         }
     }
