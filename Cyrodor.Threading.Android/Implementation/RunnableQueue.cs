@@ -15,7 +15,7 @@ namespace Cyrodor.Threading.Android.Implementation
         /// Number of runnables created up front; more are allocated on demand once the pool is
         /// empty.
         /// </summary>
-        private const int MAX_COUNT = 10;
+        private const int INITIAL_POOL_SIZE = 10;
         private global::Android.OS.Handler handler;
         private bool isDisposed;
         private readonly object lockObject = new object();
@@ -28,7 +28,7 @@ namespace Cyrodor.Threading.Android.Implementation
 
             // Pooled runnables go back on this queue after use, so the pool never shrinks below
             // what has been handed out and returned.
-            for (var i = 0; i < MAX_COUNT; i++)
+            for (var i = 0; i < INITIAL_POOL_SIZE; i++)
                 unusedRunnable.Enqueue(new RunnableAction(Execute));
 
             handler = threadHandler;
