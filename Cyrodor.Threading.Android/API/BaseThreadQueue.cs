@@ -100,11 +100,9 @@ namespace Cyrodor.Threading.Android.API
 
         public WorkerThreadQueue()
         {
-            var context = new WorkerSyncContext(this);
-
             // The synchronization context is installed inside Run, so code on the worker thread
             // sees it as current.
-            thread = new LooperThread("WorkerThread") { Context = context };
+            thread = new LooperThread("WorkerThread") { Context = new WorkerSyncContext(this) };
             thread.Start();
 
             ThreadHandler = new global::Android.OS.Handler(thread.Looper);
