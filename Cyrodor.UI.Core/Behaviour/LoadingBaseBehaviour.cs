@@ -49,10 +49,10 @@ namespace Cyrodor.UI.Core.Behaviour
 		/// <summary>
 		/// Must run before OnCreate for ParentView and the chosen colours to be used.
 		/// </summary>
-		public void SetContext(object parentView, LoadingBackgroundColor bgdColor, LoadingSpinnerColor spinnerColor)
+		public void SetContext(object parentView, LoadingBackgroundColor backgroundColor, LoadingSpinnerColor spinnerColor)
 		{
 			ParentView = parentView;
-			BackgroundColor = bgdColor;
+			BackgroundColor = backgroundColor;
 			Color = spinnerColor;
 		}
 		
