@@ -25,7 +25,7 @@ namespace Cyrodor.UI.Core.Behaviour
 		/// <summary>
 		/// Kept index-aligned with ViewSelectorList: the entry at i is the page for selector i.
 		/// </summary>
-		protected List<StingrayPage> VibeTagsPageList { get; set; } = new List<StingrayPage>();
+		protected List<StingrayPage> SelectorPageList { get; set; } = new List<StingrayPage>();
 
 		protected List<IStingrayViewSelector> ViewSelectorList { get; set; } = new List<IStingrayViewSelector>();
 
@@ -91,11 +91,11 @@ namespace Cyrodor.UI.Core.Behaviour
 		/// </summary>
 		protected virtual void ClearSelectorViews()
 		{
-			foreach (StingrayPage page in VibeTagsPageList)
+			foreach (StingrayPage page in SelectorPageList)
 			{
 				page.Destroy();
 			}
-			VibeTagsPageList.Clear();
+			SelectorPageList.Clear();
 			ViewSelectorList.Clear();
 		}
 
@@ -122,18 +122,18 @@ namespace Cyrodor.UI.Core.Behaviour
 				{
 					for (int i = 0; i < SelectableModel.Views.Count; i++)
 					{
-						ISelectable obj = SelectableModel.Views[i];
+						ISelectable selectable = SelectableModel.Views[i];
 						IStingrayViewSelector view = CreateSelectorView();
 						// The index is copied per iteration so each click lambda keeps its own
 						// position rather than a shared loop variable.
 						int currentPosition = i;
-						view.SetData(obj.Title, obj.ImageUri, BackgroundImageCache, () => OnSelectorViewClick(currentPosition), obj.ModelId);
+						view.SetData(selectable.Title, selectable.ImageUri, BackgroundImageCache, () => OnSelectorViewClick(currentPosition), selectable.ModelId);
 						AddSelectorViewToContainer(view, i);
 						ViewSelectorList.Add(view);
-						StingrayPage page = CreateSubView(obj);
+						StingrayPage page = CreateSubView(selectable);
 						// Every page is created up front so that expanding later only resumes it.
 						page.CreateView();
-						VibeTagsPageList.Add(page);
+						SelectorPageList.Add(page);
 					}
 
 					RepositionContent();
@@ -158,7 +158,7 @@ namespace Cyrodor.UI.Core.Behaviour
 			else
 			{
 				// The frame is set before Resume so the page resumes at its final size.
-				SelectedPage = VibeTagsPageList[selectorIndex];
+				SelectedPage = SelectorPageList[selectorIndex];
 				SetSelectedPageFrame();
 				SelectedPage.Resume();
 				ExpandSelectedPage(selectorIndex);
