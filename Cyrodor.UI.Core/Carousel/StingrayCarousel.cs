@@ -398,12 +398,12 @@ namespace Cyrodor.UI.Core.Carousel
         /// fullDistance of 0 keeps the full duration; forceAnimated starts a tween even when
         /// already at the target.
         /// </summary>
-        private void AnimatedMove(int currentScrollPosition, int fullDistance = 0, bool forceAnimated = false)
+        private void AnimatedMove(int targetScrollPosition, int fullDistance = 0, bool forceAnimated = false)
         {
             //if any animation is runing, stop it
             StopTween();
             //if position is same as current, do nothing
-            if (ScrollPosition == currentScrollPosition && !forceAnimated)
+            if (ScrollPosition == targetScrollPosition && !forceAnimated)
             {
                 AnimationState = CarouselAnimationState.Stopped;
                 return;
@@ -416,13 +416,13 @@ namespace Cyrodor.UI.Core.Carousel
             {
                 // Fraction of fullDistance still to travel, capped at 1; the 0.001 s floor keeps
                 // the duration above zero.
-                var percent = (float)Math.Min(fullDistance, Math.Abs(ScrollPosition - currentScrollPosition)) / fullDistance;
+                var percent = (float)Math.Min(fullDistance, Math.Abs(ScrollPosition - targetScrollPosition)) / fullDistance;
                 animationTime = Math.Max(0.001f, percent * animationTime);
             }
             AnimationState = CarouselAnimationState.Animating;
             // Cubic ease-out; the callback sets Stopped once the tween completes.
             tween = Tween.To(this, CarouselAccessor.CAROUSEL_TWEEN_TYPE, animationTime)
-            .Target(currentScrollPosition)
+            .Target(targetScrollPosition)
             .Ease(Equations.Cubic.OUT).SetCallback(TweenCallback);
             TweenSystem.AddTween(tween);
         }
@@ -460,8 +460,7 @@ namespace Cyrodor.UI.Core.Carousel
 
         private int ExpectedActiveItemPosition(int finalPosition)
         {
-            var position = CarouselItems.Count == 0 ? 0 : finalPosition / ItemWidth;
-            return position;
+            return CarouselItems.Count == 0 ? 0 : finalPosition / ItemWidth;
         }
 
         /// <summary>
