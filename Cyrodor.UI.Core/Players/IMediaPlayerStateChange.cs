@@ -10,24 +10,24 @@ namespace Cyrodor.UI.Core.Players
 		/// Called when the source media player encounters an error.
 		/// 
 		/// </summary>
-		void OnMediaPlayerError(string songid);
+		void OnMediaPlayerError(string songId);
 
 		/// <summary>
 		/// Called when the audio player finished its playback (last song, no more songs in the queue).
 		/// 
 		/// </summary>
-		void OnMediaPlayerPlayEnded(string songid);
+		void OnMediaPlayerPlayEnded(string songId);
 
 		/// <summary>
 		/// Called when the media player is preparing the audio source data.
 		/// 
 		/// </summary>
-		void OnMediaPlayerPreparing(string songid);
+		void OnMediaPlayerPreparing(string songId);
 
 		/// <summary>
 		/// Called when the audio source media player finished buffering the audio data.
 		/// 
 		/// </summary>
-		void OnMediaPlayerReadyToPlay(string songid);
+		void OnMediaPlayerReadyToPlay(string songId);
 	}
 }
