@@ -36,7 +36,7 @@ namespace Cyrodor.UI.Core.Behaviour
 		{
 			// The loader is created before the colours are applied, so the setters can style it.
 			CreateLoader();
-			SetBackgroudColor();
+			SetBackgroundColor();
 			SetSpinnerColor();
 		}
 
@@ -64,7 +64,7 @@ namespace Cyrodor.UI.Core.Behaviour
 
 		protected abstract void OnStatusChanged(LoadingStatus? old, LoadingStatus? value);
 
-		protected abstract void SetBackgroudColor();
+		protected abstract void SetBackgroundColor();
 
 		protected abstract void SetSpinnerColor();		
 	}

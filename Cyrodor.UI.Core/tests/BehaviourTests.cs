@@ -176,7 +176,7 @@ namespace Cyrodor.UI.Core.Tests
 
             protected override void OnStatusChanged(LoadingStatus? old, LoadingStatus? value) => log.Add(old + " -> " + value);
 
-            protected override void SetBackgroudColor() => log.Add("background " + BackgroundColor);
+            protected override void SetBackgroundColor() => log.Add("background " + BackgroundColor);
 
             protected override void SetSpinnerColor() => log.Add("spinner " + Color);
         }

@@ -89,7 +89,7 @@ namespace Cyrodor.UI.Android.API.Behaviour
             loader.Visibility = visible ? ViewStates.Visible : ViewStates.Gone;
         }
 
-        protected override void SetBackgroudColor()
+        protected override void SetBackgroundColor()
         {
             loader.SetBackgroundColor(BACKGROUND_COLORS[(int)BackgroundColor]);
         }
