@@ -155,11 +155,11 @@ namespace Cyrodor.UI.Android.API.Behaviour
 
                     SelectedPageNativeView.Visibility = ViewStates.Visible;
 
-                    var viewSlectorPositionTween = Tween.To(selectorView, SelectorViewAccessor.TRANSLATION_TWEEN_TYPE, 0.3f)
+                    var viewSelectorPositionTween = Tween.To(selectorView, SelectorViewAccessor.TRANSLATION_TWEEN_TYPE, 0.3f)
                         .Target(0)
                         .Ease(Equations.Quad.OUT);
-                    tweenAnimationList.Add(viewSlectorPositionTween);
-                    tweenSystem.AddTween(viewSlectorPositionTween);
+                    tweenAnimationList.Add(viewSelectorPositionTween);
+                    tweenSystem.AddTween(viewSelectorPositionTween);
 
                     var viewSelectorAlphaTween = Tween.To(selectorView, SelectorViewAccessor.ALPHA_TWEEN_TYPE, 0.3f)
                         .Target(1)

@@ -40,7 +40,7 @@ namespace Cyrodor.UI.Android.Implementation.Player
                     mediaPlayer.Error -= OnError;
                     mediaPlayer.Prepared -= OnPrepared;
                     mediaPlayer.Completion -= OnCompletion;
-                    mediaPlayer.BufferingCompleted -= OnFowardBufferingCompleted;
+                    mediaPlayer.BufferingCompleted -= OnForwardBufferingCompleted;
                 }
                 // Assigning null detaches all handlers and skips Reset, so State keeps its last
                 // value.
@@ -50,7 +50,7 @@ namespace Cyrodor.UI.Android.Implementation.Player
                     mediaPlayer.Error += OnError;
                     mediaPlayer.Prepared += OnPrepared;
                     mediaPlayer.Completion += OnCompletion;
-                    mediaPlayer.BufferingCompleted += OnFowardBufferingCompleted;
+                    mediaPlayer.BufferingCompleted += OnForwardBufferingCompleted;
 
                     // Ensure that if we move to a new media player that we reset everything.
                     Reset();
@@ -226,7 +226,7 @@ namespace Cyrodor.UI.Android.Implementation.Player
         /// Re-raises the player's event with this object as sender, so subscribers never see the
         /// wrapped player.
         /// </summary>
-        private void OnFowardBufferingCompleted(object sender, System.EventArgs e)
+        private void OnForwardBufferingCompleted(object sender, System.EventArgs e)
         {
             bufferingCompleted(this, e);
         }
