@@ -5,7 +5,7 @@ using Android.Views;
 namespace Cyrodor.UI.Android.API.Utils
 {
     /// <summary>
-    /// Android visiblility
+    /// Android visibility
     /// </summary>
     public class AndroidVisibility
     {

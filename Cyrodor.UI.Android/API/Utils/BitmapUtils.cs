@@ -16,7 +16,7 @@ namespace Cyrodor.UI.Android.API.Utils
         /// <summary>
         /// Applies a color filter to a copy of the bitmap.
         /// </summary>
-        /// <returns>The colorchanged bitmap</returns>
+        /// <returns>The color-changed bitmap</returns>
         /// <param name="src">The source bitmap</param>
         /// <param name="colorFilter">Color filter criteria.</param>
         public static Bitmap ApplyColorFilter(Bitmap src, ColorFilter colorFilter)

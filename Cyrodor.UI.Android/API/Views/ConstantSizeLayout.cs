@@ -8,7 +8,7 @@ using Object = Java.Lang.Object;
 
 namespace Cyrodor.UI.Android.API.Views
 {
-    // There is no method to intercept the intial keyboard event other than
+    // There is no method to intercept the initial keyboard event other than
     // overriding the scroll view
     public class ConstantSizeLayout : ScrollView
     {

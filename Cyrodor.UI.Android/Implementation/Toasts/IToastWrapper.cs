@@ -10,7 +10,7 @@ namespace Cyrodor.UI.Android.Implementation.Toasts
     internal interface IToastWrapper
     {
         /// <summary>
-        /// The underlaying Android Toast element.
+        /// The underlying Android Toast element.
         /// </summary>
         /// <value>The toast.</value>
         Toast Toast { get; set; }

@@ -18,7 +18,7 @@ namespace Cyrodor.UI.Android.API.Views.Pager
 
         /// <summary>
         /// Compute the new position of the indicator in function of the new frame size.
-        /// Used to ajust the indicator position when frame change orientation for instance.
+        /// Used to adjust the indicator position when frame change orientation for instance.
         /// </summary>
         /// <returns>The new position of the indicator.</returns>
         /// <param name="frame">New Android frame size.</param>
