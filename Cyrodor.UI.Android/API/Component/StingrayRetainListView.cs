@@ -148,9 +148,9 @@ namespace Cyrodor.UI.Android.API.Component
             private StingrayRetainListView listView;
 
             public RetainDataSetObserver(StingrayRetainListView
-                context, IListAdapter listAdapter)
+                listView, IListAdapter listAdapter)
             {
-                listView = context;
+                this.listView = listView;
                 adapter = listAdapter;
             }
 

@@ -238,9 +238,9 @@ namespace Cyrodor.UI.Android.API.Component
     {
         private StingrayScalingScrollView viewToAnimateScroll;
 
-        public ScrollAnimator(StingrayScalingScrollView context)
+        public ScrollAnimator(StingrayScalingScrollView scrollView)
         {
-            viewToAnimateScroll = context;
+            viewToAnimateScroll = scrollView;
         }
 
         public void OnAnimationUpdate(ValueAnimator animation)

@@ -20,10 +20,10 @@ namespace Cyrodor.UI.Android.API.Utils
 		/// <summary>
 		/// Initializes a new instance of the <see cref="SimInfo"/> class.
 		/// </summary>
-		/// <param name="aCtx">The context.</param>
-		public SimInfo(Context aCtx)
+		/// <param name="context">The context.</param>
+		public SimInfo(Context context)
 		{
-			context = aCtx;
+			this.context = context;
 		}
 
 		/// <summary>

@@ -10,14 +10,14 @@ namespace Cyrodor.UI.Android.Implementation.Player {
 
 
         /** <inheritdoc cref="IAudioManagerWrapper.AbandonAudioFocus" />*/
-        public AudioFocusRequest AbandonAudioFocus(AudioManager.IOnAudioFocusChangeListener l) {
-            return AudioManager.AbandonAudioFocus(l);
+        public AudioFocusRequest AbandonAudioFocus(AudioManager.IOnAudioFocusChangeListener listener) {
+            return AudioManager.AbandonAudioFocus(listener);
         }
 
         /** <inheritdoc cref="IAudioManagerWrapper.RequestAudioFocus" />*/
-        public AudioFocusRequest RequestAudioFocus(AudioManager.IOnAudioFocusChangeListener l, 
+        public AudioFocusRequest RequestAudioFocus(AudioManager.IOnAudioFocusChangeListener listener, 
                     global::Android.Media.Stream streamType, AudioFocus durationHint) {
-            return AudioManager.RequestAudioFocus(l, streamType, durationHint);
+            return AudioManager.RequestAudioFocus(listener, streamType, durationHint);
         }
     }
 }

@@ -90,11 +90,11 @@ namespace Cyrodor.UI.Android.Implementation.Player {
 
 
         /** <summary>Default class constructor.</summary> 
-            <param name="application">The Android application context.</param> 
+            <param name="applicationContext">The Android application context.</param> 
             <param name="threads">The Threads.</param> 
             */
-        public AudioPlayerImpl(Context application, IThreads threads) {
-            applicationContext = application;
+        public AudioPlayerImpl(Context applicationContext, IThreads threads) {
+            this.applicationContext = applicationContext;
             WorkerThreadQueue = threads.Worker;
 
             taskHelper.ExceptionValidationFunction = Cyrodor.UI.Android.API.Utils.TaskValidation.CheckIfTaskFaulted;
@@ -376,8 +376,8 @@ namespace Cyrodor.UI.Android.Implementation.Player {
             }
         }
 
-        private void OnStateChanged(object s, EventArgs e) {
-            var mediaPlayer = (StingrayMediaPlayer) s;
+        private void OnStateChanged(object sender, EventArgs e) {
+            var mediaPlayer = (StingrayMediaPlayer) sender;
             // Player callbacks arrive on other threads; the state is handled on the task queue so
             // it stays in order with the other operations.
             taskHelper.QueueAction(() => {

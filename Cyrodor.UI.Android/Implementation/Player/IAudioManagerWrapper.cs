@@ -8,10 +8,10 @@ namespace Cyrodor.UI.Android.Implementation.Player {
 
         
         /** <summary>Abandon audio focus.</summary> */
-        AudioFocusRequest AbandonAudioFocus(AudioManager.IOnAudioFocusChangeListener l);
+        AudioFocusRequest AbandonAudioFocus(AudioManager.IOnAudioFocusChangeListener listener);
 
         /** <summary>Request audio focus.</summary> */
-        AudioFocusRequest RequestAudioFocus(AudioManager.IOnAudioFocusChangeListener l, 
+        AudioFocusRequest RequestAudioFocus(AudioManager.IOnAudioFocusChangeListener listener, 
                     global::Android.Media.Stream streamType, AudioFocus durationHint);
     }
 }
