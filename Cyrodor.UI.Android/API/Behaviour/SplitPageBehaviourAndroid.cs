@@ -96,17 +96,17 @@ namespace Cyrodor.UI.Android.API.Behaviour
         protected override void CreatePageContainer()
         {
             var activity = ActivityService.Service.Activity;
-            var flayout = new SplitLayout(activity)
+            var splitLayout = new SplitLayout(activity)
             {
                 LayoutParameters = new FrameLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent)
             };
             // Passes the configured size option and main view ratio, so SetParameters values are
             // in effect only if they are set before this call.
-            flayout.SetLayoutOptions(SizeOptions, MainViewRatio);
+            splitLayout.SetLayoutOptions(SizeOptions, MainViewRatio);
 
-            NativeView = flayout;
-            MainContainerView = flayout.MainContainerView;
-            DetailContainerView = flayout.DetailContainerView;
+            NativeView = splitLayout;
+            MainContainerView = splitLayout.MainContainerView;
+            DetailContainerView = splitLayout.DetailContainerView;
         }
 
         protected override bool PageContainerHidden(object pageContainer)

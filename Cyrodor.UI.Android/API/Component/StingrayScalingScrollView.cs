@@ -159,9 +159,9 @@ namespace Cyrodor.UI.Android.API.Component
         public void ScaleTo(float scaleFactor, int duration)
         {
             animationSynchroniser?.Cancel();
-            var oneUnitValue = ViewToScale.Height * (CurrentScale - scaleFactor);
+            var lostHeight = ViewToScale.Height * (CurrentScale - scaleFactor);
             scrollAnimator = new ScrollAnimator(this);
-            verticalScrollAnimation = ValueAnimator.OfInt(ScrollY, Math.Max(0, (int)(ScrollY - oneUnitValue)));
+            verticalScrollAnimation = ValueAnimator.OfInt(ScrollY, Math.Max(0, (int)(ScrollY - lostHeight)));
 
             verticalScaleAnimation = ObjectAnimator.OfFloat(ViewToScale, "scaleY", scaleFactor);
             verticalScaleAnimation.AddUpdateListener(this);

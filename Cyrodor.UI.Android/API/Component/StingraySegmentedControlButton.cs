@@ -33,7 +33,7 @@ namespace Cyrodor.UI.Android.API.Component
         protected override void OnDraw(Canvas canvas)
         {
             var text = Text;
-            var p = new Paint
+            var paint = new Paint
             {
                 AntiAlias = true,
                 TextSize = TextSize,
@@ -43,12 +43,12 @@ namespace Cyrodor.UI.Android.API.Component
             if (Checked)
             {
                 SetBackgroundColor(new Color(47, 167, 235));
-                p.Color = Color.White;
+                paint.Color = Color.White;
             }
             else
             {
                 SetBackgroundColor(Color.White);
-                p.Color = new Color(100, 100, 100);
+                paint.Color = new Color(100, 100, 100);
             }
 
             // A checked but disabled button is shown grey, overriding the checked colours set
@@ -56,13 +56,13 @@ namespace Cyrodor.UI.Android.API.Component
             if (!Enabled && Checked)
             {
                 SetBackgroundColor(new Color(220, 220, 220));
-                p.Color = new Color(100, 100, 100);
+                paint.Color = new Color(100, 100, 100);
             }
 
             var x = canvas.Width / 2;
-            var y = (int)(canvas.Height / 2 - (p.Descent() + p.Ascent()) / 2);
+            var y = (int)(canvas.Height / 2 - (paint.Descent() + paint.Ascent()) / 2);
 
-            canvas.DrawText(text, x, y, p);
+            canvas.DrawText(text, x, y, paint);
         }
     }
 }

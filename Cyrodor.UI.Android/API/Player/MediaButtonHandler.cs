@@ -26,18 +26,18 @@ namespace Cyrodor.UI.Android.API.Player
                 return false;
             }
 
-            var ev = (KeyEvent)intent.GetParcelableExtra("android.intent.extra.KEY_EVENT");
+            var keyEvent = (KeyEvent)intent.GetParcelableExtra("android.intent.extra.KEY_EVENT");
 
             // Only key-down is acted on. The matching key-up returns false, so one press sends one
             // command.
-            if (ev.Action != KeyEventActions.Down)
+            if (keyEvent.Action != KeyEventActions.Down)
             {
                 return false;
             }
 
             string actionString;
 
-            switch (ev.KeyCode)
+            switch (keyEvent.KeyCode)
             {
                 case Keycode.Headsethook:
                     // The headset hook has its own action, separate from play/pause. The receiving

@@ -217,17 +217,17 @@ namespace Cyrodor.UI.Android.API.Utils
         {
             // Width is fixed to requiredSize and height follows the aspect ratio, truncated. A
             // 400×300 image at 200 gives 200×150.
-            var origDrawable = BitmapFactory.DecodeResource(resources, resId);
-            int targetHeight = (requiredSize * origDrawable.Height) / origDrawable.Width;
-            var scaled = Bitmap.CreateScaledBitmap(origDrawable, requiredSize, targetHeight, true);
+            var originalBitmap = BitmapFactory.DecodeResource(resources, resId);
+            int targetHeight = (requiredSize * originalBitmap.Height) / originalBitmap.Width;
+            var scaled = Bitmap.CreateScaledBitmap(originalBitmap, requiredSize, targetHeight, true);
             BitmapDrawable drawable = new BitmapDrawable(resources, scaled);
             target.SetImageDrawable(drawable);
 
             // CreateScaledBitmap can return the same instance when the size already matches.
             // Recycling it then would break the drawable just set.
-            if (scaled != origDrawable)
+            if (scaled != originalBitmap)
             {
-                origDrawable.Recycle();
+                originalBitmap.Recycle();
             }
         }
     }
