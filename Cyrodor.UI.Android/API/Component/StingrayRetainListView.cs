@@ -24,28 +24,28 @@ namespace Cyrodor.UI.Android.API.Component
     {
         private IListAdapter adapter;
         private RetainDataSetObserver dataObserver;
-        private LinearLayout retainListView;
+        private LinearLayout rowContainer;
 
         public StingrayRetainListView(Context context) : base(context)
         {
-            CreateRetainListView();
+            CreateRowContainer();
         }
 
         public StingrayRetainListView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-            CreateRetainListView();
+            CreateRowContainer();
         }
 
         public StingrayRetainListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context,
             attrs, defStyleAttr)
         {
-            CreateRetainListView();
+            CreateRowContainer();
         }
 
         public StingrayRetainListView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(
             context, attrs, defStyleAttr, defStyleRes)
         {
-            CreateRetainListView();
+            CreateRowContainer();
         }
 
         public IListAdapter Adapter
@@ -65,7 +65,7 @@ namespace Cyrodor.UI.Android.API.Component
 
         public void AddItem(View item)
         {
-            retainListView.AddView(item);
+            rowContainer.AddView(item);
             // Only the rows are tracked, so RemoveAllItems disposes rows but not separators;
             // RemoveAllViews only detaches the separators.
             viewList.Add(item);
@@ -79,14 +79,14 @@ namespace Cyrodor.UI.Android.API.Component
                 (int) TypedValue.ApplyDimension(ComplexUnitType.Dip, DividerHeight, Context.Resources.DisplayMetrics));
             separatorView.LayoutParameters = layoutParams;
 
-            retainListView.AddView(separatorView);
+            rowContainer.AddView(separatorView);
         }
 
         public int DividerHeight { get; set; }
 
         public void RemoveAllItems()
         {
-            retainListView.RemoveAllViews();
+            rowContainer.RemoveAllViews();
 
             foreach (var view in viewList)
             {
@@ -114,13 +114,13 @@ namespace Cyrodor.UI.Android.API.Component
             }
         }
 
-        private void CreateRetainListView()
+        private void CreateRowContainer()
         {
-            retainListView = new LinearLayout(Context) {Orientation = Orientation.Vertical};
+            rowContainer = new LinearLayout(Context) {Orientation = Orientation.Vertical};
             var layoutParams = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             // Children may draw outside the row container, so content scaled up is not cut off.
-            retainListView.SetClipChildren(false);
-            AddView(retainListView, layoutParams);
+            rowContainer.SetClipChildren(false);
+            AddView(rowContainer, layoutParams);
         }
 
         private readonly List<View> viewList = new List<View>();
@@ -135,7 +135,7 @@ namespace Cyrodor.UI.Android.API.Component
             {
                 RemoveAllItems();
                 dataObserver?.Dispose();
-                retainListView.Dispose();
+                rowContainer.Dispose();
                 adapter?.Dispose();
             }
 
