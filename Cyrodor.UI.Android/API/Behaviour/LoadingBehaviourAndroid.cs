@@ -74,7 +74,7 @@ namespace Cyrodor.UI.Android.API.Behaviour
 
             if (loader == null)
             {
-                ((global::Android.App.Activity)ActivityService.Service.Activity).LayoutInflater.Inflate(DefaultLoaderLayout, LoaderContainer, true);
+                ActivityService.Service.Activity.LayoutInflater.Inflate(DefaultLoaderLayout, LoaderContainer, true);
                 // The default layout must contain a view with LoaderContainerResID, or loader
                 // stays null here.
                 loader = LoaderContainer.FindViewById<ViewGroup>(LoaderContainerResID);

@@ -245,8 +245,7 @@ namespace Cyrodor.UI.Android.API.Component
 
         public void OnAnimationUpdate(ValueAnimator animation)
         {
-            var value = (int)animation.AnimatedValue;
-            viewToAnimateScroll.ScrollOffset = value;
+            viewToAnimateScroll.ScrollOffset = (int)animation.AnimatedValue;
         }
 
         protected override void Dispose(bool disposing)

@@ -29,8 +29,7 @@ namespace Cyrodor.UI.Android.API.Component
         {
             get
             {
-                var checkedIndex = CheckedRadioButtonId;
-                return IndexOfChild(FindViewById(checkedIndex));
+                return IndexOfChild(FindViewById(CheckedRadioButtonId));
             }
         }
 
@@ -66,8 +65,7 @@ namespace Cyrodor.UI.Android.API.Component
             // The child at the index must be a StingraySegmentedControlButton, or the cast throws.
             var segmentButton = (StingraySegmentedControlButton)GetChildAt(index);
             segmentButton.Checked = true;
-            var id = segmentButton.Id;
-            Check(id);
+            Check(segmentButton.Id);
             CheckedChange += OnSegmentChange;
         }
 

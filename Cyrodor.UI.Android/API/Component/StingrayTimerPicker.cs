@@ -21,8 +21,7 @@ namespace Cyrodor.UI.Android.API.Component
         /// </summary>
         public StingrayTimerPicker()
         {
-            var activityService = ActivityService.Service;
-            var activity = activityService.Activity;
+            var activity = ActivityService.Service.Activity;
 
             var themedContext = new global::Android.Support.V7.View.ContextThemeWrapper(activity,
                 16973934);
