@@ -42,27 +42,27 @@ namespace Cyrodor.UI.Android.API.Player
                 case Keycode.Headsethook:
                     // The headset hook has its own action, separate from play/pause. The receiving
                     // class decides between toggling and skipping.
-                    actionString = "cyrodor.action.TOGGLEPLAYBACKORSKIP";
+                    actionString = PlayerConstants.ACTION_TOGGLE_PLAYBACK_OR_SKIP;
                     break;
                 case Keycode.MediaPlayPause:
-                    actionString = "cyrodor.action.TOGGLEPLAYBACK";
+                    actionString = PlayerConstants.ACTION_TOGGLE_PLAYBACK;
                     break;
                 case Keycode.MediaPlay:
-                    actionString = "cyrodor.action.PLAY";
+                    actionString = PlayerConstants.ACTION_PLAY;
                     break;
                 case Keycode.MediaPause:
-                    actionString = "cyrodor.action.PAUSE";
+                    actionString = PlayerConstants.ACTION_PAUSE;
                     break;
                 case Keycode.MediaStop:
                     // Stop uses a different action string from the others. It must match what the
                     // destination listens for.
-                    actionString = "cyrodor.action.STOP.widget";
+                    actionString = PlayerConstants.ACTION_STOP_WIDGET;
                     break;
                 case Keycode.MediaNext:
-                    actionString = "cyrodor.action.NEXT";
+                    actionString = PlayerConstants.ACTION_NEXT;
                     break;
                 case Keycode.MediaPrevious:
-                    actionString = "cyrodor.action.PREVIOUS";
+                    actionString = PlayerConstants.ACTION_PREVIOUS;
                     break;
                 // Any other key returns false and is left to the system or the caller.
                 default:
