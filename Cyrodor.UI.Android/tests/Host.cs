@@ -22,7 +22,7 @@ using Xunit;
 namespace Cyrodor.UI.Android.Tests
 {
     /// <summary>
-    /// The app's part the library expects: a resumed activity on the stand-in's main looper, its
+    /// The app's part the library expects: a resumed activity on the platform's main looper, its
     /// view container in the frame service, and the UI and worker queues.
     /// </summary>
     internal static class Host

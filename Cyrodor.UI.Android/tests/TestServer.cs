@@ -31,7 +31,7 @@ namespace Cyrodor.UI.Android.Tests
         }
 
         /// <summary>
-        /// A PNG image of the given size, as the stand-in's BitmapFactory reads it.
+        /// A PNG image of the given size, as the platform's BitmapFactory reads it.
         /// </summary>
         public static byte[] Png(int width, int height)
         {
