@@ -56,8 +56,7 @@ namespace Cyrodor.FileSystem
                         {
                             this.properties[propertyName] = value;
 
-                            var ev = new PropertyChangedEventArgs(propertyName);
-                            this.OnPropertyChanged(ev);
+                            this.OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
                         }
                     }
                     return;
@@ -89,10 +88,10 @@ namespace Cyrodor.FileSystem
             // Stored values are written straight into the dictionary, so no SettingChanging or
             // PropertyChanged event fires during initialization. Stored keys that are not among
             // the defaults are ignored.
-            var f = this.Load();
-            if (f != null)
+            var storedSettings = this.Load();
+            if (storedSettings != null)
             {
-                foreach (var setting in f)
+                foreach (var setting in storedSettings)
                 {
                     if (this.properties.ContainsKey(setting.Key))
                         this.properties[setting.Key] = setting.Value;
@@ -103,10 +102,10 @@ namespace Cyrodor.FileSystem
         /// <summary>Loads the most recently saved application settings values for a Stingray.FileSystem.ApplicationSettingsBase class.</summary>
         public void Reload()
         {
-            var f = this.Load();
-            if (f != null)
+            var storedSettings = this.Load();
+            if (storedSettings != null)
             {
-                foreach (var setting in f)
+                foreach (var setting in storedSettings)
                 {
                     // Unlike Initialize, this goes through the indexer, so each differing value
                     // raises SettingChanging, may be cancelled, and then raises PropertyChanged.
@@ -116,8 +115,7 @@ namespace Cyrodor.FileSystem
             }
 
             // Raised even when Load returns null and no value changed.
-            var e = new SettingsLoadedEventArgs();
-            this.OnSettingsLoaded(e);
+            this.OnSettingsLoaded(new SettingsLoadedEventArgs());
         }
 
         /// <summary>Restores the values of all settings to their defaults.</summary>
