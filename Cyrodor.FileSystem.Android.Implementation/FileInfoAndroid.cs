@@ -47,10 +47,10 @@ namespace Cyrodor.FileSystem.Android.Implementation
 				// The entry held by the store is updated and saved first, so the stored size
 				// outlives this instance; when the store has no entry only the local size changes
 				// and nothing is saved.
-				FileInfoAndroid f = (FileInfoAndroid)this.fileSystem.GetFileInfoRef (this);
-				if (null != f) 
+				FileInfoAndroid storedFile = (FileInfoAndroid)this.fileSystem.GetFileInfoRef (this);
+				if (null != storedFile) 
 				{
-					f.SetSize (value);
+					storedFile.SetSize (value);
 					this.fileSystem.Save ();
 				}
 
@@ -130,12 +130,12 @@ namespace Cyrodor.FileSystem.Android.Implementation
 
 			// When the store already lists this file, its dates and size are taken from that
 			// entry, so building a new instance does not reset them.
-			FileInfo f = fileSystem.GetFileInfoRef (this);
-			if (null != f)
+			FileInfo storedFile = fileSystem.GetFileInfoRef (this);
+			if (null != storedFile)
 			{
-				this.CreationDate = f.CreationDate;
-				this.LastModified = f.LastModified;
-				SetSize (f.Size);
+				this.CreationDate = storedFile.CreationDate;
+				this.LastModified = storedFile.LastModified;
+				SetSize (storedFile.Size);
 			}
 			else
 			{
@@ -161,19 +161,19 @@ namespace Cyrodor.FileSystem.Android.Implementation
 			string cleanPath = NormalizePath (path);
 			// A directory path that has no '/' after trimming is a top-level entry, so it gets an
 			// empty parent path and the whole string becomes its name.
-			int p = cleanPath.LastIndexOf ("/", StringComparison.Ordinal);
-			if (-1 == p)
+			int lastSlash = cleanPath.LastIndexOf ("/", StringComparison.Ordinal);
+			if (-1 == lastSlash)
 			{
 				this.Path = string.Empty;
 				this.Name = cleanPath;
 			}
 			else 
 			{
-				this.Name = cleanPath.Substring (p + 1);
+				this.Name = cleanPath.Substring (lastSlash + 1);
 				// The parent part is normalized again so that leading or trailing slashes left on
 				// it are trimmed. Example: "docs/photos/2020" gives Path "docs/photos" and Name
 				// "2020".
-				this.Path = NormalizePath (cleanPath.Substring (0, p));
+				this.Path = NormalizePath (cleanPath.Substring (0, lastSlash));
 			}
 
 			UpdateFileSystemPath ();
@@ -217,10 +217,10 @@ namespace Cyrodor.FileSystem.Android.Implementation
 		/// <summary>
 		/// Changes the directory of the file
 		/// </summary>
-		/// <param name="p">The new parent directory.</param>
-		public void ChangeDirectory (string p)
+		/// <param name="path">The new parent directory.</param>
+		public void ChangeDirectory (string path)
 		{
-			this.Path = NormalizePath (p);
+			this.Path = NormalizePath (path);
 			UpdateFileSystemPath ();
 		}
 
@@ -228,11 +228,11 @@ namespace Cyrodor.FileSystem.Android.Implementation
 		/// <summary>
 		/// Changes the name of the file
 		/// </summary>
-		/// <param name="f">The new filename.</param>
-		public override void ChangeName (string f)
+		/// <param name="newName">The new filename.</param>
+		public override void ChangeName (string newName)
 		{
 			// The new name passes the same invalid-character checks as a constructed file's name.
-			this.Name = NormalizeFile (f);
+			this.Name = NormalizeFile (newName);
 			UpdateFileSystemPath ();
 		}
 
@@ -240,10 +240,10 @@ namespace Cyrodor.FileSystem.Android.Implementation
 		/// <summary>
 		/// Changes the source of the file.
 		/// </summary>
-		/// <param name="s">S.</param>
-		public void ChangeSource (FileInfoSource s)
+		/// <param name="source">The new source.</param>
+		public void ChangeSource (FileInfoSource source)
 		{
-			this.Source = s;
+			this.Source = source;
 			UpdateFileSystemPath ();
 		}
 
