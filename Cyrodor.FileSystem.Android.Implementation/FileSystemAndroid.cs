@@ -810,9 +810,9 @@ namespace Cyrodor.FileSystem.Android.Implementation
 			var fileInfoAndroid = (FileInfoAndroid)path;
 			var splittedPath = (fileInfoAndroid.Path + "/" + fileInfoAndroid.Name).Split(new[] { '/' },
 				StringSplitOptions.RemoveEmptyEntries);
-			int iterationSeats = path.IsDirectory ? splittedPath.Length : splittedPath.Length - 1;
+			int folderCount = path.IsDirectory ? splittedPath.Length : splittedPath.Length - 1;
 			var actualDirectory = root;
-			for (int i = 0; i < iterationSeats; i++)
+			for (int i = 0; i < folderCount; i++)
 			{
 				string currentFolderName = splittedPath[i];
 				actualDirectory = actualDirectory.SubDirectories.Find(v => v.Current == currentFolderName) ??
@@ -837,9 +837,9 @@ namespace Cyrodor.FileSystem.Android.Implementation
 			var fileInfoAndroid = (FileInfoAndroid)path;
 			var splittedPath = (fileInfoAndroid.Path + "/" + fileInfoAndroid.Name).Split(new[] { '/' },
 				StringSplitOptions.RemoveEmptyEntries);
-			int iterationSeats = path.IsDirectory ? splittedPath.Length : splittedPath.Length - 1;
+			int folderCount = path.IsDirectory ? splittedPath.Length : splittedPath.Length - 1;
 			var actualDirectory = root;
-			for (int i = 0; i < iterationSeats; i++)
+			for (int i = 0; i < folderCount; i++)
 			{
 				string currentFolderName = splittedPath[i];
 				DirectoryItem res = actualDirectory.SubDirectories.Find(v => v.Current == currentFolderName);
@@ -868,9 +868,9 @@ namespace Cyrodor.FileSystem.Android.Implementation
 		{
 			var splittedPath = (fileInfoAndroid.Path + "/" + fileInfoAndroid.Name).Split(new[] { '/' },
 				StringSplitOptions.RemoveEmptyEntries);
-			int iterationSeats = fileInfoAndroid.IsDirectory ? splittedPath.Length : splittedPath.Length - 1;
+			int folderCount = fileInfoAndroid.IsDirectory ? splittedPath.Length : splittedPath.Length - 1;
 			var actualDirectory = root;
-			for (int i = 0; i < iterationSeats; i++)
+			for (int i = 0; i < folderCount; i++)
 			{
 				var currentFolderName = splittedPath[i];
 				var res = actualDirectory.SubDirectories.Find(v => v.Current == currentFolderName);
@@ -897,9 +897,9 @@ namespace Cyrodor.FileSystem.Android.Implementation
 		{
 			var splittedPath = (fileInfoAndroid.Path + "/" + fileInfoAndroid.Name).Split(new[] { '/' },
 				StringSplitOptions.RemoveEmptyEntries);
-			int iterationSeats = fileInfoAndroid.IsDirectory ? splittedPath.Length : splittedPath.Length - 1;
+			int folderCount = fileInfoAndroid.IsDirectory ? splittedPath.Length : splittedPath.Length - 1;
 			var actualDirectory = root;
-			for (int i = 0; i < iterationSeats; i++)
+			for (int i = 0; i < folderCount; i++)
 			{
 				var currentFolderName = splittedPath[i];
 				var res = actualDirectory.SubDirectories.Find(v => v.Current == currentFolderName);
@@ -927,9 +927,9 @@ namespace Cyrodor.FileSystem.Android.Implementation
 		{
 			var splittedPath = (fileInfoAndroid.Path + "/" + fileInfoAndroid.Name).Split(new[] { '/' },
 				StringSplitOptions.RemoveEmptyEntries);
-			int iterationSeats = fileInfoAndroid.IsDirectory ? splittedPath.Length : splittedPath.Length - 1;
+			int folderCount = fileInfoAndroid.IsDirectory ? splittedPath.Length : splittedPath.Length - 1;
 			var actualDirectory = root;
-			for (int i = 0; i < iterationSeats; i++)
+			for (int i = 0; i < folderCount; i++)
 			{
 				var currentFolderName = splittedPath[i];
 				var res = actualDirectory.SubDirectories.Find(v => v.Current == currentFolderName);
