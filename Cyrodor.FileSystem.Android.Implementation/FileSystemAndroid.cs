@@ -99,8 +99,8 @@ namespace Cyrodor.FileSystem.Android.Implementation
 		{
 			SetApplicationContext(appContext);
 			root = new DirectoryItem();
-			fileSystemFileInfo = new FileInfoAndroid(this, FileInfoSource.Internal, "/", FILE_SYSTEM_FILENAME);
-			fileSystemFileInfoBackup = new FileInfoAndroid(this, FileInfoSource.Internal, "/", FILE_SYSTEM_BACKUP_FILENAME);
+			fileSystemFileInfo = new FileInfoAndroid(this, FILE_SYSTEM_SOURCE, "/", FILE_SYSTEM_FILENAME);
+			fileSystemFileInfoBackup = new FileInfoAndroid(this, FILE_SYSTEM_SOURCE, "/", FILE_SYSTEM_BACKUP_FILENAME);
 		}
 
 		/// <summary>
