@@ -32,7 +32,7 @@ namespace MeldaVex.API.Cache
         /// </summary>
         private const long SAVE_DELAY_MS = 30000;
 
-        private readonly CyrodorCache cachedFiles;
+        private readonly CyrodorCache memoryCache;
         /// <summary>
         /// Days are counted from this fixed UTC date so that LastDayUsed can be stored as a small
         /// integer.
@@ -46,19 +46,19 @@ namespace MeldaVex.API.Cache
 
         protected CyrodorFileSystemCache()
         {
-            cachedFiles = ObjectFactory.Create<CyrodorCache>();
+            memoryCache = ObjectFactory.Create<CyrodorCache>();
         }
 
         public DataConverterDelegate DataConverter
         {
-            get { return cachedFiles.DataConverter; }
-            set { cachedFiles.DataConverter = value; }
+            get { return memoryCache.DataConverter; }
+            set { memoryCache.DataConverter = value; }
         }
 
         public int MaxNbDownload
         {
-            get { return cachedFiles.MaxNbDownload; }
-            set { cachedFiles.MaxNbDownload = value; }
+            get { return memoryCache.MaxNbDownload; }
+            set { memoryCache.MaxNbDownload = value; }
         }
 
         protected CyrodorDictionary<Uri, FileCacheItem> FileSystem { get; private set; }
@@ -70,7 +70,7 @@ namespace MeldaVex.API.Cache
         {
             lock (this)
             {
-                cachedFiles.ClearCache();
+                memoryCache.ClearCache();
             }
         }
 
@@ -85,7 +85,7 @@ namespace MeldaVex.API.Cache
             // items are stamped with the day they were used.
             currentDay = GetDaysSinceBaseline(DateTime.Now);
 
-            cachedFiles.Initialize(maxCachedSize, threads);
+            memoryCache.Initialize(maxCachedSize, threads);
 
             NewFileIndex = 1;
             FileSystemName = fileSystemName;
@@ -113,7 +113,7 @@ namespace MeldaVex.API.Cache
         public void RequestItem(Uri url, int version, CacheDelegate cacheDelegate)
         {
             // Memory hit: the delegate is answered without taking the lock or touching disk.
-            if (cachedFiles.CallDelegateIfItemExist(url, version, cacheDelegate))
+            if (memoryCache.CallDelegateIfItemExist(url, version, cacheDelegate))
                 return;
 
             lock (this)
@@ -134,7 +134,7 @@ namespace MeldaVex.API.Cache
                             // The disk data is promoted to the memory cache, and the second
                             // CallDelegateIfItemExist answers from there. If it still misses,
                             // the memory cache did not keep it, and the disk data is handed over.
-                            cachedFiles.AddItemToCache(url, version, data);
+                            memoryCache.AddItemToCache(url, version, data);
 
                             // The usage day is updated at most once per day per item, which avoids
                             // a save on every hit.
@@ -144,7 +144,7 @@ namespace MeldaVex.API.Cache
                                 RefreshSaveTimer();
                             }
 
-                            if (!cachedFiles.CallDelegateIfItemExist(url, version, cacheDelegate))
+                            if (!memoryCache.CallDelegateIfItemExist(url, version, cacheDelegate))
                             {
                                 cacheDelegate(data);
                             }
@@ -206,7 +206,7 @@ namespace MeldaVex.API.Cache
                     };
 
                     lookupObject.AddDelegateToItem(cacheDelegate, fileCacheItem);
-                    cachedFiles.RequestItem(url, version, workerThreadDelegate);
+                    memoryCache.RequestItem(url, version, workerThreadDelegate);
                 }
             }
         }
@@ -224,7 +224,7 @@ namespace MeldaVex.API.Cache
 
         internal void TestCache()
         {
-            cachedFiles.TestCache();
+            memoryCache.TestCache();
         }
 
         protected abstract IDisposable CacheDataFromFile(int fileIndex);
