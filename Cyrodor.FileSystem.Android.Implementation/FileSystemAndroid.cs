@@ -28,7 +28,7 @@ namespace Cyrodor.FileSystem.Android.Implementation
 		{
 			public DirectoryItem Parent;
 
-			public readonly string Current = string.Empty;
+			public readonly string Name = string.Empty;
 			public readonly List<FileInfo> Files = new List<FileInfo>();
 			public readonly List<DirectoryItem> SubDirectories = new List<DirectoryItem>();
 
@@ -39,13 +39,13 @@ namespace Cyrodor.FileSystem.Android.Implementation
 			public DirectoryItem(DirectoryItem parent, string name)
 			{
 				Parent = parent;
-				Current = name;
+				Name = name;
 			}
 
 			public DirectoryItem(DirectoryItem parent, FileInfoAndroid fileInfo)
 			{
 				Parent = parent;
-				Current = fileInfo.Name;
+				Name = fileInfo.Name;
 			}
 
 			/// <summary>
@@ -68,7 +68,7 @@ namespace Cyrodor.FileSystem.Android.Implementation
 				string fullPath = "";
 				while (directory != null)
 				{
-					fullPath = directory.Current + "/" + fullPath;
+					fullPath = directory.Name + "/" + fullPath;
 					directory = directory.Parent;
 				}
 				return fullPath;
@@ -503,7 +503,7 @@ namespace Cyrodor.FileSystem.Android.Implementation
 			var dstDirItem = GetDirFromPath(pathDst);
 			// The copied folder keeps its own name under the destination; the next line creates it
 			// in the tree when it is absent.
-			var dstDirInfo = new FileInfoAndroid(this, pathDst.Source, dstDirItem.ToFullPath() + "/" + srcDirectory.Current);
+			var dstDirInfo = new FileInfoAndroid(this, pathDst.Source, dstDirItem.ToFullPath() + "/" + srcDirectory.Name);
 			if (!dstDirInfo.Exists)
 			{
 				GetDirFromPath(dstDirInfo);
@@ -815,7 +815,7 @@ namespace Cyrodor.FileSystem.Android.Implementation
 			for (int i = 0; i < folderCount; i++)
 			{
 				string currentFolderName = splittedPath[i];
-				actualDirectory = actualDirectory.SubDirectories.Find(v => v.Current == currentFolderName) ??
+				actualDirectory = actualDirectory.SubDirectories.Find(v => v.Name == currentFolderName) ??
 				                  CreateDir(actualDirectory, currentFolderName);
 			}
 			return actualDirectory;
@@ -842,7 +842,7 @@ namespace Cyrodor.FileSystem.Android.Implementation
 			for (int i = 0; i < folderCount; i++)
 			{
 				string currentFolderName = splittedPath[i];
-				DirectoryItem res = actualDirectory.SubDirectories.Find(v => v.Current == currentFolderName);
+				DirectoryItem res = actualDirectory.SubDirectories.Find(v => v.Name == currentFolderName);
 				if (res == null)
 				{
 					return null;
@@ -873,7 +873,7 @@ namespace Cyrodor.FileSystem.Android.Implementation
 			for (int i = 0; i < folderCount; i++)
 			{
 				var currentFolderName = splittedPath[i];
-				var res = actualDirectory.SubDirectories.Find(v => v.Current == currentFolderName);
+				var res = actualDirectory.SubDirectories.Find(v => v.Name == currentFolderName);
 				if (res == null)
 				{
 					return false;
@@ -902,7 +902,7 @@ namespace Cyrodor.FileSystem.Android.Implementation
 			for (int i = 0; i < folderCount; i++)
 			{
 				var currentFolderName = splittedPath[i];
-				var res = actualDirectory.SubDirectories.Find(v => v.Current == currentFolderName);
+				var res = actualDirectory.SubDirectories.Find(v => v.Name == currentFolderName);
 				if (res == null)
 				{
 					return false;
@@ -932,7 +932,7 @@ namespace Cyrodor.FileSystem.Android.Implementation
 			for (int i = 0; i < folderCount; i++)
 			{
 				var currentFolderName = splittedPath[i];
-				var res = actualDirectory.SubDirectories.Find(v => v.Current == currentFolderName);
+				var res = actualDirectory.SubDirectories.Find(v => v.Name == currentFolderName);
 				if (res == null)
 				{
 					return -1;
