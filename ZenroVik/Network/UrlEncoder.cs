@@ -4,7 +4,7 @@ using System.Text;
 
 namespace ZenroVik.Network
 {
-	using ZenroVik.Cryptography;
+	using System.Security.Cryptography;
 	using Stingray.Utils.API;
 
 	/// <summary>

@@ -1,5 +1,5 @@
 using System;
-using ZenroVik.Cryptography;
+using System.Security.Cryptography;
 using ZenroVik.Network;
 
 namespace ZenroVik.Network
