@@ -1,6 +1,4 @@
-using ZenroVik.Manager;
 using ZenroVik.Model;
-using ZenroVik.UIComponent;
 using Cyrodor.UI.Core;
 using Cyrodor.UI.Core.Component;
 using Stingray.Utils.API;

@@ -4,10 +4,7 @@ using Cyrodor.UI.Core;
 using Cyrodor.UI.Core.Component;
 using Stingray.Utils.API;
 using Stingray.Utils.API.Collections;
-using ZenroVik.Karaoke;
-using ZenroVik.Menu;
 using ZenroVik.Deployment;
-using ZenroVik.Manager;
 
 
 namespace ZenroVik.Model
