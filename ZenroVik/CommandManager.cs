@@ -89,7 +89,7 @@ namespace ZenroVik
 		/// <summary>
 		/// Navigates to KaraokePlayer page.
 		/// </summary>
-		public void NavigateToNavigateToKaraokePlayer(String songPackageKey)
+		public void NavigateToKaraokePlayer(String songPackageKey)
 		{	
 			UiThread.Call (()=> 
 				{
@@ -103,7 +103,7 @@ namespace ZenroVik
 				});
 		}
 
-		public void NavigateToNavigateToKaraokePlayerTitle(String songPackageKey)
+		public void NavigateToKaraokePlayerTitle(String songPackageKey)
 		{
 			UiThread.Call (()=> 
 				{
@@ -119,7 +119,7 @@ namespace ZenroVik
 			UiThread.Call (() => 
 				{
 					SplashModel model = (SplashModel)KaraokeUI.CreateViewModel(typeof(SplashModel));
-					IStingrayPage page = (IStingrayPage)CreatePage<ISplashPage>(model, "Splash");
+					IStingrayPage page = CreatePage<ISplashPage>(model, "Splash");
 					this.PushControllerAnimated(page);
 				});
 		}

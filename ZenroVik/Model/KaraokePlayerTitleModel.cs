@@ -21,7 +21,7 @@ namespace ZenroVik.Model
 		/// Opens the player for the given package key; SongPackageKey is not used here.
 		/// </summary>
 		public void StartPlayer(String currentKey){
-			CommandManager.NavigateToNavigateToKaraokePlayer(currentKey);
+			CommandManager.NavigateToKaraokePlayer(currentKey);
 		}
 	}
 }

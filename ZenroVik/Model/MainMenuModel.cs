@@ -19,7 +19,7 @@ namespace ZenroVik.Model
 		/// Goes to the title screen first, not straight to the player.
 		/// </summary>
 		public void PlaySong(String songPackageKey) {
-			CommandManager.NavigateToNavigateToKaraokePlayerTitle(songPackageKey);
+			CommandManager.NavigateToKaraokePlayerTitle(songPackageKey);
 		}
 
 	}
