@@ -65,7 +65,7 @@ namespace ZenroVik.Deployment
             Logs.SetLevel(Level.Debug, "WebRequestAsyncAndroid");
         }
 
-        public int CurrentPacakgeDownloadPercentage
+        public int CurrentPackageDownloadPercentage
         {
             get
             {
@@ -91,7 +91,7 @@ namespace ZenroVik.Deployment
                 {
                     foreach (Package package in PackageManager)
                     {
-                        PackageStatus packageStatus = AreUpdaterParamsFullfiled(package,
+                        PackageStatus packageStatus = AreUpdaterParamsFulfilled(package,
                             currentState == PackageUpdaterState.IsUpdatingPackages);
                         UpdatePackageStatus(package, packageStatus);
                     }
@@ -128,13 +128,13 @@ namespace ZenroVik.Deployment
             webRequest.DownloadStringFailed -= this.OnDownloadStringFailed;
             webRequest.DownloadStringFailed += this.OnDownloadStringFailed;
 
-            Promise<Uri, StingrayVoid> bundleRequetPromise = getEncryptedBundleUri.Invoke();
-            bundleRequetPromise.OnThen += uri => webRequest.DownloadString(uri);
+            Promise<Uri, StingrayVoid> bundleRequestPromise = getEncryptedBundleUri.Invoke();
+            bundleRequestPromise.OnThen += uri => webRequest.DownloadString(uri);
 
             // When the bundle URI cannot be obtained, there is exactly one retry, after a
             // one-second delay. If that also fails, both UpdateDownloadError and
             // UpdateInitializationError are raised.
-            bundleRequetPromise.OnOtherwise += @void =>
+            bundleRequestPromise.OnOtherwise += @void =>
             {
                 Logs.Debug("First bundle request failed, trying a second time.", "PackageUpdater");
                 ITimer retryTimer = ObjectFactory.CreateAbstract<ITimer>();
@@ -315,30 +315,30 @@ namespace ZenroVik.Deployment
             AddIconToDownloadQueueIfNeeded(song.Metadata.Data.FirstOrDefault(l => l.Name.StartsWith("SONG_ICON", StringComparison.OrdinalIgnoreCase)), package, packageItem);
         }
 
-        private PackageStatus AreUpdaterParamsFullfiled(string id, bool willUpdate)
+        private PackageStatus AreUpdaterParamsFulfilled(string id, bool willUpdate)
         {
             Package package = PackageManager.GetPackageFromKey(id);
-            return AreUpdaterParamsFullfiled(package, willUpdate);
+            return AreUpdaterParamsFulfilled(package, willUpdate);
         }
 
-        private PackageStatus AreUpdaterParamsFullfiled(Package package, bool willUpdate)
+        private PackageStatus AreUpdaterParamsFulfilled(Package package, bool willUpdate)
         {
             // The same gap in local files gives Deleting while an update is running and Preview
             // otherwise. Files the params do not ask for never count against a package.
-            PackageStatus outsideOfdateStatus = willUpdate ? PackageStatus.Deleting : PackageStatus.Preview;
+            PackageStatus outOfDateStatus = willUpdate ? PackageStatus.Deleting : PackageStatus.Preview;
 
             if (Params.UpdateAudioMix && (package.AudioMix == null || !package.AudioMix.Exists))
-                return outsideOfdateStatus;
+                return outOfDateStatus;
             if (Params.UpdateKml && (package.Kml == null || !package.Kml.Exists))
-                return outsideOfdateStatus;
+                return outOfDateStatus;
             if (Params.UpdateLyrics && (package.Lyrics == null || !package.Lyrics.Exists))
-                return outsideOfdateStatus;
+                return outOfDateStatus;
             if (Params.UpdateSongBg && (package.Background == null || !package.Background.Exists))
-                return outsideOfdateStatus;
+                return outOfDateStatus;
             if (Params.UpdateSongIcon && (package.Icon == null || !package.Icon.Exists))
-                return outsideOfdateStatus;
+                return outOfDateStatus;
             if (Params.UpdateVoiceMix && (package.VoiceMix == null || !package.VoiceMix.Exists))
-                return outsideOfdateStatus;
+                return outOfDateStatus;
             return PackageStatus.OK;
         }
 
@@ -379,15 +379,15 @@ namespace ZenroVik.Deployment
                 return;
             }
 
-            bool packagesToDownloadCount;
+            bool updateNeeded;
 
-            packagesToDownloadCount = CheckIfUpdateNeeded(result);
+            updateNeeded = CheckIfUpdateNeeded(result);
 
             // The state goes back to NonBusy before the events are raised, so a handler may call
             // StartUpdatingPackages from inside them.
             CurrentState = PackageUpdaterState.NonBusy;
 
-            if (packagesToDownloadCount && UpdateAvailable != null)
+            if (updateNeeded && UpdateAvailable != null)
             {
                 UpdateAvailable.Invoke(this, new UpdaterEventArgs());
             }
@@ -396,7 +396,7 @@ namespace ZenroVik.Deployment
             {
                 CheckForUpdateCompleted.Invoke(this, new CheckForUpdateEventArgs
                 {
-                    UpdateNeeded = packagesToDownloadCount
+                    UpdateNeeded = updateNeeded
                 });
             }
         }
@@ -421,7 +421,7 @@ namespace ZenroVik.Deployment
             // This marks the file as finished before any outcome is checked, even on error or
             // cancel. Without it HasMoreFileToDownload would keep returning this file and the loop
             // would download it again.
-            currentFileItem.BytesReveiced = currentFileItem.BytesTotal;
+            currentFileItem.BytesReceived = currentFileItem.BytesTotal;
             if (e.Error != null)
             {
                 // After an error or cancel the rest of this package's files are abandoned and the
@@ -499,9 +499,9 @@ namespace ZenroVik.Deployment
 
         private void DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs args)
         {
-            currentFileItem.BytesReveiced = args.BytesReceived;
-            if (currentFileItem.BytesReveiced > currentFileItem.BytesTotal)
-                currentFileItem.BytesReveiced = currentFileItem.BytesTotal;
+            currentFileItem.BytesReceived = args.BytesReceived;
+            if (currentFileItem.BytesReceived > currentFileItem.BytesTotal)
+                currentFileItem.BytesReceived = currentFileItem.BytesTotal;
             if (PackageUpdateProgress != null)
                 PackageUpdateProgress.Invoke(this,
                     new UpdaterPackageUpdateProgressEventArgs(currentPackageItem.GetDownloadPercentage()));
@@ -708,7 +708,7 @@ namespace ZenroVik.Deployment
 
         private void OnPackageUpdateCompleted(UpdaterPackageEventArgs packageEvent)
         {
-            PackageStatus packageStatus = this.AreUpdaterParamsFullfiled(packageEvent.Id, false);
+            PackageStatus packageStatus = this.AreUpdaterParamsFulfilled(packageEvent.Id, false);
             this.UpdatePackageStatus(packageEvent.Id, packageStatus);
             packageManager.Save(fileSystem, this.packageStatus);
             if (PackageUpdateCompleted != null)
@@ -791,7 +791,7 @@ namespace ZenroVik.Deployment
 
         private sealed class FileItem
         {
-            public long BytesReveiced;
+            public long BytesReceived;
             public long BytesTotal;
             public FileInfo Filename;
             public FileInfo TempFilename;
@@ -809,7 +809,7 @@ namespace ZenroVik.Deployment
                 float bytesTotalCounter = 0.0f;
                 foreach (FileItem fileItem in this.FilesToDownload)
                 {
-                    bytesReceivedCounter += fileItem.BytesReveiced;
+                    bytesReceivedCounter += fileItem.BytesReceived;
                     bytesTotalCounter += fileItem.BytesTotal;
                 }
                 // With no files, or only zero-byte files, the division is 0/0 in float, which
@@ -822,16 +822,16 @@ namespace ZenroVik.Deployment
             public FileItem GetNextFileToDownload()
             {
                 // Files whose progress counter is still zero count as not started. Once a file
-                // completes, or fails, its BytesReveiced is set to BytesTotal. So it is never
+                // completes, or fails, its BytesReceived is set to BytesTotal. So it is never
                 // picked again, and the package loop moves forward.
-                return FilesToDownload.FirstOrDefault(f => f.BytesReveiced == 0);
+                return FilesToDownload.FirstOrDefault(f => f.BytesReceived == 0);
             }
 
             public bool HasMoreFileToDownload()
             {
                 // A file with BytesTotal of 0 never counts as pending. For such a file
                 // GetNextFileToDownload could still return it if this check were removed.
-                return FilesToDownload.Any(f => f.BytesReveiced < f.BytesTotal);
+                return FilesToDownload.Any(f => f.BytesReceived < f.BytesTotal);
             }
         }
     }
