@@ -123,8 +123,8 @@ namespace ZenroVik.Deployment
 
             // Removing before adding keeps exactly one subscription when CheckForUpdate is called
             // more than once.
-            webRequest.DownloadStringCompleted -= CheckForUpdate;
-            webRequest.DownloadStringCompleted += CheckForUpdate;
+            webRequest.DownloadStringCompleted -= this.OnDownloadStringCompleted;
+            webRequest.DownloadStringCompleted += this.OnDownloadStringCompleted;
             webRequest.DownloadStringFailed -= this.OnDownloadStringFailed;
             webRequest.DownloadStringFailed += this.OnDownloadStringFailed;
 
@@ -342,10 +342,10 @@ namespace ZenroVik.Deployment
             return PackageStatus.OK;
         }
 
-        private void CheckForUpdate(object sender, DownloadStringCompletedEventArgs args)
+        private void OnDownloadStringCompleted(object sender, DownloadStringCompletedEventArgs args)
         {
             // This handler detaches itself on every path, so one subscription serves one check.
-            webRequest.DownloadStringCompleted -= CheckForUpdate;
+            webRequest.DownloadStringCompleted -= this.OnDownloadStringCompleted;
             if (args.Error != null)
             {
                 OnInitializationError(args.Error);
