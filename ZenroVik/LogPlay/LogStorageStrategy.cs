@@ -37,7 +37,7 @@ namespace ZenroVik.LogPlay
         /// <summary>
         /// Holding logs
         /// </summary>
-        private List<LogPlayItemDs> itemsBeeingSent;
+        private List<LogPlayItemDs> itemsBeingSent;
 
         /// <summary>
         /// Platform
@@ -113,7 +113,7 @@ namespace ZenroVik.LogPlay
         {
             // A non-null field means a send is still in flight, so a timer tick or Init during
             // that time does nothing and the same items are never posted twice.
-            if (itemsBeeingSent == null)
+            if (itemsBeingSent == null)
             {
                 var itemsToSend = storage.LogPlayItems;
                 // Locking the stored list while copying it keeps an item added during the copy
@@ -125,24 +125,24 @@ namespace ZenroVik.LogPlay
                         // A snapshot is sent so that songs stored while the request is in flight
                         // stay in storage and are not removed when it succeeds. An empty store
                         // leaves the field null, so no request is made.
-                        itemsBeeingSent = new List<LogPlayItemDs>(itemsToSend);
+                        itemsBeingSent = new List<LogPlayItemDs>(itemsToSend);
                     }
                 }
 
-                if (itemsBeeingSent != null)
+                if (itemsBeingSent != null)
                 {
-                    var promise = requestFactory.Create<LogPlayRequest>().SendRequest(itemsBeeingSent, requestFactory.Sku, DeviceId, Platform);
+                    var promise = requestFactory.Create<LogPlayRequest>().SendRequest(itemsBeingSent, requestFactory.Sku, DeviceId, Platform);
                     promise.OnThen += (obj) =>
                     {
                         // Only the snapshot is removed, and only on success. After a failure the
                         // items stay stored and are retried on the next send.
-                        storage.RemoveItems(itemsBeeingSent);
+                        storage.RemoveItems(itemsBeingSent);
                         storage.Store();
                     };
 
                     // Clearing the field on every outcome, success or failure, reopens sending.
                     // Otherwise one failed request would block all later sends.
-                    promise.OnAlways += () => { itemsBeeingSent = null; };
+                    promise.OnAlways += () => { itemsBeingSent = null; };
                 }
             }
         }
