@@ -57,7 +57,7 @@ namespace ZenroVik.Network.DataSources {
         public List<CategoryDs> Categories { get; set; }
 
         [XmlAttribute("country")]
-        public string Counrty { get; set; }
+        public string Country { get; set; }
 
         [XmlAttribute("sku")]
         public string Sku { get; set; }
