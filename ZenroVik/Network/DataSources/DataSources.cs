@@ -168,10 +168,10 @@ namespace ZenroVik.Network.DataSources {
         /// </summary>
         [XmlAttribute("d")]
         public string ServerLastUpdateTimestamp { get {
-                return LastModifiedDate.ToString("yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                return LastModifiedDate.ToString(SelrotecConstants.DATETIME_TO_STRING_ISO_FORMATTER, System.Globalization.CultureInfo.InvariantCulture);
             } set {
                 DateTime parsedDate;
-                DateTime.TryParseExact(value, "yyyy-MM-ddTHH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsedDate);
+                DateTime.TryParseExact(value, SelrotecConstants.DATETIME_TO_STRING_ISO_FORMATTER, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsedDate);
                 LastModifiedDate = parsedDate;
             }
         }
