@@ -30,9 +30,9 @@ namespace ZenroVik.Network
                 requestSignature = Uri.EscapeDataString(Convert.ToBase64String(hmacsha1.ComputeHash(urlBytes)));
             }
 
-            string nexusSymbol = urlStr.Contains("?") ? "&" : "?";
+            string separator = urlStr.Contains("?") ? "&" : "?";
 
-            return new System.Uri(urlStr + nexusSymbol + "signature=" + requestSignature);
+            return new System.Uri(urlStr + separator + "signature=" + requestSignature);
         }
     }
 }
