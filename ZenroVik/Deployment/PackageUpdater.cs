@@ -323,7 +323,7 @@ namespace ZenroVik.Deployment
 
         private PackageStatus AreUpdaterParamsFulfilled(Package package, bool willUpdate)
         {
-            // The same gap in local files gives Deleting while an update is running and Preview
+            // The same missing local file gives Deleting while an update is running and Preview
             // otherwise. Files the params do not ask for never count against a package.
             PackageStatus outOfDateStatus = willUpdate ? PackageStatus.Deleting : PackageStatus.Preview;
 
