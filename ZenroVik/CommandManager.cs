@@ -107,9 +107,9 @@ namespace ZenroVik
 		{
 			UiThread.Call (()=> 
 				{
-					var karaokePlayerModel = this.KaraokeUI.CreateViewModel(typeof(KaraokePlayerTitleModel)) as KaraokePlayerTitleModel;
-					karaokePlayerModel.SongPackageKey = songPackageKey;
-					IStingrayPage karaokePlayerTitlePage = this.CreatePage<IKaraokePlayerTitlePage>(karaokePlayerModel, "KaraokePlayerTitle");
+					var karaokePlayerTitleModel = this.KaraokeUI.CreateViewModel(typeof(KaraokePlayerTitleModel)) as KaraokePlayerTitleModel;
+					karaokePlayerTitleModel.SongPackageKey = songPackageKey;
+					IStingrayPage karaokePlayerTitlePage = this.CreatePage<IKaraokePlayerTitlePage>(karaokePlayerTitleModel, "KaraokePlayerTitle");
 					PushControllerAnimated(karaokePlayerTitlePage);
 				});
 		}
