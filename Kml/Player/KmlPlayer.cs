@@ -89,14 +89,14 @@ namespace Kml.Player
         /// <summary>
         /// Clamps to 0..DurationMs so the timeline is never queried outside the song.
         /// </summary>
-        public void Seek(int timenMs)
+        public void Seek(int timeMs)
         {
-            if (timenMs < 0)
-                timenMs = 0;
-            else if (timenMs > Song.DurationMs)
-                timenMs = Song.DurationMs;
+            if (timeMs < 0)
+                timeMs = 0;
+            else if (timeMs > Song.DurationMs)
+                timeMs = Song.DurationMs;
 
-            CurrentTime = timenMs;
+            CurrentTime = timeMs;
         }
 
         public void Skip(int deltaMs)
@@ -106,12 +106,12 @@ namespace Kml.Player
 
         public override string ToString()
         {
-            var string_ = new System.Text.StringBuilder();
+            var builder = new System.Text.StringBuilder();
 
             foreach (var item in timeline)
-                string_.AppendLine(item.ToString());
+                builder.AppendLine(item.ToString());
 
-            return string_.ToString();
+            return builder.ToString();
         }
 
         /// <summary>
@@ -137,7 +137,7 @@ namespace Kml.Player
                 var currentPageIndex = i/maxNbShowLine;
 
                 var slopeValue = DEFAULT_SLOPE_VALUE;
-                var realSlopValue = DEFAULT_SLOPE_VALUE;
+                var realSlopeValue = DEFAULT_SLOPE_VALUE;
 
                 var prevNbLineToEmpty = nbLineToEmpty;
                 nbLineToEmpty = ActionScriptComputeNbLineToEmpty(lines, maxNbShowLine, i + maxNbShowLine);
@@ -199,13 +199,13 @@ namespace Kml.Player
                 var endTimecodeOffset = prevPageFirstLineEndTimecode;
                 // When the next page would need to appear before the current page has emptied,
                 // current lines fade out on a line-index/time slope: line j leaves at (j - offset)
-                // / slope. The slope is clamped to 0.001..0.004 lines per ms, and realSlopValue
+                // / slope. The slope is clamped to 0.001..0.004 lines per ms, and realSlopeValue
                 // keeps the unclamped value for the fallback below.
                 if (nextPageFirstLineStartTimecode < prevPageFirstLineEndTimecode)
                 {
                     // Example: 4 lines and a 1500 ms overlap give a slope of 3/1500 = 0.002.
                     slopeValue = (prevNbLineToEmpty - 1.0) / (prevPageFirstLineEndTimecode - nextPageFirstLineStartTimecode);
-                    realSlopValue = slopeValue;
+                    realSlopeValue = slopeValue;
 
                     if (slopeValue < MIN_SLOPE_VALUE)
                     {
@@ -269,7 +269,7 @@ namespace Kml.Player
                     {
                         lineCurrentPageFadeOutTime = nextLineNextPageFadeInTime;
 
-                        slopeValue = realSlopValue;
+                        slopeValue = realSlopeValue;
                         predictorFunctionOffset = j - slopeValue*nextLineNextPageFadeInTime;
                         lastLineCurrentPageFadeOutTime = (int) ((j - predictorFunctionOffset)/slopeValue);
                     }
