@@ -149,18 +149,18 @@ namespace Kml.Player
                     // to at least 1 ms. Example: a start of -150 gives a 250 ms fade from 0.
                     for (var j = 0; j < prevNbLineToEmpty; j++)
                     {
-                        var lineA = lines[j];
-                        KmlDebug.AssertThrow<InvalidOperationException>(lineA.Timecode.FadeInStartTime == 0 || lineA.Timecode.FadeInStartTime == firstLineDelayStartTimecode + DELAY_BETWEEN_FADEIN * j, "FadeInStartTime is already initialized.");
-                        lineA.Timecode.FadeInStartTime = firstLineDelayStartTimecode + DELAY_BETWEEN_FADEIN * j;
+                        var firstPageLine = lines[j];
+                        KmlDebug.AssertThrow<InvalidOperationException>(firstPageLine.Timecode.FadeInStartTime == 0 || firstPageLine.Timecode.FadeInStartTime == firstLineDelayStartTimecode + DELAY_BETWEEN_FADEIN * j, "FadeInStartTime is already initialized.");
+                        firstPageLine.Timecode.FadeInStartTime = firstLineDelayStartTimecode + DELAY_BETWEEN_FADEIN * j;
                         var duration = FADEIN_DURATION;
-                        if (0 > lineA.Timecode.FadeInStartTime)
+                        if (0 > firstPageLine.Timecode.FadeInStartTime)
                         {
-                            duration += lineA.Timecode.FadeInStartTime;
-                            lineA.Timecode.FadeInStartTime = 0;
+                            duration += firstPageLine.Timecode.FadeInStartTime;
+                            firstPageLine.Timecode.FadeInStartTime = 0;
                             if (0 >= duration)
                                 duration = 1;
                         }
-                        lineA.Timecode.FadeInDuration = duration;
+                        firstPageLine.Timecode.FadeInDuration = duration;
                     }
                 }
 
@@ -169,9 +169,9 @@ namespace Kml.Player
                 {
                     // The last page has no following page to hand over to, so its lines all fade
                     // out together after the last line's end plus 1700 ms.
-                    for (var i2 = 0; i2 < prevNbLineToEmpty; i2++)
+                    for (var j = 0; j < prevNbLineToEmpty; j++)
                     {
-                        var lastLine = lines[i + i2];
+                        var lastLine = lines[i + j];
                         KmlDebug.AssertThrow<InvalidOperationException>(lastLine.Timecode.FadeOutStartTime == 0 || lastLine.Timecode.FadeOutStartTime == lastLineDelayEndTimecode || lastLine.Timecode.LineColoringEndTime == lastLine.Timecode.FadeInStartTime + FADEIN_DURATION + FADEOUT_DURATION, "Variable already initialized or value expected if wrong.");
                         lastLine.Timecode.FadeOutStartTime = lastLineDelayEndTimecode;
                         lastLine.Timecode.FadeOutDuration = FADEOUT_DURATION;
@@ -372,13 +372,13 @@ namespace Kml.Player
                 if (timelineItem.Timecode.LineColoringStartTime - previousTimecodeEndTime >= CUE_BAR_MINIMUM_DELAY)
                     timelineItem.Timecode.CueBarStartTime = timelineItem.Timecode.LineColoringStartTime - CUE_BAR_DURATION;
 
-                var previousTimecodeEndTime2 = previousItem != null ? previousItem.Timecode.EndTime : 0;
-                var delta = timelineItem.Timecode.LineColoringStartTime - previousTimecodeEndTime2;
+                var previousItemEndTime = previousItem != null ? previousItem.Timecode.EndTime : 0;
+                var delta = timelineItem.Timecode.LineColoringStartTime - previousItemEndTime;
                 // Break gaps are measured from the previous item's EndTime, including its
                 // fade-out, not from its coloring end.
                 if (delta >= PAGE_WAIT_FOR_BREAK)
                 {
-                    timelineItem.Timecode.BreakStartTime = previousTimecodeEndTime2;
+                    timelineItem.Timecode.BreakStartTime = previousItemEndTime;
                     timelineItem.Timecode.BreakDuration = delta + timelineItem.Timecode.FadeInDuration;
                 }
 
@@ -403,7 +403,7 @@ namespace Kml.Player
             }
         }
 
-        private void AdjustsCredits()
+        private void AdjustCredits()
         {
             var latestLyricsTimestamp =
                 timeline.Select(timelineItem => timelineItem.Timecode.EndTime).Concat(new[] {0}).Max();
@@ -420,19 +420,18 @@ namespace Kml.Player
 
             // Each singer's latest EndTime, which is when that singer's duet background and break
             // start fading.
-            var lastTimelineItemArray = new int[MaxNbSingers];
+            var singerEndTimes = new int[MaxNbSingers];
             for (var j = 0; j < numSingers ; j++)
-                lastTimelineItemArray[j] = -1;
+                singerEndTimes[j] = -1;
 
 
-            // Populate "lastTimelineItemArray[]" from timeline
-            foreach (var i in timeline)
+            // Populate "singerEndTimes[]" from timeline
+            foreach (var timelineItem in timeline)
             {
-                var timelineItem = i;
                 var timecode = timelineItem.Timecode;
                 KmlDebug.AssertThrow<InvalidOperationException>(timelineItem.SingerIndex >= 0 && timelineItem.SingerIndex < numSingers, "Indexes do not match");
-                if (timecode.EndTime > lastTimelineItemArray[timelineItem.SingerIndex])
-                    lastTimelineItemArray[timelineItem.SingerIndex] = timecode.EndTime;
+                if (timecode.EndTime > singerEndTimes[timelineItem.SingerIndex])
+                    singerEndTimes[timelineItem.SingerIndex] = timecode.EndTime;
             }
 
             KmlDebug.AssertThrow<InvalidOperationException>(duetSingerEndTimes == null, "duetSingerEndTimes already set!");
@@ -442,8 +441,8 @@ namespace Kml.Player
             {
                 // Every singer must own at least one line ending after 0, otherwise the assert
                 // throws.
-                KmlDebug.AssertThrow<InvalidOperationException>(lastTimelineItemArray[j] > 0, "Uninitialized last timelineItem for singer " + j);
-                duetSingerEndTimes.Add(lastTimelineItemArray[j]);
+                KmlDebug.AssertThrow<InvalidOperationException>(singerEndTimes[j] > 0, "Uninitialized last timelineItem for singer " + j);
+                duetSingerEndTimes.Add(singerEndTimes[j]);
             }
         }
 
@@ -540,7 +539,7 @@ namespace Kml.Player
             // The following steps read the fade times computed above, so they must run after every
             // singer's groups are done.
             AddCueBarsBreaksAndBall();
-            AdjustsCredits();
+            AdjustCredits();
             if (IsDuet)
                 AdjustDuet();
         }
