@@ -171,7 +171,7 @@ namespace Kml.Player
                 endTime = line.Letters[currentLetterIndex + 1].TimeStamp;
             }
 
-            return (float) Linear.Instance.Compute(startTime, endTime, timestamp);
+            return Linear.Instance.Compute(startTime, endTime, timestamp);
         }
 
         void SetCueBarLineIndex(int timestamp, SingerItem singer)
@@ -223,20 +223,20 @@ namespace Kml.Player
                     if (timestamp < breakFadeInEndTime)
                     {
                         signer.Break.Opacity.Set(
-                            (float) Linear.Instance.Compute(Timecode.BreakStartTime, breakFadeInEndTime, timestamp));
+                            Linear.Instance.Compute(Timecode.BreakStartTime, breakFadeInEndTime, timestamp));
                         signer.Break.CompletionRatio.Set(0.0f);
                     }
                     else if (timestamp < breakFadeOutStartTime)
                     {
                         signer.Break.Opacity.Set(1.0f);
                         signer.Break.CompletionRatio.Set(
-                            (float) Linear.Instance.Compute(breakFadeInEndTime, breakFadeOutStartTime, timestamp));
+                            Linear.Instance.Compute(breakFadeInEndTime, breakFadeOutStartTime, timestamp));
                     }
                     else
                     {
                         // The fade-out lasts from colouring start until BreakEndTime, so a break
                         // that ends at colouring start has no fade-out.
-                        signer.Break.Opacity.Set(1.0f - (float) Linear.Instance.Compute(breakFadeOutStartTime, Timecode.BreakEndTime, timestamp));
+                        signer.Break.Opacity.Set(1.0f - Linear.Instance.Compute(breakFadeOutStartTime, Timecode.BreakEndTime, timestamp));
                         signer.Break.CompletionRatio.Set(1.0f);
                     }
                 }
@@ -252,7 +252,7 @@ namespace Kml.Player
                 if (Timecode.HasBreak && (timestamp >= Timecode.BreakStartTime && timestamp < Timecode.BreakEndTime))
                 {
                     signer.Break.CompletionRatio.Set(
-                        (float) Linear.Instance.Compute(Timecode.BreakStartTime, Timecode.BreakEndTime, timestamp));
+                        Linear.Instance.Compute(Timecode.BreakStartTime, Timecode.BreakEndTime, timestamp));
                 }
                 else
                 {
@@ -272,7 +272,7 @@ namespace Kml.Player
                 {
                     singer.CueBar.Visible.Set(true);
                     singer.CueBar.PositionRatio.Set(
-                        (float) Linear.Instance.Compute(Timecode.CueBarStartTime, Timecode.CueBarEndTime, timestamp));
+                        Linear.Instance.Compute(Timecode.CueBarStartTime, Timecode.CueBarEndTime, timestamp));
                 }
                 else
                 {
@@ -307,7 +307,7 @@ namespace Kml.Player
                     //   in the case of a break and a cue_bar
                     if (timestamp > breakFadeOutEndTime)
                     {
-                        duetOpacity = (float) Linear.Instance.Compute(breakFadeOutEndTime, breakFadeOutStartTime,
+                        duetOpacity = Linear.Instance.Compute(breakFadeOutEndTime, breakFadeOutStartTime,
                                                                       timestamp);
                     }
                     // - 500ms before the singing break
@@ -319,7 +319,7 @@ namespace Kml.Player
                     // - 500ms after the singing break has started
                     else if (timestamp > breakStartTime)
                     {
-                        duetOpacity = 1f - (float) Linear.Instance.Compute(breakStartTime, breakFadeInEndTime, timestamp);
+                        duetOpacity = 1f - Linear.Instance.Compute(breakStartTime, breakFadeInEndTime, timestamp);
                     }
                 }
             }
@@ -341,7 +341,7 @@ namespace Kml.Player
             else if (timestamp >= Timecode.FadeInStartTime && timestamp < Timecode.FadeInEndTime)
             {
                 SetCurrentLetterIndexAndTint(line, 0, 0.0f);
-                line.Opacity.Set((float) Linear.Instance.Compute(Timecode.FadeInStartTime, Timecode.FadeInEndTime, timestamp));
+                line.Opacity.Set(Linear.Instance.Compute(Timecode.FadeInStartTime, Timecode.FadeInEndTime, timestamp));
                 line.IsActive.Set(false);
             }
             else if (timestamp >= Timecode.FadeInEndTime && timestamp < Timecode.LineColoringStartTime)
@@ -371,7 +371,7 @@ namespace Kml.Player
             else if (timestamp >= Timecode.FadeOutStartTime && timestamp < Timecode.FadeOutEndTime)
             {
                 SetCurrentLetterIndexAndTint(line, line.Letters.Count - 1, 1.0f);
-                line.Opacity.Set(1.0f - (float) Linear.Instance.Compute(Timecode.FadeOutStartTime, Timecode.FadeOutEndTime,
+                line.Opacity.Set(1.0f - Linear.Instance.Compute(Timecode.FadeOutStartTime, Timecode.FadeOutEndTime,
                                                            timestamp));
                 line.IsActive.Set(false);
             }
