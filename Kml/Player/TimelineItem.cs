@@ -208,7 +208,7 @@ namespace Kml.Player
             }
         }
 
-        void UpdateBreak(int timestamp, SingerItem signer)
+        void UpdateBreak(int timestamp, SingerItem singer)
         {
             // In solo songs the dots fade in over 500 ms, fill up until colouring starts, then
             // fade out until the break ends.
@@ -222,28 +222,28 @@ namespace Kml.Player
 
                     if (timestamp < breakFadeInEndTime)
                     {
-                        signer.Break.Opacity.Set(
+                        singer.Break.Opacity.Set(
                             Linear.Instance.Compute(Timecode.BreakStartTime, breakFadeInEndTime, timestamp));
-                        signer.Break.CompletionRatio.Set(0.0f);
+                        singer.Break.CompletionRatio.Set(0.0f);
                     }
                     else if (timestamp < breakFadeOutStartTime)
                     {
-                        signer.Break.Opacity.Set(1.0f);
-                        signer.Break.CompletionRatio.Set(
+                        singer.Break.Opacity.Set(1.0f);
+                        singer.Break.CompletionRatio.Set(
                             Linear.Instance.Compute(breakFadeInEndTime, breakFadeOutStartTime, timestamp));
                     }
                     else
                     {
                         // The fade-out lasts from colouring start until BreakEndTime, so a break
                         // that ends at colouring start has no fade-out.
-                        signer.Break.Opacity.Set(1.0f - Linear.Instance.Compute(breakFadeOutStartTime, Timecode.BreakEndTime, timestamp));
-                        signer.Break.CompletionRatio.Set(1.0f);
+                        singer.Break.Opacity.Set(1.0f - Linear.Instance.Compute(breakFadeOutStartTime, Timecode.BreakEndTime, timestamp));
+                        singer.Break.CompletionRatio.Set(1.0f);
                     }
                 }
                 else
                 {
-                    signer.Break.Opacity.Set(0.0f);
-                    signer.Break.CompletionRatio.Set(0.0f);
+                    singer.Break.Opacity.Set(0.0f);
+                    singer.Break.CompletionRatio.Set(0.0f);
                 }
             }
             else
@@ -251,14 +251,14 @@ namespace Kml.Player
             {
                 if (Timecode.HasBreak && (timestamp >= Timecode.BreakStartTime && timestamp < Timecode.BreakEndTime))
                 {
-                    signer.Break.CompletionRatio.Set(
+                    singer.Break.CompletionRatio.Set(
                         Linear.Instance.Compute(Timecode.BreakStartTime, Timecode.BreakEndTime, timestamp));
                 }
                 else
                 {
                     // Outside a break the duet dots stay fully complete and their opacity is never
                     // changed.
-                    signer.Break.CompletionRatio.Set(1.0f);
+                    singer.Break.CompletionRatio.Set(1.0f);
                 }
             }
         }
