@@ -693,11 +693,11 @@ namespace Kml.Player
         {
             KmlDebug.AssertThrow<InvalidOperationException>(IsDuet, "Reserved for duets");
             KmlDebug.AssertThrow<InvalidOperationException>(duetSingerEndTimes != null, "duetSingerEndTimes not set");
-            KmlDebug.AssertThrow<InvalidOperationException>(duetSingerEndTimes.Count == frame.Signers.Count, "Numbers of singers don't match");
+            KmlDebug.AssertThrow<InvalidOperationException>(duetSingerEndTimes.Count == frame.Singers.Count, "Numbers of singers don't match");
 
             for (var ithSinger = 0; ithSinger < duetSingerEndTimes.Count; ithSinger++)
             {
-                var singer = frame.Signers[ithSinger];
+                var singer = frame.Singers[ithSinger];
                 var duetSingerEndTime = duetSingerEndTimes[ithSinger];
 
                 var opacity = 1F;
@@ -771,12 +771,12 @@ namespace Kml.Player
                 var singerCurrentLineIndex = -1;
                 for (var j = 0; j < numLines; j++)
                 {
-                    var line = frame.Signers[i].Lines[j];
+                    var line = frame.Singers[i].Lines[j];
 
                     if (!updatedItems[i*numLines + j])
                     {
-                        if (frame.Signers[i].CueBar.LineIndex == j) ResetCueBar(frame.Signers[i].CueBar);
-                        if (j == 0) ResetBreak(frame.Signers[i].Break);
+                        if (frame.Singers[i].CueBar.LineIndex == j) ResetCueBar(frame.Singers[i].CueBar);
+                        if (j == 0) ResetBreak(frame.Singers[i].Break);
                         ResetLine(line);
                     }
                     else if (line.IsActive)
@@ -787,7 +787,7 @@ namespace Kml.Player
 
                 if (HasBall)
                 {
-                    UpdateBall(frame.Signers[i].Ball, frame.Signers[i].Lines, singerCurrentLineIndex, timestamp);
+                    UpdateBall(frame.Singers[i].Ball, frame.Singers[i].Lines, singerCurrentLineIndex, timestamp);
                 }
             }
 

@@ -91,7 +91,7 @@ namespace Kml.Player
                 return false;
             }
 
-            var singer = frame.Signers[SingerIndex];
+            var singer = frame.Singers[SingerIndex];
             var line = singer.Lines[LineIndex];
 
             // update the text only if the line changed at this line index

@@ -47,7 +47,7 @@ namespace Kml.Renderer
         #endregion
 
         ///<summary>
-        /// The maximum amount of text lines that can be displayed on screen at the same time per signer.
+        /// The maximum amount of text lines that can be displayed on screen at the same time per singer.
         ///</summary>
         public int MaxLinesDisplayedPerSinger { get; set; }
 
@@ -59,7 +59,7 @@ namespace Kml.Renderer
         ///<summary>
         /// An immutable view of the collection of singers.
         ///</summary>
-        public ReadOnlyDirtyList<SingerItem> Signers
+        public ReadOnlyDirtyList<SingerItem> Singers
         {
             get { return singers.AsReadOnly(); }
         }

@@ -20,20 +20,20 @@ namespace Kml.Tests
             Assert.False(RenderAt(player, 0).TitlePageIsVisible.Value);
 
             // The two lines of the first page fade in 100 ms apart, from 1600 and 1700 ms.
-            var singer = RenderAt(player, 1800).Signers.Single();
+            var singer = RenderAt(player, 1800).Singers.Single();
             Assert.Equal("HELLO", singer.Lines[0].Text);
             Assert.Equal("WORLD", singer.Lines[1].Text);
             Assert.Equal(0.5f, singer.Lines[0].Opacity.Value, 3);
             Assert.Equal(0.25f, singer.Lines[1].Opacity.Value, 3);
 
             // The cue bar runs over the second before the first line starts colouring at 3 s.
-            singer = RenderAt(player, 2500).Signers.Single();
+            singer = RenderAt(player, 2500).Singers.Single();
             Assert.True(singer.CueBar.Visible.Value);
             Assert.Equal(0, singer.CueBar.LineIndex.Value);
             Assert.Equal(0.5f, singer.CueBar.PositionRatio.Value, 3);
 
             // "HEL" is sung, and the first letter of "LO" (3500-3750 ms) is 40 % lit.
-            var line = RenderAt(player, 3600).Signers.Single().Lines[0];
+            var line = RenderAt(player, 3600).Singers.Single().Lines[0];
             Assert.True(line.IsActive.Value);
             Assert.Equal(3, line.CurrentLetterIndex.Value);
             Assert.All(line.Syllables[0].Letters, letter => Assert.Equal(1f, letter.Tint.Value));
@@ -42,7 +42,7 @@ namespace Kml.Tests
 
             // In the gap the break runs from the end of the first page (7900 ms) to the third
             // line, whose text already waits, unseen, in the first slot.
-            singer = RenderAt(player, 10000).Signers.Single();
+            singer = RenderAt(player, 10000).Singers.Single();
             Assert.Equal(1f, singer.Break.Opacity.Value);
             Assert.Equal(1600f / 3600f, singer.Break.CompletionRatio.Value, 3);
             Assert.Equal("BYE", singer.Lines[0].Text);
@@ -56,7 +56,7 @@ namespace Kml.Tests
             var frame = RenderAt(player, 20000);
             Assert.True(player.HasEnded());
             Assert.Equal(0f, frame.CreditsOpacity.Value);
-            singer = frame.Signers.Single();
+            singer = frame.Singers.Single();
             Assert.All(singer.Lines, slot => Assert.Equal(-1, slot.LineId.Value));
             Assert.All(singer.Lines, slot => Assert.Equal(0f, slot.Opacity.Value));
             Assert.Equal(0f, singer.Break.Opacity.Value);
@@ -98,12 +98,12 @@ namespace Kml.Tests
             Assert.True(player.IsDuet);
 
             var frame = RenderAt(player, 5500);
-            Assert.Equal(2, frame.Signers.Count);
-            Assert.Equal("LA", frame.Signers[0].Lines[0].Text);
-            Assert.Equal(1f, frame.Signers[0].Lines[0].Opacity.Value);
-            Assert.False(frame.Signers[0].Lines[0].IsActive.Value);
-            Assert.Equal("LO", frame.Signers[1].Lines[0].Text);
-            Assert.True(frame.Signers[1].Lines[0].IsActive.Value);
+            Assert.Equal(2, frame.Singers.Count);
+            Assert.Equal("LA", frame.Singers[0].Lines[0].Text);
+            Assert.Equal(1f, frame.Singers[0].Lines[0].Opacity.Value);
+            Assert.False(frame.Singers[0].Lines[0].IsActive.Value);
+            Assert.Equal("LO", frame.Singers[1].Lines[0].Text);
+            Assert.True(frame.Singers[1].Lines[0].IsActive.Value);
             Assert.Equal(1f, frame.DuetOpacity.Value);
         }
 
@@ -117,7 +117,7 @@ namespace Kml.Tests
 
             var player = new KmlPlayer(song, new KmlPlayerConfig());
 
-            var line = RenderAt(player, 500).Signers.Single().Lines[0];
+            var line = RenderAt(player, 500).Singers.Single().Lines[0];
             Assert.Equal("GO", line.Text);
             Assert.Equal(1f, line.Opacity.Value);
         }

@@ -573,7 +573,7 @@ namespace ZenroVik.Android.Pages
 			if (frame.IsDirty)
 			{
 				// Only the first singer is rendered, even if the song is a duet.
-				SingerItem singer = frame.Signers[0];
+				SingerItem singer = frame.Singers[0];
 				RenderLines(singer);
 				RenderCredits(frame);
 			}
