@@ -215,9 +215,9 @@ namespace Kml.Serialization
         private void InitializeOffsets(KmlSong song, XElement element)
         {
             // Offsets are in seconds in the file and stored in milliseconds.
-            song.DMixOffet = ToMilliseconds(GetAttributeAsNumber(element, "D"));
-            song.CMixOffet = ToMilliseconds(GetAttributeAsNumber(element, "C"));
-            song.BMixOffet = ToMilliseconds(GetAttributeAsNumber(element, "B"));
+            song.DMixOffset = ToMilliseconds(GetAttributeAsNumber(element, "D"));
+            song.CMixOffset = ToMilliseconds(GetAttributeAsNumber(element, "C"));
+            song.BMixOffset = ToMilliseconds(GetAttributeAsNumber(element, "B"));
         }
 
         private void InitializePage(KmlSong song, XElement page)

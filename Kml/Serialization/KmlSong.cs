@@ -9,14 +9,14 @@ namespace Kml.Serialization
     /// </summary>
     public class KmlSong
     {
-        public int BMixOffet { get; set; }
-        public int CMixOffet { get; set; }
+        public int BMixOffset { get; set; }
+        public int CMixOffset { get; set; }
         /// <summary>
         /// Keyed by the colour id from the define element.
         /// </summary>
         public Dictionary<string, KmlColor> Colors { get; set; }
         public KmlCredits Credits { get; set; }
-        public int DMixOffet { get; set; }
+        public int DMixOffset { get; set; }
         public int DurationMs { get; set; }
         public string Id { get; set; }
         public List<KmlSinger> Singers { get; set; }
