@@ -15,9 +15,7 @@ namespace Kml.Serialization
     {
         public static KmlSong Deserialize(string kmlData)
         {
-            KmlSerializer serializer = new KmlSerializer(kmlData);
-            var song = serializer.Deserialize();
-            return song;
+            return new KmlSerializer(kmlData).Deserialize();
         }
 
         private KmlSerializer(string kmlData)
