@@ -126,16 +126,16 @@ namespace Kml.Serialization
         /// </summary>
         private KmlPage Filter(KmlPage kmlPage, KmlSinger singer)
         {
-            KmlPage dt = new KmlPage(kmlPage.Time, kmlPage.Duration);
+            KmlPage filteredPage = new KmlPage(kmlPage.Time, kmlPage.Duration);
 
             foreach (KmlLine line in kmlPage.Lines)
             {
                 if (singer.Parts.Contains(line.Color))
                 {
-                    dt.Lines.Add(line);
+                    filteredPage.Lines.Add(line);
                 }
             }
-            return dt;
+            return filteredPage;
         }
 
         /// <summary>
@@ -234,19 +234,19 @@ namespace Kml.Serialization
             }
         }
 
-        private void InitializeSinger(KmlSong song, XElement signers)
+        private void InitializeSinger(KmlSong song, XElement duet)
         {
             // A second duet element replaces the singers already read.
             song.Singers = new List<KmlSinger>();
 
-            foreach (XElement signerElement in new XElementIterator(signers))
+            foreach (XElement singerElement in new XElementIterator(duet))
             {
                 KmlSinger singer = new KmlSinger
                 {
-                    Gender = GetAttributeAsString(signerElement, @"gender")
+                    Gender = GetAttributeAsString(singerElement, @"gender")
                 };
 
-                foreach (XElement partElement in new XElementIterator(signerElement))
+                foreach (XElement partElement in new XElementIterator(singerElement))
                 {
                     // Every child element of a singer is one part name, matched against line
                     // colours in Filter.
