@@ -134,7 +134,7 @@ namespace Kml.Player
                 // The break must end at least 1625 ms before colouring starts; the check is
                 // stricter than its message says.
                 KmlDebug.AssertThrow<InvalidOperationException>(
-                        BreakStartTime <= LineColoringStartTime - 1625,
+                        BreakStartTime <= LineColoringStartTime - KmlPlayer.PAGE_WAIT_FOR_BREAK,
                         "BreakStartTime must be smaller than LineColoringStartTime");
             }
 
@@ -145,8 +145,8 @@ namespace Kml.Player
                 // The cue bar must start exactly 1000 ms before colouring, which is stricter than
                 // the message suggests.
                 KmlDebug.AssertThrow<InvalidOperationException>(
-                        CueBarStartTime == LineColoringStartTime - 1000,
-                    "CueBarStartTime must be smaller than FadeInStartTime - " + 1000);
+                        CueBarStartTime == LineColoringStartTime - KmlPlayer.CUE_BAR_DURATION,
+                    "CueBarStartTime must be smaller than FadeInStartTime - " + KmlPlayer.CUE_BAR_DURATION);
             }
 
             KmlDebug.AssertThrow<InvalidOperationException>(FadeInStartTime >= 0,
