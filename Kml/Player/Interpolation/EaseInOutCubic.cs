@@ -20,12 +20,10 @@ namespace Kml.Player.Interpolation
             }
             else
             {
-                var b = 0.5f;
-                // Example: for t = 0.75 the doubled value is 1.5, so tPow2 = -0.5 and the result
+                // Example: for t = 0.75 the doubled value is 1.5, so t - 2 = -0.5 and the result
                 // is 0.5*(-0.125+2) = 0.9375.
-                var tPow2 = t - 2f;
-                t = tPow2;
-                return b * (tPow2 * t * t + 2f);
+                t -= 2f;
+                return 0.5f * (t * t * t + 2f);
             }
         }
 
