@@ -109,8 +109,8 @@ namespace Kml.Renderer
             // Integer division spreads letter start times evenly over the syllable: for Duration
             // 600 and "abc", the offsets are 0, 200 and 400, so the last letter starts before
             // EndTime.
-            var singerSyllableDurationRatio = (letterIndex * Duration) / text.Length;
-            var timestamp = StartTime + singerSyllableDurationRatio;
+            var letterOffset = (letterIndex * Duration) / text.Length;
+            var timestamp = StartTime + letterOffset;
 
             return new LetterItem(letter, timestamp);
         }
