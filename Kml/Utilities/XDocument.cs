@@ -51,14 +51,14 @@ namespace Kml.Utilities
                         // linked here.
                         if (reader.IsEmptyElement)
                         {
-                            current = InitializeElement(current);
+                            current = CloseElement(current);
                         }
 
                         break;
                     }
                     case XmlNodeType.EndElement:
                     {
-                        current = InitializeElement(current);
+                        current = CloseElement(current);
                         break;
                     }
                     case XmlNodeType.Text:
@@ -77,7 +77,7 @@ namespace Kml.Utilities
         /// Appends the finished element as the last child of its parent and returns the parent,
         /// which becomes the new current element.
         /// </summary>
-        private static XElement InitializeElement(XElement current)
+        private static XElement CloseElement(XElement current)
         {
             if (current.Parent != null)
             {
@@ -99,9 +99,7 @@ namespace Kml.Utilities
                 }
             }
 
-            current = current.Parent;
-
-            return current;
+            return current.Parent;
         }
     }
 }
