@@ -47,13 +47,13 @@ namespace Kml.Utilities
             {
                 get
                 {
-                    return (XElement) iterator;
+                    return (XElement) current;
                 }
             }
 
-            public Iterator(XNode enumerator, string filter)
+            public Iterator(XNode start, string filter)
             {
-                start = enumerator;
+                this.start = start;
                 this.filter = filter;
             }
 
@@ -65,20 +65,20 @@ namespace Kml.Utilities
             {
                 // On the first pass the cursor is still null, so isStarted is needed to let the
                 // loop begin at the start node.
-                while (iterator != null || false == isStarted)
+                while (current != null || false == isStarted)
                 {
                     if (isStarted)
                     {
-                        iterator = iterator.NextNode;
+                        current = current.NextNode;
                     }
                     else
                     {
                         isStarted = true;
-                        iterator = start;
+                        current = start;
                     }
 
                     // Skips nodes that are not elements and stops once the sibling chain runs out.
-                    if (iterator == null || iterator.NodeType != XmlNodeType.Element)
+                    if (current == null || current.NodeType != XmlNodeType.Element)
                     {
                         continue;
                     }
@@ -89,7 +89,7 @@ namespace Kml.Utilities
                         return true;
                     }
 
-                    if (((XElement) iterator).Name == filter)
+                    if (((XElement) current).Name == filter)
                     {
                         return true;
                     }
@@ -101,7 +101,7 @@ namespace Kml.Utilities
             public void Reset()
             {
                 isStarted = false;
-                iterator = null;
+                current = null;
             }
 
             object IEnumerator.Current
@@ -112,7 +112,7 @@ namespace Kml.Utilities
             private readonly string filter;
             private readonly XNode start;
             private bool isStarted;
-            private XNode iterator;
+            private XNode current;
         }
     }
 }
