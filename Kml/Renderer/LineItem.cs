@@ -41,7 +41,7 @@ namespace Kml.Renderer
             {
                 // Text and the letter list are not tracked here; they change only together with
                 // LineId and the syllable list, which are.
-                return LineId.IsDirty || kmlSyllableItems.IsDirty || Opacity.IsDirty || CurrentLetterIndex.IsDirty ||
+                return LineId.IsDirty || syllableItems.IsDirty || Opacity.IsDirty || CurrentLetterIndex.IsDirty ||
                        CurrentLetterTint.IsDirty || IsActive.IsDirty;
             }
         }
@@ -64,7 +64,7 @@ namespace Kml.Renderer
         ///</summary>
         public DirtyProperty<int> LineId { get; private set; }
 
-        private DirtyList<SyllableItem> kmlSyllableItems;
+        private DirtyList<SyllableItem> syllableItems;
         private List<LetterItem> letters;
 
         ///<summary>
@@ -79,7 +79,7 @@ namespace Kml.Renderer
         ///</summary>
         public ReadOnlyDirtyList<SyllableItem> Syllables
         {
-            get { return kmlSyllableItems.AsReadOnly(); }
+            get { return syllableItems.AsReadOnly(); }
         }
 
         ///<summary>
@@ -110,7 +110,7 @@ namespace Kml.Renderer
         public void Reset()
         {
             LineId.Reset();
-            kmlSyllableItems.Reset();
+            syllableItems.Reset();
             Opacity.Reset();
             CurrentLetterIndex.Reset();
             CurrentLetterTint.Reset();
@@ -131,13 +131,13 @@ namespace Kml.Renderer
         /// </summary>
         internal void SetSyllableItems(DirtyList<SyllableItem> items)
         {
-            kmlSyllableItems = items;
-            Text = kmlSyllableItems.Aggregate("", (current, item) => current + item.Text);
+            syllableItems = items;
+            Text = syllableItems.Aggregate("", (current, item) => current + item.Text);
 
             // Letters are shared with the syllables, not copied, so tint changes made through
             // Letters show up in the syllables too.
             letters = new List<LetterItem>(Text.Length);
-            foreach (var syllableItem in kmlSyllableItems)
+            foreach (var syllableItem in syllableItems)
             {
                 letters.AddRange(syllableItem.LetterItems);
             }
