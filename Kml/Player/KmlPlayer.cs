@@ -630,7 +630,7 @@ namespace Kml.Player
                         ball.PositionRatio.Set(config.BallInterpolator.Compute(syllable.StartTime, toTimestamp, timestamp));
                     }
 
-                    else if ((int)lines[lineIndex + 1].LineId == -1) // If the next line doesn't contain valid content
+                    else if (lines[lineIndex + 1].LineId == -1) // If the next line doesn't contain valid content
                     {
                         ball.LineToIndex.Set(-1);
                         ball.SyllableToIndex.Set(-1);

@@ -266,7 +266,7 @@ namespace Kml.Player
         void UpdateCueBar(int timestamp, SingerItem singer)
         {
             // Only the line that owns the cue bar may change it, so other lines cannot hide it.
-            if (LineIndex == (int)singer.CueBar.LineIndex)
+            if (LineIndex == singer.CueBar.LineIndex)
             {
                 if (Timecode.HasCueBar && timestamp >= Timecode.CueBarStartTime && timestamp < Timecode.CueBarEndTime)
                 {
