@@ -30,7 +30,7 @@ namespace Kml.Renderer
 
         #endregion
 
-        #region IDirtable
+        #region IDirtyable
 
         ///<summary>
         /// Flag indicating if any child of this class was updated
