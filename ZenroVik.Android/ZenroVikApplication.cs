@@ -18,11 +18,9 @@ using ZenroVik.Deployment;
 using ZenroVik.Network;
 using ZenroVik.LogPlay;
 
-using Cyrodor.FileSystem.Core.API;
 using Cyrodor.FileSystem.Android.Implementation;
 using Cyrodor.UI.Android.API.Utils;
 using Cyrodor.UI.Android.Implementation.Monitor;
-using Cyrodor.UI.Core.API;
 
 using Cyrodor.UI.Core.Utils;
 using Firebase.Analytics;

@@ -1,9 +1,7 @@
 using Android.Animation;
 using Android.Support.V4.App;
 using Android.Views;
-using Cyrodor.UI.Core.View.Interface;
 using ZenroVik.Model;
-using StingrayUICore.Event;
 using Cyrodor.UI.Android.API.Service;
 
 namespace ZenroVik.Android.Pages
