@@ -71,8 +71,8 @@ namespace ZenroVik.Android
             
             // This is set first so the log calls in the remaining steps reach logcat under this
             // tag.
-            Stingray.Logging.API.Logs.SetWriter(obj => {
-                global::Android.Util.Log.Debug("ZenroVikApplication", obj);
+            Stingray.Logging.API.Logs.SetWriter(message => {
+                global::Android.Util.Log.Debug("ZenroVikApplication", message);
             });
             
             karaokeUI = new KaraokeUI(Threads);
@@ -106,10 +106,10 @@ namespace ZenroVik.Android
                     // same version therefore keeps the file.
                     SetVersion(mainActivity, version);
                     fileSystemFile.CreateNewFile();
-                    using (var outPutStream = new FileOutputStream(fileSystemFile))
+                    using (var outputStream = new FileOutputStream(fileSystemFile))
                     {
                         byte[] bytes = System.Text.Encoding.UTF8.GetBytes(FileSystemXmlString.FileSystemXml);
-                        outPutStream.Write(bytes);
+                        outputStream.Write(bytes);
                     }
                 }                
             }
@@ -222,12 +222,11 @@ namespace ZenroVik.Android
         
         protected IThreads CreateThreads()
         {
-            var threads = new StingrayThreads()
+            return new StingrayThreads()
             {
                 Ui = new UIThreadQueue(),
                 Worker = new WorkerThreadQueue()
             };
-            return threads;
         }
         
         /// <summary>
@@ -252,10 +251,10 @@ namespace ZenroVik.Android
 			return activity.GetPreferences(FileCreationMode.Private).GetInt(KEY_VERSION, 0);
 		}
 		
-		static void SetVersion(Activity activity, int codeVersion)
+		static void SetVersion(Activity activity, int versionCode)
 		{
 			ISharedPreferencesEditor editor = activity.GetPreferences(FileCreationMode.Private).Edit();
-			editor.PutInt(KEY_VERSION, codeVersion);
+			editor.PutInt(KEY_VERSION, versionCode);
 			// Commit writes synchronously, so the version is stored before FileSystem.xml is
 			// written.
 			editor.Commit();
