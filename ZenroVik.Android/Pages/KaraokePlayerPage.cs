@@ -388,13 +388,13 @@ namespace ZenroVik.Android.Pages
 
 		private void HideBackButton()
 		{
-			btnBackAlphaTween = Tween.To(btnBackAnimator, 1, 1f)
+			btnBackAlphaTween = Tween.To(btnBackAnimator, KaraokePlayerAccessor.ALPHA_TWEEN_TYPE, 1f)
 			                         .Target(0f)
 			                         .SetCallback(TweenAlphaCallbackBtnBack);
 			TweenEngine.StingrayTweenSystem.GetTweenSystemInstance().AddTween(btnBackAlphaTween);
 
 			// Moves the back button up by its own height while the fade takes it to zero alpha.
-			btnBackYTranslateTween = Tween.To(btnBackAnimator, 2, 1f)
+			btnBackYTranslateTween = Tween.To(btnBackAnimator, KaraokePlayerAccessor.YTRANSLATION_TWEEN_TYPE, 1f)
 			                              .Target(btnBack.GetY() - btnBack.Height)
 			                              .Ease(Equations.Sine.IN)
 			                              .SetCallback(TweenYTranslationCallbackBtnBack);
@@ -416,13 +416,13 @@ namespace ZenroVik.Android.Pages
 
 		private void HidePlayerControls()
 		{
-			controlsLayoutAlphaTween = Tween.To(controlsLayoutAnimator, 1, 1f)
+			controlsLayoutAlphaTween = Tween.To(controlsLayoutAnimator, KaraokePlayerAccessor.ALPHA_TWEEN_TYPE, 1f)
 			                                .Target(0f)
 			                                .SetCallback(TweenAlphaCallbackControlsLayout);
 			TweenEngine.StingrayTweenSystem.GetTweenSystemInstance().AddTween(controlsLayoutAlphaTween);
 
 			seekBarControlYTranslateTween =
-				Tween.To(seekBarControlAnimator, 2, 1f)
+				Tween.To(seekBarControlAnimator, KaraokePlayerAccessor.YTRANSLATION_TWEEN_TYPE, 1f)
 				     .Target(seekBarControl.GetY() + seekBarControl.Height + restartButton.Height)
 				     .Delay(0.2f)
 				     .Ease(Equations.Sine.IN)
@@ -430,7 +430,7 @@ namespace ZenroVik.Android.Pages
 			TweenEngine.StingrayTweenSystem.GetTweenSystemInstance().AddTween(seekBarControlYTranslateTween);
 
 			timerYTranslateTween =
-				Tween.To(timerAnimator, 2, 1f)
+				Tween.To(timerAnimator, KaraokePlayerAccessor.YTRANSLATION_TWEEN_TYPE, 1f)
 				     .Target(timer.GetY() + seekBarControl.Height + restartButton.Height)
 				     .Delay(0.2f)
 				     .Ease(Equations.Sine.IN)
@@ -438,21 +438,21 @@ namespace ZenroVik.Android.Pages
 			TweenEngine.StingrayTweenSystem.GetTweenSystemInstance().AddTween(timerYTranslateTween);
 
 			totalTimeYTranslateTween =
-				Tween.To(totalTimeAnimator, 2, 1f)
+				Tween.To(totalTimeAnimator, KaraokePlayerAccessor.YTRANSLATION_TWEEN_TYPE, 1f)
 				     .Target(totalTime.GetY() + seekBarControl.Height + restartButton.Height)
 				     .Delay(0.2f)
 				     .Ease(Equations.Sine.IN)
 				     .SetCallback(TweenYTranslationCallbackTotalTimer);
 			TweenEngine.StingrayTweenSystem.GetTweenSystemInstance().AddTween(totalTimeYTranslateTween);
 
-			playButtonYTranslateTween = Tween.To(playButtonAnimator, 2, 1f)
+			playButtonYTranslateTween = Tween.To(playButtonAnimator, KaraokePlayerAccessor.YTRANSLATION_TWEEN_TYPE, 1f)
 			                                 .Target(playButton.GetY() + restartButton.Height)
 			                                 .Ease(Equations.Sine.IN)
 			                                 .SetCallback(TweenYTranslationCallbackPlayButton);
 			TweenEngine.StingrayTweenSystem.GetTweenSystemInstance().AddTween(playButtonYTranslateTween);
 
 			restartButtonYTranslateTween =
-				Tween.To(restartButtonAnimator, 2, 1f)
+				Tween.To(restartButtonAnimator, KaraokePlayerAccessor.YTRANSLATION_TWEEN_TYPE, 1f)
 				     .Target(restartButton.GetY() + restartButton.Height)
 				     .Ease(Equations.Sine.IN)
 				     .SetCallback(TweenYTranslationCallbackRestartButton);
@@ -461,7 +461,7 @@ namespace ZenroVik.Android.Pages
 
 		private void HideTta()
 		{
-			ttaLayoutAlphaTween = Tween.To(ttaLayoutAnimator, 1, 1f)
+			ttaLayoutAlphaTween = Tween.To(ttaLayoutAnimator, KaraokePlayerAccessor.ALPHA_TWEEN_TYPE, 1f)
 			                           .Target(0f)
 			                           .SetCallback(TweenAlphaCallbackTtaLayout);
 			TweenEngine.StingrayTweenSystem.GetTweenSystemInstance().AddTween(ttaLayoutAlphaTween);
@@ -647,13 +647,13 @@ namespace ZenroVik.Android.Pages
 
 		private void ShowBackButton()
 		{
-			btnBackAlphaTween = Tween.To(btnBackAnimator, 1, 1f)
+			btnBackAlphaTween = Tween.To(btnBackAnimator, KaraokePlayerAccessor.ALPHA_TWEEN_TYPE, 1f)
 			                         .Target(1f)
 			                         .SetCallback(TweenAlphaCallbackBtnBack);
 			TweenEngine.StingrayTweenSystem.GetTweenSystemInstance().AddTween(btnBackAlphaTween);
 
 			// The back button returns to its layout position with a bounce.
-			btnBackYTranslateTween = Tween.To(btnBackAnimator, 2, 1f)
+			btnBackYTranslateTween = Tween.To(btnBackAnimator, KaraokePlayerAccessor.YTRANSLATION_TWEEN_TYPE, 1f)
 			                              .Target(btnBack.Top)
 			                              .Ease(Equations.Bounce.OUT)
 			                              .SetCallback(TweenYTranslationCallbackBtnBack);
@@ -675,32 +675,32 @@ namespace ZenroVik.Android.Pages
 
 		private void ShowPlayerControls()
 		{
-			controlsLayoutAlphaTween = Tween.To(controlsLayoutAnimator, 1, 1f)
+			controlsLayoutAlphaTween = Tween.To(controlsLayoutAnimator, KaraokePlayerAccessor.ALPHA_TWEEN_TYPE, 1f)
 			                                .Target(1f)
 			                                .SetCallback(TweenAlphaCallbackControlsLayout);
 			TweenEngine.StingrayTweenSystem.GetTweenSystemInstance().AddTween(controlsLayoutAlphaTween);
 
 			seekBarControlYTranslateTween =
-				Tween.To(seekBarControlAnimator, 2, 1f)
+				Tween.To(seekBarControlAnimator, KaraokePlayerAccessor.YTRANSLATION_TWEEN_TYPE, 1f)
 				     .Target(seekBarControl.Top)
 				     .Ease(Equations.Bounce.OUT)
 				     .SetCallback(TweenYTranslationCallbackSeekBarControl);
 			TweenEngine.StingrayTweenSystem.GetTweenSystemInstance().AddTween(seekBarControlYTranslateTween);
 
-			timerYTranslateTween = Tween.To(timerAnimator, 2, 1f)
+			timerYTranslateTween = Tween.To(timerAnimator, KaraokePlayerAccessor.YTRANSLATION_TWEEN_TYPE, 1f)
 			                            .Target(timer.Top)
 			                            .Ease(Equations.Bounce.OUT)
 			                            .SetCallback(TweenYTranslationCallbackTimer);
 			TweenEngine.StingrayTweenSystem.GetTweenSystemInstance().AddTween(timerYTranslateTween);
 
-			totalTimeYTranslateTween = Tween.To(totalTimeAnimator, 2, 1f)
+			totalTimeYTranslateTween = Tween.To(totalTimeAnimator, KaraokePlayerAccessor.YTRANSLATION_TWEEN_TYPE, 1f)
 			                                .Target(totalTime.Top)
 			                                .Ease(Equations.Bounce.OUT)
 			                                .SetCallback(TweenYTranslationCallbackTotalTimer);
 			TweenEngine.StingrayTweenSystem.GetTweenSystemInstance().AddTween(totalTimeYTranslateTween);
 
 			playButtonYTranslateTween =
-				Tween.To(playButtonAnimator, 2, 1f)
+				Tween.To(playButtonAnimator, KaraokePlayerAccessor.YTRANSLATION_TWEEN_TYPE, 1f)
 				     .Target(playButton.Top)
 				     .Delay(0.2f)
 				     .Ease(Equations.Bounce.OUT)
@@ -708,7 +708,7 @@ namespace ZenroVik.Android.Pages
 			TweenEngine.StingrayTweenSystem.GetTweenSystemInstance().AddTween(playButtonYTranslateTween);
 
 			restartButtonYTranslateTween =
-				Tween.To(restartButtonAnimator, 2, 1f)
+				Tween.To(restartButtonAnimator, KaraokePlayerAccessor.YTRANSLATION_TWEEN_TYPE, 1f)
 				     .Target(restartButton.Top)
 				     .Delay(0.2f)
 				     .Ease(Equations.Bounce.OUT)
@@ -718,7 +718,7 @@ namespace ZenroVik.Android.Pages
 
 		private void ShowTta()
 		{
-			ttaLayoutAlphaTween = Tween.To(ttaLayoutAnimator, 1, 1f)
+			ttaLayoutAlphaTween = Tween.To(ttaLayoutAnimator, KaraokePlayerAccessor.ALPHA_TWEEN_TYPE, 1f)
 			                           .Target(1f)
 			                           .SetCallback(TweenAlphaCallbackTtaLayout);
 			TweenEngine.StingrayTweenSystem.GetTweenSystemInstance().AddTween(ttaLayoutAlphaTween);
