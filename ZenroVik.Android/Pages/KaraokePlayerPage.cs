@@ -211,13 +211,13 @@ namespace ZenroVik.Android.Pages
 			// controls.
 			mainView.Dispatch = DispatchTouchEvent;
 
-			Point bmpSize = new Point();
-			mainActivity.WindowManager.DefaultDisplay.GetSize(bmpSize);
+			Point screenSize = new Point();
+			mainActivity.WindowManager.DefaultDisplay.GetSize(screenSize);
 			var background = view.FindViewById<ImageView>(Resource.Id.karaokePlayerImageOverlay);
 			// The overlay image is sized to 30% of the screen height, for example 576 px on a 1920
 			// px display.
 			var backgroundParams = new FrameLayout.LayoutParams(
-				ViewGroup.LayoutParams.WrapContent, (int) (bmpSize.Y * 0.3f))
+				ViewGroup.LayoutParams.WrapContent, (int) (screenSize.Y * 0.3f))
 			{
 				Gravity = GravityFlags.Bottom | GravityFlags.Right
 			};
@@ -235,7 +235,7 @@ namespace ZenroVik.Android.Pages
 			var singersParams = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent,
 			                                                       ViewGroup.LayoutParams.WrapContent)
 			{
-				TopMargin = (int) (bmpSize.Y * 0.18f)
+				TopMargin = (int) (screenSize.Y * 0.18f)
 			};
 			LinearLayout singers = mainView.FindViewById<LinearLayout>(Resource.Id.linearLayoutPlayerSingers);
 			singers.LayoutParameters = singersParams;
@@ -274,7 +274,7 @@ namespace ZenroVik.Android.Pages
 					if (isPlaying)
 					{
 						var btnPlayPause = view.FindViewById<ImageButton>(Resource.Id.imageButtonControlPlayerPause);
-						((ImageView) btnPlayPause).SetImageResource(Resource.Drawable.karaoke_btn_pause);
+						btnPlayPause.SetImageResource(Resource.Drawable.karaoke_btn_pause);
 						PlayAudio();
 						StartTimer();
 						// Passing 0 resyncs the bar to the audio position without moving it
@@ -287,7 +287,7 @@ namespace ZenroVik.Android.Pages
 					else
 					{
 						var btnPlayPause = view.FindViewById<ImageButton>(Resource.Id.imageButtonControlPlayerPause);
-						((ImageView) btnPlayPause).SetImageResource(Resource.Drawable.karaoke_btn_play);
+						btnPlayPause.SetImageResource(Resource.Drawable.karaoke_btn_play);
 						PauseAudio();
 						StopTimer();
 						UpdateSeekBar(0);
@@ -333,7 +333,7 @@ namespace ZenroVik.Android.Pages
 			}
 		}
 
-		private void BtnBack(object sender, EventArgs e)
+		private void BtnBackClick(object sender, EventArgs e)
 		{
 			OnCloseAction();
 		}
@@ -342,7 +342,7 @@ namespace ZenroVik.Android.Pages
 		{
 			// Once the song has reached its end, play restarts from zero instead of toggling play
 			// and pause.
-			if (!HasReachEnd())
+			if (!HasReachedEnd())
 			{
 				IsPlaying = !IsPlaying;
 			}
@@ -379,7 +379,7 @@ namespace ZenroVik.Android.Pages
 			return (KaraokePlayerModel) ViewModel;
 		}
 
-		private bool HasReachEnd()
+		private bool HasReachedEnd()
 		{
 			// The end is measured against the lyric song length, not the audio length. Once the
 			// seek bar reaches seekBar.Max, the song counts as finished.
@@ -474,7 +474,7 @@ namespace ZenroVik.Android.Pages
 			var btnRestart = mainView.FindViewById<ImageButton>(Resource.Id.imageButtonControlPlayerRestart);
 			btnRestart.Click += BtnRestartClick;
 			btnBack = mainView.FindViewById<ImageButton>(Resource.Id.imageButtonControlPlayerBack);
-			btnBack.Click += BtnBack;
+			btnBack.Click += BtnBackClick;
 			btnBackAnimator = new KaraokePlayerAnimatable(btnBack);
 		}
 
@@ -964,7 +964,7 @@ namespace ZenroVik.Android.Pages
 
 		private void UpdateAudioPlayerAndRendererFromProgressBar()
 		{
-			if (!HasReachEnd())
+			if (!HasReachedEnd())
 			{
 				if (CanPlayAudio())
 				{
@@ -1006,7 +1006,7 @@ namespace ZenroVik.Android.Pages
 
 		private void UpdateRendererFromProgressBar()
 		{
-			if (!HasReachEnd())
+			if (!HasReachedEnd())
 			{
 				kmlPlayer.Seek(seekBar.Progress);
 			}
