@@ -109,7 +109,7 @@ namespace ZenroVik.Android.Pages
         private InfoPageDialog infoPageDialog;
         private BackgroundParallaxView backgroundParallax;
         private FrameLayout carouselHider;
-        private CarouselView categorieCarouselView;
+        private CarouselView categoryCarouselView;
         private ViewGroup view;
         private MainActivity mainActivity;
         private MainMenuView mainLayout;
@@ -121,7 +121,7 @@ namespace ZenroVik.Android.Pages
         private ImageParallaxView cloud03Parallax;
         private ImageParallaxView vegetationParallax;
 
-        private int lastSelectedCategorieIndex = -1;
+        private int lastSelectedCategoryIndex = -1;
         private int lastSelectedSongIndex = -1;
 
         private ImageView leftArrow;
@@ -158,31 +158,31 @@ namespace ZenroVik.Android.Pages
                 rightArrow.Alpha = alphaTweenValue;
                 // Hides the arrow that points past either end of the category carousel, overriding
                 // the tweened alpha.
-                if (categorieCarouselView.CurrentScrollPosition() == 0)
+                if (categoryCarouselView.CurrentScrollPosition() == 0)
                 {
                     leftArrow.Alpha = 0.0f;
                 }
-                else if (categorieCarouselView.CurrentScrollPosition() == categorieCarouselView.MaxScroll())
+                else if (categoryCarouselView.CurrentScrollPosition() == categoryCarouselView.MaxScroll())
                 {
                     rightArrow.Alpha = 0.0f;
                 }
             }
         }
 
-        private int LastSelectedCategorieIndex
+        private int LastSelectedCategoryIndex
         {
             get
             {
-                return lastSelectedCategorieIndex;
+                return lastSelectedCategoryIndex;
             }
             set
             {
                 // Reloads songs only on a real change, so repeated clicks on the same category do
                 // not rebuild the song carousel.
-                if (value != lastSelectedCategorieIndex)
+                if (value != lastSelectedCategoryIndex)
                 {
-                    lastSelectedCategorieIndex = value;
-                    LoadSongs(lastSelectedCategorieIndex);
+                    lastSelectedCategoryIndex = value;
+                    LoadSongs(lastSelectedCategoryIndex);
                 }
             }
         }
@@ -219,7 +219,7 @@ namespace ZenroVik.Android.Pages
                     state = value;
                     if (state == MenuState.SongList)
                     {
-                        categorieCarouselView.LockScroll = true;
+                        categoryCarouselView.LockScroll = true;
                         songCarouselView.LockScroll = false;
 
                         // Scrolls from the current position to maxScroll, the bottom of the
@@ -242,7 +242,7 @@ namespace ZenroVik.Android.Pages
                     }
                     else
                     {
-                        categorieCarouselView.LockScroll = false;
+                        categoryCarouselView.LockScroll = false;
                         songCarouselView.LockScroll = true;
 
                         // Clears the remembered song so Resume picks the middle song of the next
@@ -320,13 +320,13 @@ namespace ZenroVik.Android.Pages
                 // Fades only the neighbours of the selected category, leaving the selected card
                 // visible while songs are shown. Assumes carouselItems is built and the index is
                 // valid; at -1 the second branch would write to item 0.
-                if (LastSelectedCategorieIndex > 0)
+                if (LastSelectedCategoryIndex > 0)
                 {
-                    carouselItems[LastSelectedCategorieIndex - 1].Alpha = visibilityValue;
+                    carouselItems[LastSelectedCategoryIndex - 1].Alpha = visibilityValue;
                 }
-                if (LastSelectedCategorieIndex < (carouselItems.Count - 1))
+                if (LastSelectedCategoryIndex < (carouselItems.Count - 1))
                 {
-                    carouselItems[LastSelectedCategorieIndex + 1].Alpha = visibilityValue;
+                    carouselItems[LastSelectedCategoryIndex + 1].Alpha = visibilityValue;
                 }
 
                 // Back button is the inverse of the neighbours: hidden at 1 (category list) and
@@ -405,7 +405,7 @@ namespace ZenroVik.Android.Pages
                 state = (MenuState)savedBundle.GetInt(MENU_STATE_KEY);
                 if (state == MenuState.SongList)
                 {
-                    categorieCarouselView.LockScroll = true;
+                    categoryCarouselView.LockScroll = true;
                     songCarouselView.LockScroll = false;
                     MenuPosition = maxScroll;
                     AlphaTweenValue = 0.0f;
@@ -461,7 +461,7 @@ namespace ZenroVik.Android.Pages
             vegetationParallax = view.FindViewById<ImageParallaxView>(Resource.Id.VegetationParallax);
             backButton = view.FindViewById<ImageButton>(Resource.Id.BackButton);
             infoButton = view.FindViewById<ImageButton>(Resource.Id.InfoButton);
-            categorieCarouselView = view.FindViewById<CarouselView>(Resource.Id.CategorieCarouselView);
+            categoryCarouselView = view.FindViewById<CarouselView>(Resource.Id.CategorieCarouselView);
             songCarouselView = view.FindViewById<CarouselView>(Resource.Id.SongCarouselView);
 
             Cyrodor.UI.Android.API.Utils.BitmapUtils.SetScaledBitmapFromResources(
@@ -475,7 +475,7 @@ namespace ZenroVik.Android.Pages
             leftArrow = view.FindViewById<ImageView>(Resource.Id.LeftArrow);
             rightArrow = view.FindViewById<ImageView>(Resource.Id.RightArrow);
 
-            categorieCarouselView.Initialize();
+            categoryCarouselView.Initialize();
 
             carouselItems = new List<CarouselItemView>();
             // Together with the 0.63 offset below, this 0.37 height reaches the bottom of the
@@ -489,15 +489,15 @@ namespace ZenroVik.Android.Pages
             categoriesWidth = (int)(size.Y - TypedValue.ApplyDimension(ComplexUnitType.Dip, 20, activity.Resources.DisplayMetrics));
             foreach (var resource in application.CategoriesResourceList)
             {
-                var item = new CategoriesItemView(categorieCarouselView.Context, resource.ResourceId, categoriesWidth);
+                var item = new CategoriesItemView(categoryCarouselView.Context, resource.ResourceId, categoriesWidth);
                 item.Initialize();
                 carouselItems.Add(item);
             }
 
-            categorieCarouselView.SetCarouselMinScale(0.8f);
-            categorieCarouselView.AllowFlingSelect(true);
-            categorieCarouselView.SetData(carouselItems, categoriesWidth, size.X);
-            categorieCarouselView.ItemClicked += delegate (object sender, ItemClickEventArgs args)
+            categoryCarouselView.SetCarouselMinScale(0.8f);
+            categoryCarouselView.AllowFlingSelect(true);
+            categoryCarouselView.SetData(carouselItems, categoriesWidth, size.X);
+            categoryCarouselView.ItemClicked += delegate (object sender, ItemClickEventArgs args)
             {
                 // One shared validator covers every button and carousel, so clicks on any two of
                 // them within 300 ms count as one.
@@ -505,11 +505,11 @@ namespace ZenroVik.Android.Pages
                 {
                     if (State == MenuState.CategoryList)
                     {
-                        var lastSelectedCategorie = LastSelectedCategorieIndex;
+                        var previousCategoryIndex = LastSelectedCategoryIndex;
                         // Setting this property calls LoadSongs only when the index differs from
                         // the current one, so clicking the same category keeps the current songs.
-                        LastSelectedCategorieIndex = args.Index;
-                        if (LastSelectedCategorieIndex != lastSelectedCategorie)
+                        LastSelectedCategoryIndex = args.Index;
+                        if (LastSelectedCategoryIndex != previousCategoryIndex)
                         {
                             // Runs after the setter has already reloaded the song carousel for the
                             // new category; the middle index of that fresh list becomes the song
@@ -528,7 +528,7 @@ namespace ZenroVik.Android.Pages
                     }
                 }
             };
-            categorieCarouselView.AnimationStateChanged += delegate (object sender, CarouselAnimationStateChangeEventArgs args)
+            categoryCarouselView.AnimationStateChanged += delegate (object sender, CarouselAnimationStateChangeEventArgs args)
             {
                 AlphaAnimation(args.State == CarouselAnimationState.Animating, false);
             };
@@ -570,7 +570,7 @@ namespace ZenroVik.Android.Pages
             mainLayout.OnLayoutChange = null;
             InitLayout(size);
 
-            categorieCarouselView.MoveToItemIndex(LastSelectedCategorieIndex, false);
+            categoryCarouselView.MoveToItemIndex(LastSelectedCategoryIndex, false);
             songCarouselView.MoveToItemIndex(lastSelectedSongIndex, false);
         }
 
@@ -615,7 +615,7 @@ namespace ZenroVik.Android.Pages
             // One-shot listener: it removes itself first, so it runs only once per category change
             // that added it.
             mainLayout.ViewTreeObserver.RemoveOnGlobalLayoutListener(globalLayoutListener);
-            categorieCarouselView.MoveToItemIndex(LastSelectedCategorieIndex, false);
+            categoryCarouselView.MoveToItemIndex(LastSelectedCategoryIndex, false);
             songCarouselView.MoveToItemIndex(lastSelectedSongIndex, false);
         }
 
@@ -664,9 +664,9 @@ namespace ZenroVik.Android.Pages
 
             // On first resume, the centred category becomes the selection, which also loads its
             // songs.
-            if (LastSelectedCategorieIndex == -1)
+            if (LastSelectedCategoryIndex == -1)
             {
-                LastSelectedCategorieIndex = categorieCarouselView.MiddleIndex();
+                LastSelectedCategoryIndex = categoryCarouselView.MiddleIndex();
             }
             if (lastSelectedSongIndex == -1)
             {
