@@ -232,13 +232,13 @@ namespace ZenroVik.Android.Pages
                         };
                         animatedValue.Start();
 
-                        var visibilityValue = ValueAnimator.OfFloat(Visibility, 0.0f);
-                        visibilityValue.SetDuration(400);
-                        visibilityValue.Update += delegate (object sender, ValueAnimator.AnimatorUpdateEventArgs args)
+                        var visibilityAnimator = ValueAnimator.OfFloat(Visibility, 0.0f);
+                        visibilityAnimator.SetDuration(400);
+                        visibilityAnimator.Update += delegate (object sender, ValueAnimator.AnimatorUpdateEventArgs args)
                         {
                             Visibility = (float)args.Animation.AnimatedValue;
                         };
-                        visibilityValue.Start();
+                        visibilityAnimator.Start();
                     }
                     else
                     {
@@ -257,13 +257,13 @@ namespace ZenroVik.Android.Pages
                         };
                         animatedValue.Start();
 
-                        var visibilityValue = ValueAnimator.OfFloat(Visibility, 1.0f);
-                        visibilityValue.SetDuration(400);
-                        visibilityValue.Update += delegate (object sender, ValueAnimator.AnimatorUpdateEventArgs args)
+                        var visibilityAnimator = ValueAnimator.OfFloat(Visibility, 1.0f);
+                        visibilityAnimator.SetDuration(400);
+                        visibilityAnimator.Update += delegate (object sender, ValueAnimator.AnimatorUpdateEventArgs args)
                         {
                             Visibility = (float)args.Animation.AnimatedValue;
                         };
-                        visibilityValue.Start();
+                        visibilityAnimator.Start();
                     }
 
                     // With start false, this fades the arrows out in the song list and back in on
@@ -277,19 +277,19 @@ namespace ZenroVik.Android.Pages
         /// start is true while the category carousel is animating; the arrows then hide, as they
         /// also do in the song list. Otherwise they fade back to full alpha.
         /// </summary>
-        private void AlphaAnimation(bool start, bool animatedFadeIn)
+        private void AlphaAnimation(bool start, bool animated)
         {
             if (start || State == MenuState.SongList)
             {
-                if (animatedFadeIn)
+                if (animated)
                 {
-                    var visibilityValue = ValueAnimator.OfFloat(AlphaTweenValue, 0.0f);
-                    visibilityValue.SetDuration(400);
-                    visibilityValue.Update += delegate (object sender, ValueAnimator.AnimatorUpdateEventArgs args)
+                    var alphaAnimator = ValueAnimator.OfFloat(AlphaTweenValue, 0.0f);
+                    alphaAnimator.SetDuration(400);
+                    alphaAnimator.Update += delegate (object sender, ValueAnimator.AnimatorUpdateEventArgs args)
                     {
                         AlphaTweenValue = (float)args.Animation.AnimatedValue;
                     };
-                    visibilityValue.Start();
+                    alphaAnimator.Start();
                 }
                 else
                 {
@@ -298,13 +298,13 @@ namespace ZenroVik.Android.Pages
             }
             else
             {
-                var visibilityValue = ValueAnimator.OfFloat(AlphaTweenValue, 1.0f);
-                visibilityValue.SetDuration(400);
-                visibilityValue.Update += delegate (object sender, ValueAnimator.AnimatorUpdateEventArgs args)
+                var alphaAnimator = ValueAnimator.OfFloat(AlphaTweenValue, 1.0f);
+                alphaAnimator.SetDuration(400);
+                alphaAnimator.Update += delegate (object sender, ValueAnimator.AnimatorUpdateEventArgs args)
                 {
                     AlphaTweenValue = (float)args.Animation.AnimatedValue;
                 };
-                visibilityValue.Start();
+                alphaAnimator.Start();
             }
         }
 
