@@ -41,7 +41,7 @@ namespace ZenroVik.Android.Pages
 		private GlobalLayoutListener globalLayoutListener;
 		private MainActivity mainActivity;
 		private LinearLayout mainView;
-		private SimplePackageManager pkgUpdaterRef;
+		private SimplePackageManager simplePackageManager;
 		private int screenHeight;
 
 		#endregion
@@ -101,8 +101,8 @@ namespace ZenroVik.Android.Pages
 			application = (ZenroVikApplication) activity.Application;
 
 			currentKey = GetViewModel().SongPackageKey;
-            pkgUpdaterRef = application.SimplePackageManager;
-            var package = pkgUpdaterRef.PackageManager.GetPackageFromKey(currentKey);
+            simplePackageManager = application.SimplePackageManager;
+            var package = simplePackageManager.PackageManager.GetPackageFromKey(currentKey);
 
 			// Init background
 			backgroundView = parentView.FindViewById<ImageView>(Resource.Id.background);
