@@ -93,9 +93,9 @@ namespace ZenroVik.Android.Implementations
                         backgroundView.SetImageDrawable(drawable);
                     }
                 }
-                catch (System.Exception base_exception)
+                catch (System.Exception exception)
                 {
-                    Logs.Critical("Couldn't load the background, the following error occured: " + base_exception.Message, "LoadSongBackground");
+                    Logs.Critical("Couldn't load the background, the following error occured: " + exception.Message, "LoadSongBackground");
                 }
             }
         }
@@ -121,8 +121,8 @@ namespace ZenroVik.Android.Implementations
                     }
                     else
                     {
-                        Drawable backgroundDrawable = (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop) ? context.Resources.GetDrawable(Resource.Drawable.defaut_album_cover, context.Theme) : context.Resources.GetDrawable(Resource.Drawable.defaut_album_cover);
-                        viewToAttach.SetImageDrawable(backgroundDrawable);
+                        Drawable defaultCover = (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop) ? context.Resources.GetDrawable(Resource.Drawable.defaut_album_cover, context.Theme) : context.Resources.GetDrawable(Resource.Drawable.defaut_album_cover);
+                        viewToAttach.SetImageDrawable(defaultCover);
                     }
                 }
                 else
@@ -145,8 +145,8 @@ namespace ZenroVik.Android.Implementations
                     catch (System.Exception ex)
                     {
                         Logs.Critical(ex.Message, "LoadSongIcon");
-                        Drawable backgroundDrawable = (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop) ? context.Resources.GetDrawable(Resource.Drawable.defaut_album_cover, context.Theme) : context.Resources.GetDrawable(Resource.Drawable.defaut_album_cover);
-                        viewToAttach.SetImageDrawable(backgroundDrawable);
+                        Drawable defaultCover = (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop) ? context.Resources.GetDrawable(Resource.Drawable.defaut_album_cover, context.Theme) : context.Resources.GetDrawable(Resource.Drawable.defaut_album_cover);
+                        viewToAttach.SetImageDrawable(defaultCover);
                     }
                 }
             }
