@@ -245,11 +245,11 @@ namespace ZenroVik.Android
                 var end = DateTime.Now;
                 var diff = end - resumeDate;
 
-                var session_sec = diff.TotalSeconds;
-                session_sec = Math.Min(Math.Max(session_sec, 0), int.MaxValue);
+                var sessionSeconds = diff.TotalSeconds;
+                sessionSeconds = Math.Min(Math.Max(sessionSeconds, 0), int.MaxValue);
 
                 bundle = new Bundle();
-                bundle.PutInt("session_duration_sec", (int)session_sec);
+                bundle.PutInt("session_duration_sec", (int)sessionSeconds);
                 bundle.PutString("session_end", end.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture));
 
                 resumeDate = DateTime.MinValue;
