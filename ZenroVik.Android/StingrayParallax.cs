@@ -2,8 +2,8 @@ namespace Cyrodor.UI.Core.Parallax
 {
 	/// <summary>
 	/// The app's parallax position: where the effect stands between its start (0) and its end
-	/// (1). The main menu's parallax views move by scroll position themselves, so nothing reads it
-	/// yet.
+	/// (1). The main menu's parallax views move by scroll position themselves, so nothing reads
+	/// it.
 	/// </summary>
 	public class StingrayParallax : IParallaxPosition
 	{
