@@ -94,7 +94,6 @@ namespace ZenroVik.Android.Pages
 			// that, the base dispatch result passes straight through.
 			if (initComplete)
 			{
-				var isDispatched = baseDispatch;
 				switch (e.Action)
 				{
 					case MotionEventActions.Down:
@@ -105,7 +104,7 @@ namespace ZenroVik.Android.Pages
 						{
 							ShowControls();
 						}
-						else if (!isDispatched)
+						else if (!baseDispatch)
 						{
 							HideControls();
 						}
@@ -126,7 +125,7 @@ namespace ZenroVik.Android.Pages
 						}
 						break;
 				}
-				return isDispatched;
+				return baseDispatch;
 			}
 
 			return baseDispatch;
