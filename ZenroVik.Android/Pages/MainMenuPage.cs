@@ -607,7 +607,7 @@ namespace ZenroVik.Android.Pages
             songCarouselView.SetData(songItems, songViewWidth, size.X);
             // New song views get OnResume at once because they were created after the page
             // resumed.
-            RegisterSongItemView();
+            ResumeSongItemViews();
         }
 
         public void OnGlobalLayout()
@@ -634,7 +634,7 @@ namespace ZenroVik.Android.Pages
         {
         }
 
-        private void RegisterSongItemView()
+        private void ResumeSongItemViews()
         {
             foreach (var songItemView in songItemViews)
             {
@@ -672,7 +672,7 @@ namespace ZenroVik.Android.Pages
             {
                 lastSelectedSongIndex = songCarouselView.MiddleIndex();
             }
-            RegisterSongItemView();
+            ResumeSongItemViews();
         }
 
     }
